@@ -1,0 +1,81 @@
+using System;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using ModernHttpClient;
+using Newtonsoft.Json;
+using GarveRex.Portable.Model.DTO;
+using GarveRex.Portable.Utilities;
+using Xamarin;
+
+namespace GarveRex.Portable.Services
+{
+	public class ExtendedMessageHandler : NativeMessageHandler
+	{
+		protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+		{
+			if (request.Method == HttpMethod.Post || request.Method == HttpMethod.Put || request.Method == new HttpMethod("PATCH"))
+			{
+				try
+				{
+					string json = string.Empty;
+					bool switchDone = false;
+
+					if (request.RequestUri.PathAndQuery.Contains("/tables/RunDto"))
+					{
+						string content = await request.Content.ReadAsStringAsync();
+						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<RunDto>(content));
+						switchDone = true;
+					}
+					else if (request.RequestUri.PathAndQuery.Contains("/tables/RunIntervalDto"))
+					{
+						string content = await request.Content.ReadAsStringAsync();
+						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<RunIntervalDto>(content));
+						switchDone = true;
+					}
+					else if (request.RequestUri.PathAndQuery.Contains("/tables/IntervalTrainingDto"))
+					{
+						string content = await request.Content.ReadAsStringAsync();
+						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<IntervalTrainingDto>(content));
+						switchDone = true;
+					}
+					else if (request.RequestUri.PathAndQuery.Contains("/tables/IntervalTrainingSessionIntervalDto"))
+					{
+						string content = await request.Content.ReadAsStringAsync();
+						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<IntervalTrainingSessionIntervalDto>(content));
+						switchDone = true;
+					}
+					else if (request.RequestUri.PathAndQuery.Contains("/tables/GearDto"))
+					{
+						string content = await request.Content.ReadAsStringAsync();
+						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<GearDto>(content));
+						switchDone = true;
+					}
+					else if (request.RequestUri.PathAndQuery.Contains("/tables/Gear2RunDto"))
+					{
+						string content = await request.Content.ReadAsStringAsync();
+						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<Gear2RunDto>(content));
+						switchDone = true;
+					}
+
+					if (switchDone)
+					{
+						HttpContent newContent =
+						new StringContent(json, Encoding.UTF8, request.Content.Headers.ContentType.MediaType);
+
+						request.Content = newContent;
+					}
+				}
+				catch (Exception exception)
+				{
+					Globals.FireLogExceptionEvent(exception, null, Insights.Severity.Warning);
+				}
+			}
+
+			var response = await base.SendAsync(request, cancellationToken);
+
+			return response;
+		}
+	}
+}

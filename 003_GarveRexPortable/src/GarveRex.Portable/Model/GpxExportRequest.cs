@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace GarveRex.Portable.Model
+{
+	public class GpxExportRequest
+	{
+		public String Email { get; set; }
+		public List<String> Identifiers { get; set; }
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace GarveRex.Portable.Model
+{
+    public class RunChangedEventArgs : EventArgs
+    {
+        public string RunId { get; set; }
+        public string NewTrackName { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GarveRex.Portable.Model
+{
+    public class RunDeletedArgs
+    {
+        public Run DeletedRun { get; set; }
+    }
+}

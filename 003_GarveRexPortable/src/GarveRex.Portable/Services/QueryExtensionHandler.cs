@@ -1,0 +1,18 @@
+using System;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using ModernHttpClient;
+
+namespace GarveRex.Portable.Services
+{
+	public class QueryExtensionHandler : NativeMessageHandler
+	{
+		protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+		{
+			var response = await base.SendAsync(request, cancellationToken);
+
+			return response;
+		}
+	}
+}

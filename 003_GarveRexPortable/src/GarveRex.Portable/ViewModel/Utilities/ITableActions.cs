@@ -1,0 +1,12 @@
+namespace GarveRex.Portable.ViewModel.Utilities
+{
+    /// <summary>
+    /// Interface for rows on a table that respond to user actions of either remove row (on iOS, swipe left), edit, and share (swipe right).
+    /// </summary>
+    public interface ITableActions
+    {
+        System.Windows.Input.ICommand RemoveRowCommand { get; }
+        System.Windows.Input.ICommand EditRowCommand { get; }
+        System.Windows.Input.ICommand ShareRowCommand { get; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace GarveRex.Portable.Model
+{
+    public class StatsAverageHr
+    {
+        public double AverageHr { get; set; }
+        public DateTime Date { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace GarveRex.Portable.Model
+{
+    public class StepCounterEventArgs : EventArgs
+    {
+        public int StepCount  { get; set; }
+    }
+}
