@@ -9,7 +9,6 @@ using GarveRex.Portable.Model;
 using GarveRex.Portable.Model.Helpers;
 using GarveRex.Portable.Services.Interfaces;
 using GarveRex.Portable.Utilities;
-using Xamarin.Insights;
 
 namespace GarveRex.Portable.ViewModel
 {

@@ -22,7 +22,7 @@ namespace GarveRex.Portable.Converter
             }
             if (SettingsAware && !parameters.Contains("metric") && !parameters.Contains("imperial"))
             {
-                parameters.Add(Globals.Settings.UnitSetting == (int)SettingsUnits.Metric ? "metric" : "imperial");
+                parameters.Add(Globals.Settings.UnitSetting == (int)Model.UnitSetting.Metric ? "metric" : "imperial");
             }
             return parameters;
         }

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using ModernHttpClient;
 using Newtonsoft.Json;
-using GarveRex.Portable.Model.DTO;
+using GarveRex.Portable.Model;
 using GarveRex.Portable.Utilities;
 using Xamarin;
 
@@ -25,37 +25,37 @@ namespace GarveRex.Portable.Services
 					if (request.RequestUri.PathAndQuery.Contains("/tables/RunDto"))
 					{
 						string content = await request.Content.ReadAsStringAsync();
-						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<RunDto>(content));
+						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<Run>(content));
 						switchDone = true;
 					}
 					else if (request.RequestUri.PathAndQuery.Contains("/tables/RunIntervalDto"))
 					{
 						string content = await request.Content.ReadAsStringAsync();
-						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<RunIntervalDto>(content));
+						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<RunInterval>(content));
 						switchDone = true;
 					}
 					else if (request.RequestUri.PathAndQuery.Contains("/tables/IntervalTrainingDto"))
 					{
 						string content = await request.Content.ReadAsStringAsync();
-						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<IntervalTrainingDto>(content));
+						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<IntervalTraining>(content));
 						switchDone = true;
 					}
 					else if (request.RequestUri.PathAndQuery.Contains("/tables/IntervalTrainingSessionIntervalDto"))
 					{
 						string content = await request.Content.ReadAsStringAsync();
-						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<IntervalTrainingSessionIntervalDto>(content));
+						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<IntervalTrainingSessionInterval>(content));
 						switchDone = true;
 					}
 					else if (request.RequestUri.PathAndQuery.Contains("/tables/GearDto"))
 					{
 						string content = await request.Content.ReadAsStringAsync();
-						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<GearDto>(content));
+						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<Gear>(content));
 						switchDone = true;
 					}
 					else if (request.RequestUri.PathAndQuery.Contains("/tables/Gear2RunDto"))
 					{
 						string content = await request.Content.ReadAsStringAsync();
-						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<Gear2RunDto>(content));
+						json = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<Gear2Run>(content));
 						switchDone = true;
 					}
 

@@ -27,7 +27,7 @@ namespace GarveRex.Portable.Utilities
             }
         }
 
-        public static double Variance(IEnumerable<double> elements, double? mean = null)
+        public static double Variance(this IEnumerable<double> elements, double? mean = null)
         {
             if (mean == null)
             {
@@ -36,7 +36,7 @@ namespace GarveRex.Portable.Utilities
             return elements.Select(x => (x - mean.Value) * (x - mean.Value)).Average();
         }
 
-        public static double FurthestAwayFromMean(IEnumerable<double> elements, double? mean = null)
+        public static double FurthestAwayFromMean(this IEnumerable<double> elements, double? mean = null)
         {
             if (mean == null)
             {
@@ -80,7 +80,7 @@ namespace GarveRex.Portable.Utilities
                 angleP = 2 * Math.PI - angleP;
             }
             //angle q in triangle (oqp) with edges p, q, pq
-            double angleQ = alpha - p.Theta;
+            double angleQ = alpha - q.Theta;
             if (angleQ < 0)
             {
                 angleQ = angleQ + 2 * Math.PI;

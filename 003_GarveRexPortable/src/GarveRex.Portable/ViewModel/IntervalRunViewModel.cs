@@ -14,6 +14,7 @@ using MvvmCross.Platform;
 
 namespace GarveRex.Portable.ViewModel
 {
+    using Converter = GarveRex.Portable.Model.Converter;
     [Preserve(AllMembers=true)]
     public class IntervalRunViewModel : TrackingViewModel
     {
@@ -261,7 +262,7 @@ namespace GarveRex.Portable.ViewModel
 
                 if (progress > 10 && actualInterval.Size - progress > 10) {
                     // i.e. give at least 10 m or 10 seconds for the pace to pick up accordingly
-                    PaceObservationResult result = checkPace (ScaledIntensity.IntensityAsPace);
+                    PaceObservationResult result = checkPace (ScaledIntensity.IntensityAsPace, 1 / 60.0);
                     if (result.TooSlow) {
                         if (numOfObservations < 0) {
                             numOfObservations = 0;

@@ -11,7 +11,6 @@ using GarveRex.Portable.Services.Interfaces;
 using GarveRex.Portable.Utilities;
 using GarveRex.Portable.ViewModel.Utilities;
 using Microsoft.WindowsAzure.MobileServices;
-using Xamarin.Insights;
 
 namespace GarveRex.Portable.ViewModel
 {

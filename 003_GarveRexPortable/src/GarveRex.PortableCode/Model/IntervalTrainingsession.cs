@@ -234,7 +234,7 @@ namespace GarveRex.Portable.Model
             };
         }
 
-        public IntervalTrainingsession(List<Interval> intervals) :this( intervals, new RunRecorder())
+        public IntervalTrainingsession(List<Interval> intervals) :this( intervals, new RunRecorder(null))
         {
             
         }

@@ -18,6 +18,7 @@ using GarveRex.Portable.Utilities;
 
 namespace GarveRex.Portable.ViewModel
 {
+    using Converter = GarveRex.Portable.Model.Converter;
     public class RunDetailViewModel : MvxViewModel
     {
         public event EventHandler ShowEditTrackNameDialogCommandExecutedEvent;
@@ -314,7 +315,7 @@ namespace GarveRex.Portable.ViewModel
 
                 if (Run.Windspeed >= 5)
                     return String.Format("{0} {1} {2}.", Run.WeatherCondition.Description(), timeOfDay,
-                        Run.WeatherCondition.WindDescription(Run.WindDirection, Run.Windspeed));
+                        Run.WindDirection.WindDescription(Run.Windspeed));
 
                 return String.Format("{0} {1}.", Run.WeatherCondition.Description(), timeOfDay);
             }
@@ -1176,7 +1177,7 @@ namespace GarveRex.Portable.ViewModel
 
             Run = run;
             RunStart = Run.Start;
-            Trackname = run.Trackname ?? Resources.AppResources.UnknownTrackName;
+            Trackname = run.Trackname ?? Globals.UNKNOWN_TRACKNAME;
 
             RunLength = run.Length;
             RunDuration = run.Duration;

@@ -20,7 +20,7 @@ namespace GarveRex.Portable.Services
 				track = track.Subtrack(run.Laps[0].Start, run.Laps[0].Length, ref index);
 				track.Islap = true;
 			}
-			track.LatLongForCentreGivenGeocoordinate(run.ComputedCoordinates[index]);
+			track.LatLongForCentreGivenGeocoordinate(run.ComputedCoordinates[index], index == 0 ? 0 : 1);
 
 			foreach (Track t in tracks.Where(t => Coordinate.ApproximateD(t.CentreLatitude, t.CentreLongitude, track.CentreLatitude, track.CentreLongitude) < DISTANCE_BETWEEN_CENTRES))
 			{

@@ -193,8 +193,7 @@ namespace GarveRex.Portable.ViewModel
 
             Recorder = new RunRecorder(Globals.Settings.WalkingSpeedSetting,
                 Globals.Settings.AutoResumeEnabledSetting,
-                Globals.Settings.AutoPauseEnabledSetting,
-                waitForSearchIfMonitorWasPaired: false);
+                Globals.Settings.AutoPauseEnabledSetting);
 
             StartStopCommand =
                 new MvxCommand(StartStopResumeRun,

@@ -339,7 +339,7 @@ namespace GarveRex.Portable.Model
 
             _isStarted = true;
 
-            _run = new Run(startUTC);
+            _run = new Run(startUTC ?? DateTime.UtcNow);
 
             // save run details
             await _azureService.InsertSyncedTableAsync(_run);

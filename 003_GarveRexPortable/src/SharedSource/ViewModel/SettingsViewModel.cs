@@ -30,7 +30,7 @@ namespace GarveRex.Portable.ViewModel
 		{
 			get
 			{
-				if (Settings.UnitSetting == UnitOfMeasure.METRIC)
+				if (Settings.UnitSetting == (int)UnitSetting.Metric)
 				{
 					double weight = Settings.WeightSetting;
 					return weight.ToString("F1") + " kg";
@@ -128,7 +128,7 @@ namespace GarveRex.Portable.ViewModel
 			get
 			{
 				int feet, inches;
-				if (Settings.UnitSetting == UnitOfMeasure.METRIC)
+				if (Settings.UnitSetting == (int)UnitSetting.Metric)
 				{
 					double heightInCm = this.Settings.HeightSetting / 100d;
 					return  heightInCm.ToString("F2") + "m";

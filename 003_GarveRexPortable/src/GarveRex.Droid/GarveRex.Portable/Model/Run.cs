@@ -1212,7 +1212,7 @@ namespace GarveRex.Portable.Model
 				throw new ArgumentException("The segment defined by the time start/end is not valid.");
 
 			List<double> times = (from c in this.ComputedCoordinates
-				select c.TotalTime).ToList();
+				select (double)c.TotalTime).ToList();
 
 			int startIndex = Track.IndexOfCoordinate(start, times);
 			int endIndex = Track.IndexOfCoordinate(end, times);
@@ -1256,7 +1256,7 @@ namespace GarveRex.Portable.Model
 				throw new ArgumentException("The segment defined by the time start/end is not valid.");
 
 			List<double> times = (from c in this.ComputedCoordinates
-				select c.TotalTime).ToList();
+				select (double)c.TotalTime).ToList();
 
 			int startIndex = Track.IndexOfCoordinate(start, times);
 			int endIndex = Track.IndexOfCoordinate(end, times);

@@ -11,7 +11,6 @@ using GarveRex.Portable.Resources;
 using GarveRex.Portable.Services.Interfaces;
 using GarveRex.Portable.Utilities;
 using GarveRex.Portable.ViewModel.Utilities;
-using GarveRex.Portable.Utility;
 using GarveRex.Portable.Services;
 
 namespace GarveRex.Portable.ViewModel

@@ -15,6 +15,7 @@ using Microsoft.WindowsAzure.MobileServices;
 
 namespace GarveRex.Portable.ViewModel
 {
+	using Converter = GarveRex.Portable.Model.Converter;
 	[Preserve(AllMembers = true)]
     public class TrackNewRunViewModel : TrackingViewModel
     {

@@ -9,7 +9,7 @@ namespace GarveRex.Portable.Services.Interfaces
     public interface IPopupService
     {
         void ShowPopup(string title, string message, string buttonText = "ok", Action dismissCallback = null, bool dismissable = false);
-        void ShowPopup(string title, string message, string okButtonText, string cancelButtonText, Action okCallback, Action cancelCallback, bool dismissable = false, Action dismissCallback = null);
+        void ShowPopup(string title, string message, string okButtonText, string cancelButtonText, Action okCallback, Action cancelCallback = null, bool dismissable = false, Action dismissCallback = null);
         void ShowProgressPopup(string title, string message);
         void HideProgressPopup();
 

@@ -11,6 +11,7 @@ using GarveRex.Portable.Utilities;
 
 namespace GarveRex.Portable.ViewModel
 {
+    using Converter = GarveRex.Portable.Model.Converter;
     [Preserve (AllMembers = true)]
     public class PacerRunViewModel : TrackNewRunViewModel
     {

@@ -1,0 +1,9 @@
+using System;
+
+namespace GarveRex.Portable.ViewModel
+{
+    public class LogRunEventArgs : EventArgs
+    {
+        public string Description { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace GarveRex.Portable.Model
+{
+    public class BatteryLevelUpdatedArgs : EventArgs
+    {
+    }
+}

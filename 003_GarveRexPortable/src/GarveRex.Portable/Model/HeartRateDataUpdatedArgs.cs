@@ -1,0 +1,9 @@
+using System;
+
+namespace GarveRex.Portable.Model
+{
+    public class HeartRateDataUpdatedArgs : EventArgs
+    {
+        public HeartRateMeasurement HeartRateMeasurement { get; set; }
+    }
+}

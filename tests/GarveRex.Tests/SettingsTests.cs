@@ -1,0 +1,40 @@
+using System.Globalization;
+using GarveRex.Portable.Converter;
+using GarveRex.Portable.Model;
+using GarveRex.Portable.Utilities;
+using Xunit;
+
+namespace GarveRex.Tests
+{
+    [Collection("Phone")]
+    public class SettingsTests
+    {
+        [Fact]
+        public void WeightIsKeptInKilogramsAndShownInTheChosenUnit()
+        {
+            Phone.Start();
+            var settings = Globals.Settings;
+            settings.UnitSetting = (int)UnitSetting.Imperial;
+            settings.WeightSetting = 165;
+            Assert.Equal(165, settings.WeightSetting);
+
+            settings.UnitSetting = (int)UnitSetting.Metric;
+            Assert.Equal(74.91, settings.WeightSetting, 2);
+        }
+
+        [Fact]
+        public void LengthsFollowTheUnitSettingUnlessTheBindingNamesAUnit()
+        {
+            Phone.Start();
+            var lengths = new LengthConverter();
+            object Convert(string parameter) => lengths.Convert(16093.44, typeof(string), parameter, CultureInfo.InvariantCulture);
+
+            Globals.Settings.UnitSetting = (int)UnitSetting.Imperial;
+            Assert.Equal("10 mi", Convert("rounddown2unit"));
+            Assert.Equal("16.09 km", Convert("rounddown2unit|metric"));
+
+            Globals.Settings.UnitSetting = (int)UnitSetting.Metric;
+            Assert.Equal("16.09 km", Convert("rounddown2unit"));
+        }
+    }
+}
