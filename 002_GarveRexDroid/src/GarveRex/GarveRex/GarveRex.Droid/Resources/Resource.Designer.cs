@@ -18,7 +18,7 @@ namespace GarveRex.Droid
 			}
 		}
 		
-		public class Xml
+		public partial class Xml
 		{
 			
 			// aapt resource value: 0x7f060000
