@@ -1,0 +1,82 @@
+// Stand-in for android.hardware's sensors: the phone has a step counter whose cumulative count the device feeds
+// (StandIn.Droid.Sensors.Steps); registered listeners hear it on the UI thread.
+using System.Collections.Generic;
+using Android.Runtime;
+using StandIn.Droid;
+
+namespace Android.Hardware
+{
+    public enum SensorType
+    {
+        StepCounter = 19
+    }
+
+    public enum SensorDelay
+    {
+        Fastest = 0,
+        Game = 1,
+        Ui = 2,
+        Normal = 3
+    }
+
+    public enum SensorStatus
+    {
+        Unreliable = 0,
+        AccuracyLow = 1,
+        AccuracyMedium = 2,
+        AccuracyHigh = 3
+    }
+
+    public class Sensor : Java.Lang.Object
+    {
+        internal static readonly Sensor StepCounter = new Sensor();
+
+        public SensorType Type => SensorType.StepCounter;
+
+        public string Name => "Step Counter";
+    }
+
+    public class SensorEvent : Java.Lang.Object
+    {
+        internal SensorEvent(Sensor sensor, float value, long timestamp)
+        {
+            Sensor = sensor;
+            Values = new[] { value };
+            Timestamp = timestamp;
+        }
+
+        public Sensor Sensor { get; }
+
+        public IList<float> Values { get; }
+
+        // Nanoseconds.
+        public long Timestamp { get; }
+    }
+
+    public interface ISensorEventListener : IJavaObject
+    {
+        void OnAccuracyChanged(Sensor sensor, SensorStatus accuracy);
+
+        void OnSensorChanged(SensorEvent e);
+    }
+
+    public class SensorManager : Java.Lang.Object
+    {
+        public Sensor GetDefaultSensor(SensorType type) => type == SensorType.StepCounter ? Sensor.StepCounter : null;
+
+        public bool RegisterListener(ISensorEventListener listener, Sensor sensor, SensorDelay rateUs)
+        {
+            if (sensor == null)
+            {
+                return false;
+            }
+            Sensors.AddStepListener(listener);
+            return true;
+        }
+
+        public void UnregisterListener(ISensorEventListener listener)
+        {
+            Sensors.RemoveStepListener(listener);
+        }
+    }
+}

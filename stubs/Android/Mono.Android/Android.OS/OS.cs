@@ -1,0 +1,99 @@
+// Stand-in for android.os: Bundle (a key/value map), Parcelable, Binder, Build, and Handler (posting to the stand-in's
+// UI thread, StandIn.MainLoop).
+using System;
+using System.Collections.Generic;
+
+namespace Android.OS
+{
+    public interface IParcelable : Runtime.IJavaObject
+    {
+    }
+
+    public class Bundle : Java.Lang.Object, IParcelable
+    {
+        readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+
+        public bool IsEmpty => _values.Count == 0;
+
+        public bool ContainsKey(string key) => _values.ContainsKey(key);
+
+        public ICollection<string> KeySet() => _values.Keys;
+
+        public object Get(string key) => _values.TryGetValue(key, out var value) ? value : null;
+
+        public void Remove(string key)
+        {
+            _values.Remove(key);
+        }
+
+        public void PutAll(Bundle bundle)
+        {
+            foreach (var pair in bundle._values)
+            {
+                _values[pair.Key] = pair.Value;
+            }
+        }
+
+        T Get<T>(string key, T defaultValue) => _values.TryGetValue(key, out var value) && value is T t ? t : defaultValue;
+
+        public void PutString(string key, string value) => _values[key] = value;
+
+        public string GetString(string key) => Get<string>(key, null);
+
+        public void PutInt(string key, int value) => _values[key] = value;
+
+        public int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
+
+        public void PutLong(string key, long value) => _values[key] = value;
+
+        public long GetLong(string key, long defaultValue = 0) => Get(key, defaultValue);
+
+        public void PutBoolean(string key, bool value) => _values[key] = value;
+
+        public bool GetBoolean(string key, bool defaultValue = false) => Get(key, defaultValue);
+
+        public void PutParcelable(string key, IParcelable value) => _values[key] = value;
+
+        public Java.Lang.Object GetParcelable(string key) => Get<Java.Lang.Object>(key, null);
+    }
+
+    public interface IBinder : Runtime.IJavaObject
+    {
+    }
+
+    public class Binder : Java.Lang.Object, IBinder
+    {
+    }
+
+    public enum BuildVersionCodes
+    {
+        Lollipop = 21,
+        NMr1 = 25
+    }
+
+    public static class Build
+    {
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.NMr1;
+        }
+    }
+
+    public class Handler : Java.Lang.Object
+    {
+        public Handler()
+        {
+        }
+
+        public bool Post(Action action)
+        {
+            StandIn.MainLoop.Post(action);
+            return true;
+        }
+    }
+
+    public static class Environment
+    {
+        public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(StandIn.Device.DataFolder);
+    }
+}

@@ -1,0 +1,62 @@
+// Stand-in for android.speech.tts.TextToSpeech: the engine is ready at once and every spoken text goes to the
+// device log as "Speech: <text>".
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using StandIn;
+
+namespace Android.Speech.Tts
+{
+    public enum OperationResult
+    {
+        Error = -1,
+        Success = 0
+    }
+
+    public enum QueueMode
+    {
+        Flush = 0,
+        Add = 1
+    }
+
+    public enum LanguageAvailableResult
+    {
+        NotSupported = -2,
+        MissingData = -1,
+        Available = 0,
+        CountryAvailable = 1
+    }
+
+    public class TextToSpeech : Java.Lang.Object
+    {
+        public TextToSpeech(Context context, IOnInitListener listener)
+        {
+            MainLoop.Post(() => listener?.OnInit(OperationResult.Success));
+        }
+
+        public bool IsSpeaking => false;
+
+        public OperationResult Speak(string text, QueueMode queueMode, Bundle @params, string utteranceId)
+        {
+            Device.Log("Speech", text);
+            return OperationResult.Success;
+        }
+
+        public LanguageAvailableResult SetLanguage(Java.Util.Locale loc) => LanguageAvailableResult.CountryAvailable;
+
+        public OperationResult SetSpeechRate(float speechRate) => OperationResult.Success;
+
+        public OperationResult SetPitch(float pitch) => OperationResult.Success;
+
+        public OperationResult Stop() => OperationResult.Success;
+
+        public void Shutdown()
+        {
+        }
+
+        public interface IOnInitListener : IJavaObject
+        {
+            void OnInit(OperationResult status);
+        }
+    }
+}

@@ -1,0 +1,66 @@
+// Stand-in for the support library's DialogFragment: a fragment that shows the dialog OnCreateDialog makes (with the
+// view OnCreateView returns, if any) while it is started, and goes when the dialog is dismissed.
+using System;
+using Android.App;
+using Android.OS;
+
+namespace Android.Support.V4.App
+{
+    public class DialogFragment : Fragment
+    {
+        bool _dismissing;
+
+        public Dialog Dialog { get; private set; }
+
+        public bool Cancelable { get; set; } = true;
+
+        public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
+
+        public void Show(FragmentManager manager, string tag)
+        {
+            manager.BeginTransaction().Add(this, tag).Commit();
+        }
+
+        public void Dismiss()
+        {
+            if (!_dismissing && IsAdded)
+            {
+                _dismissing = true;
+                Activity.SupportFragmentManager.Remove(this);
+                _dismissing = false;
+            }
+        }
+
+        internal override void CreateView()
+        {
+            Dialog = OnCreateDialog(null);
+            Dialog.DismissEvent += (sender, e) => Dismiss();
+            base.CreateView();
+            if (View != null)
+            {
+                Dialog.SetContentView(View);
+            }
+        }
+
+        public override void OnStart()
+        {
+            base.OnStart();
+            Dialog.SetCancelable(Cancelable);
+            Dialog.Show();
+        }
+
+        public override void OnStop()
+        {
+            Dialog.Hide();
+            base.OnStop();
+        }
+
+        internal override void DestroyView()
+        {
+            _dismissing = true;
+            Dialog.Dismiss();
+            _dismissing = false;
+            base.DestroyView();
+        }
+    }
+}

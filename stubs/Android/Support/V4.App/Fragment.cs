@@ -1,0 +1,98 @@
+// Stand-in for the support library's fragments (Android.Support.V4.App): Fragment, FragmentManager,
+// FragmentTransaction and FragmentActivity, on StandIn.Droid's shared fragment machinery.
+using System;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using StandIn.Droid;
+
+namespace Android.Support.V4.App
+{
+    public class Fragment : FragmentCore
+    {
+        public FragmentActivity Activity => Host as FragmentActivity;
+
+        public FragmentManager FragmentManager => Activity?.SupportFragmentManager;
+
+        // The fragment class by its Java name ("garverex.droid.views.fragments.SplitFragment") or C# name.
+        public static Fragment Instantiate(Context context, string fname) => Instantiate(context, fname, null);
+
+        public static Fragment Instantiate(Context context, string fname, Bundle args)
+        {
+            var fragment = (Fragment)Activator.CreateInstance(ViewTypes.Find(fname) ?? throw new InvalidOperationException("Unable to instantiate fragment " + fname));
+            fragment.Arguments = args;
+            return fragment;
+        }
+    }
+
+    public class FragmentManager : FragmentManagerCore
+    {
+        internal FragmentManager(Activity host) : base(host)
+        {
+        }
+
+        public Fragment FindFragmentById(int id) => FindById(id) as Fragment;
+
+        public Fragment FindFragmentByTag(string tag) => FindByTag(tag) as Fragment;
+
+        public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
+    }
+
+    public class FragmentTransaction : FragmentTransactionCore
+    {
+        internal FragmentTransaction(FragmentManager manager) : base(manager)
+        {
+        }
+
+        public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag = null)
+        {
+            Operation('+', containerViewId, fragment, tag);
+            return this;
+        }
+
+        public FragmentTransaction Add(Fragment fragment, string tag)
+        {
+            Operation('+', 0, fragment, tag);
+            return this;
+        }
+
+        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag = null)
+        {
+            Operation('r', containerViewId, fragment, tag);
+            return this;
+        }
+
+        public FragmentTransaction Remove(Fragment fragment)
+        {
+            Operation('-', 0, fragment, null);
+            return this;
+        }
+
+        public FragmentTransaction AddToBackStack(string name)
+        {
+            BackStack();
+            return this;
+        }
+    }
+
+    public class FragmentActivity : Activity
+    {
+        FragmentManager _supportFragmentManager;
+
+        public FragmentManager SupportFragmentManager => _supportFragmentManager ?? (_supportFragmentManager = new FragmentManager(this));
+
+        internal override void MoveFragments(ActivityState state)
+        {
+            base.MoveFragments(state);
+            _supportFragmentManager?.Move(state);
+        }
+
+        public override void OnBackPressed()
+        {
+            if (!SupportFragmentManager.PopBackStackImmediate())
+            {
+                base.OnBackPressed();
+            }
+        }
+    }
+}
