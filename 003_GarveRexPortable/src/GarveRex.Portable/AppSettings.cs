@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Refractored.Xam.Settings;
 using Refractored.Xam.Settings.Abstractions;
 using GarveRex.Portable.Resources;
+using GarveRex.Portable.Services;
 using System.ComponentModel;
 using Newtonsoft.Json;
 
@@ -46,6 +47,18 @@ namespace GarveRex.Portable.Model
             set {
                 AddOrUpdateValue (AzureUserIdSettingKeyName, value);
                 NotifyPropertyChanged (AzureUserIdSettingKeyName);
+            }
+        }
+
+        public const string BackendUrlSettingKeyName = "BackendUrlSetting";
+        public string BackendUrlSettingDefault = "v1.08b".Contains("a") ? AzureMobileClientService.APP_URL_ALPHA : AzureMobileClientService.APP_URL;
+        public string BackendUrlSetting {
+            get {
+                return GetValueOrDefault<string> (BackendUrlSettingKeyName, BackendUrlSettingDefault);
+            }
+            set {
+                AddOrUpdateValue (BackendUrlSettingKeyName, value);
+                NotifyPropertyChanged (BackendUrlSettingKeyName);
             }
         }
 

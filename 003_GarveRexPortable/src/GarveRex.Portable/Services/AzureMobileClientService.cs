@@ -20,8 +20,8 @@ namespace GarveRex.Portable.Services
 
     public class AzureMobileClientService : IAzureMobileClientService
     {
-        const string APP_URL_ALPHA = "https://garverex-test.example";
-        const string APP_URL = "https://garverex-release.example";
+        public const string APP_URL_ALPHA = "https://garverex-test.example";
+        public const string APP_URL = "https://garverex-release.example";
 
 		MobileServiceClient _client;
         public MobileServiceClient Client { get { return _client;} }
@@ -31,8 +31,7 @@ namespace GarveRex.Portable.Services
 
 		public AzureMobileClientService(IAzureStorageService azureStorage)
 		{
-            _client = "v1.08b".Contains("a") ? new MobileServiceClient(APP_URL_ALPHA, new ExtendedMessageHandler())
-                : new MobileServiceClient(APP_URL, new ExtendedMessageHandler());
+            _client = new MobileServiceClient(Globals.Settings.BackendUrlSetting, new ExtendedMessageHandler());
             _azureStorage = azureStorage;
             NotifyTaskCompletion.Create(InitializeSyncContext);
 		}

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using GarveRex.Portable.Model;
+using GarveRex.Portable.Services.Interfaces;
+using GarveRex.Portable.Utilities;
+using MvvmCross.Platform;
+using MvvmCross.Plugins.File;
+using Xunit;
+
+namespace GarveRex.Tests
+{
+    // Sync as the app joins it (AzureMobileClientService, its SyncHandler, AzureStorageService) against the backend
+    // replacement and Azurite.
+    [Collection("Phone")]
+    public class SyncTests
+    {
+        readonly Backend _backend;
+
+        public SyncTests(Backend backend)
+        {
+            _backend = backend;
+        }
+
+        static IAzureMobileClientService Azure => Mvx.Resolve<IAzureMobileClientService>();
+
+        static CoordinateService Coordinates => new CoordinateService(Azure, Mvx.Resolve<IMvxFileStore>(), Mvx.Resolve<IMvxFileStoreAsync>());
+
+        // the phone (a fresh one, or the one whose data folder is given) signed in with the Facebook token
+        async Task SignIn(string facebookToken, string folder = null)
+        {
+            Phone.Start(_backend.Url, folder);
+            Assert.True(await Azure.LoginAsync(facebookToken));
+        }
+
+        static async Task SaveRunWithCoordinates(Run run)
+        {
+            await Azure.InsertSyncedTableAsync(run);
+            var track = new List<Coordinate> { new Coordinate { Order = 0, Latitude = 48.1, Longitude = 11.5 }, new Coordinate { Order = 1, Latitude = 48.2, Longitude = 11.5 } };
+            await Coordinates.SaveCoordinates(run.Id, Globals.RUNS_FOLDER_NAME, track);
+        }
+
+        [Fact]
+        public async Task ARunReachesTheUsersOtherPhoneWithItsCoordinatesAndItsDeletionFollows()
+        {
+            var user = Guid.NewGuid().ToString();
+            await SignIn(user);
+            var firstPhone = StandIn.Device.DataFolder;
+            var run = new Run { Length = 5000, Duration = 1500 };
+            await SaveRunWithCoordinates(run);
+            await Azure.PushChanges();
+
+            await SignIn(user);
+            Assert.Contains(run.Id, Mvx.Resolve<IAzureStorageService>().OnlineRunIds);
+            await Azure.PullChanges<Run>("runs");
+            var pulled = Assert.Single(await Azure.GetSyncedTableListAsync<Run>());
+            Assert.Equal((run.Id, 5000.0, 1500), (pulled.Id, pulled.Length, pulled.Duration));
+            await Mvx.Resolve<IAzureStorageService>().DownloadRunsAsync(new List<string> { run.Id });
+            var coordinates = await Coordinates.LoadCoordinates<Coordinate>(run.Id, Globals.RUNS_FOLDER_NAME);
+            Assert.Equal(new[] { 48.1, 48.2 }, coordinates.Select(c => c.Latitude));
+
+            await Azure.DeleteRunFromSyncedTable(pulled);
+            await Azure.PushChanges();
+            await SignIn(user, firstPhone);
+            Assert.Single(await Azure.GetSyncedTableListAsync<Run>());
+            await Azure.PullChanges<Run>("runs");
+            Assert.Empty(await Azure.GetSyncedTableListAsync<Run>());
+        }
+
+        [Fact]
+        public async Task SignInKeepsTheUsersDataAnotherUserEmptiesThePhoneAnEmptyTokenIsRefused()
+        {
+            Phone.Start(_backend.Url);
+            Assert.False(await Azure.LoginAsync(""));
+            Assert.Equal("", Globals.Settings.AzureUserIdSetting);
+
+            var user = Guid.NewGuid().ToString();
+            Assert.True(await Azure.LoginAsync(user));
+            var userId = Globals.Settings.AzureUserIdSetting;
+            Assert.Equal(Azure.Client.CurrentUser.UserId, userId);
+            var run = new Run { Length = 5000 };
+            await SaveRunWithCoordinates(run);
+            await Azure.PushChanges();
+            Assert.True(await Azure.LoginAsync(user));
+            Assert.Single(await Azure.GetSyncedTableListAsync<Run>());
+
+            Assert.True(await Azure.LoginAsync(Guid.NewGuid().ToString()));
+            Assert.NotEqual(userId, Globals.Settings.AzureUserIdSetting);
+            Assert.Empty(await Azure.GetSyncedTableListAsync<Run>());
+            Assert.DoesNotContain(run.Id, Mvx.Resolve<IAzureStorageService>().OnlineRunIds);
+        }
+
+        [Fact]
+        public async Task WeatherIsTheBackendsNearestAndNoneWhenItHasNone()
+        {
+            Phone.Start(_backend.Url);
+            var weather = await Azure.GetWeatherDataAsync(48.15, 11.6);
+            Assert.Equal((12.5, 4.5, WeatherWindDirection.NE, WeatherCondition.Rain), (weather.Temperature, weather.Windspeed, weather.WindDirection, weather.WeatherCondition));
+
+            Phone.Start(_backend.Plain);
+            Assert.Null(await Azure.GetWeatherDataAsync(48.15, 11.6));
+        }
+    }
+}
