@@ -1,5 +1,4 @@
-// Stand-in for android.bluetooth as a heart-rate app uses it: the adapter, LE scans, devices and GATT connections,
-// fed by the stand-in's radio world (StandIn.Droid.BluetoothWorld); callbacks come on the UI thread.
+// Stand-in for android.bluetooth LE (adapter, scans, GATT), fed by StandIn.Droid.BluetoothWorld on the UI thread.
 using System;
 using System.Collections.Generic;
 using System.Linq;

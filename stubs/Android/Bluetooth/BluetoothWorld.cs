@@ -1,5 +1,4 @@
-// Stand-in for the radio world around the phone, driven by the device: the Bluetooth switch, the heart-rate monitors
-// in range (advertised during LE scans) and their heart-rate notifications to connected GATT clients.
+// Stand-in for the radio world the device drives: the Bluetooth switch and the heart-rate monitors in range.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +11,7 @@ namespace StandIn.Droid
 {
     public static class BluetoothWorld
     {
-        static readonly object Lock = new object();
+        static readonly object _lock = new object();
         static readonly List<BluetoothDevice> _monitors = new List<BluetoothDevice> { new BluetoothDevice("HRM Strap", "C4:7C:8D:6A:2F:01") };
         static readonly List<BluetoothGatt> _gatts = new List<BluetoothGatt>();
 
@@ -30,7 +29,7 @@ namespace StandIn.Droid
         {
             get
             {
-                lock (Lock)
+                lock (_lock)
                 {
                     return _monitors.ToList();
                 }
@@ -55,7 +54,7 @@ namespace StandIn.Droid
         public static void AddMonitor(string name, string address)
         {
             var device = new BluetoothDevice(name, address);
-            lock (Lock)
+            lock (_lock)
             {
                 _monitors.Add(device);
             }
@@ -64,7 +63,7 @@ namespace StandIn.Droid
 
         public static void ClearMonitors()
         {
-            lock (Lock)
+            lock (_lock)
             {
                 _monitors.Clear();
             }
@@ -82,7 +81,7 @@ namespace StandIn.Droid
 
         static BluetoothGatt[] Gatts()
         {
-            lock (Lock)
+            lock (_lock)
             {
                 return _gatts.ToArray();
             }
@@ -90,7 +89,7 @@ namespace StandIn.Droid
 
         internal static void Track(BluetoothGatt gatt)
         {
-            lock (Lock)
+            lock (_lock)
             {
                 if (!_gatts.Contains(gatt))
                 {
@@ -101,7 +100,7 @@ namespace StandIn.Droid
 
         internal static void Forget(BluetoothGatt gatt)
         {
-            lock (Lock)
+            lock (_lock)
             {
                 _gatts.Remove(gatt);
             }

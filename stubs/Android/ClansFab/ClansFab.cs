@@ -1,5 +1,4 @@
-// Stand-in for Clans' FloatingActionButton library (com.github.clans.fab): a menu button that opens to show its
-// buttons and closes to hide them, and the buttons with their labels.
+// Stand-in for Clans.Fab: a floating action menu that opens to show its buttons and closes to hide them.
 using Android.Content;
 using Android.Util;
 using Android.Views;

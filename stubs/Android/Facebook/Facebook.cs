@@ -1,5 +1,4 @@
-// Stand-in for the Facebook SDK for Android (Xamarin.Facebook): sign-in is not rebuilt; the user the device names
-// (StandIn.Droid.FacebookAccounts.NextUser) signs in, and the access token is kept in the phone's preferences.
+// Stand-in for the Facebook SDK's sign-in: the user the device names signs in; the token stays in the preferences.
 using System;
 using System.Collections.Generic;
 using Android.App;

@@ -1,5 +1,4 @@
-// Stand-in for the Facebook SDK's LoginButton (Xamarin.Facebook.Login.Widget): a tap signs the device's Facebook user
-// in (or out, when signed in); its text follows the sign-in state.
+// Stand-in for the Facebook SDK's LoginButton: a tap signs the device's Facebook user in, or out when signed in.
 using System.Collections.Generic;
 using Android.Content;
 using Android.Util;

@@ -1,5 +1,4 @@
-// Stand-in for Google Play services' GoogleMap (com.google.android.gms.maps): a map that keeps its markers,
-// polylines, polygons, camera and map type instead of drawing them; callbacks come on the UI thread.
+// Stand-in for Google Play services' GoogleMap: keeps its markers, polylines, polygons and camera instead of drawing.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

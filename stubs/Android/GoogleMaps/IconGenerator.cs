@@ -1,5 +1,4 @@
-// Stand-in for the maps-utils IconGenerator (com.google.maps.android.ui): makes a marker icon bearing a text; the
-// icon remembers its text so the map can name the marker.
+// Stand-in for maps-utils' IconGenerator: a marker icon that remembers its text, so the map can name the marker.
 using Android.Content;
 using Android.Gms.Maps.Model;
 using Android.Graphics;

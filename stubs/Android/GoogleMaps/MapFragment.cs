@@ -1,5 +1,4 @@
-// Stand-in for Google Play services' MapFragment and MapView (com.google.android.gms.maps): the fragment's view holds
-// a GoogleMap and describes it for the device's screen; GetMapAsync answers on the UI thread once that view exists.
+// Stand-in for Google Play services' MapFragment and MapView: the view holding a GoogleMap, described on the screen.
 using System.Collections.Generic;
 using Android.Content;
 using Android.OS;

@@ -1,5 +1,4 @@
-// Stand-in for Google Play services' map model (com.google.android.gms.maps.model): positions, bounds, the options
-// the app fills and the markers, polylines and polygons a map keeps instead of drawing them.
+// Stand-in for Google Play services' map model (com.google.android.gms.maps.model): positions, options, map objects.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -102,7 +101,7 @@ namespace Android.Gms.Maps.Model
 
         public static BitmapDescriptor FromBitmap(Bitmap image) => new BitmapDescriptor(Labels.TryGetValue(image, out var label) ? label : null);
 
-        public static BitmapDescriptor FromResource(int resourceId) => new BitmapDescriptor(null);
+        public static BitmapDescriptor FromResource(int resourceId) => new BitmapDescriptor(StandIn.Droid.AppResources.Name(resourceId));
     }
 
     public class MarkerOptions : Java.Lang.Object

@@ -1,5 +1,4 @@
-// Stand-in for android.hardware's sensors: the phone has a step counter whose cumulative count the device feeds
-// (StandIn.Droid.Sensors.Steps); registered listeners hear it on the UI thread.
+// Stand-in for android.hardware's sensors: a step counter fed by the device (StandIn.Droid.Sensors.Steps).
 using System.Collections.Generic;
 using Android.Runtime;
 using StandIn.Droid;

@@ -1,5 +1,4 @@
-// Stand-in for the phone's GPS receiver and step counter, driven by the device: each call is one reading, handed to
-// the app's registered listeners on the UI thread.
+// Stand-in for the phone's GPS receiver and step counter, driven by the device; listeners hear on the UI thread.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

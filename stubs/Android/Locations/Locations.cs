@@ -1,5 +1,4 @@
-// Stand-in for android.location: the location manager hands the fixes the device sends (StandIn.Droid.Sensors.Gps)
-// to the registered listeners on the UI thread, every fix as it comes.
+// Stand-in for android.location: every fix the device sends (StandIn.Droid.Sensors.Gps) goes to the listeners.
 using System;
 using System.Collections.Generic;
 using Android.OS;

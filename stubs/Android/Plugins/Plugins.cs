@@ -1,5 +1,4 @@
-// Stand-in for the Android halves of the Permissions and CurrentActivity plugins (Plugin.Permissions,
-// Plugin.CurrentActivity).
+// Stand-in for the Android halves of the Permissions and CurrentActivity plugins.
 using Android.App;
 using Android.Content.PM;
 

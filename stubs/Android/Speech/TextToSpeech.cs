@@ -1,5 +1,4 @@
-// Stand-in for android.speech.tts.TextToSpeech: the engine is ready at once and every spoken text goes to the
-// device log as "Speech: <text>".
+// Stand-in for android.speech.tts.TextToSpeech: ready at once; each spoken text goes to the device log.
 using Android.Content;
 using Android.OS;
 using Android.Runtime;

@@ -86,6 +86,10 @@ namespace StandIn.Droid
                     {
                         var key = (string)e.Attribute("name");
                         var kind = e.Name.LocalName == "item" ? (string)e.Attribute("type") : e.Name.LocalName;
+                        if (key == null || kind == null)
+                        {
+                            continue;
+                        }
                         if (kind.EndsWith("array"))
                         {
                             _arrays[key] = e.Elements("item").Select(i => Text(i.Value)).ToArray();
@@ -94,6 +98,7 @@ namespace StandIn.Droid
                         else
                         {
                             _values[kind + "/" + key] = e.Value.Trim();
+                            _values.TryAdd((kind + "/" + key).ToLowerInvariant(), e.Value.Trim());
                         }
                         Id(kind, key);
                     }
@@ -109,7 +114,8 @@ namespace StandIn.Droid
                 foreach (var field in nested.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(int)))
                 {
                     var id = (int)field.GetValue(null);
-                    _ids[kind + "/" + field.Name.ToLowerInvariant()] = id;
+                    _ids[kind + "/" + field.Name] = id;
+                    _ids.TryAdd(kind + "/" + field.Name.ToLowerInvariant(), id);
                     _names[id] = kind + "/" + field.Name;
                 }
             }
@@ -129,16 +135,18 @@ namespace StandIn.Droid
             }
         }
 
-        // The id of a resource ("layout", "view_main"); names the Resource class lacks get an id of their own.
+        // The id of a resource ("layout", "view_main"), by its exact name, else regardless of case; names the Resource
+        // class lacks get an id of their own.
         public static int Id(string kind, string name)
         {
             EnsureLoaded();
-            var key = kind + "/" + name.ToLowerInvariant();
-            if (!_ids.TryGetValue(key, out var id))
+            var key = kind + "/" + name;
+            if (!_ids.TryGetValue(key, out var id) && !_ids.TryGetValue(key.ToLowerInvariant(), out id))
             {
                 id = _nextId++;
                 _ids[key] = id;
-                _names[id] = kind + "/" + name;
+                _ids.TryAdd(key.ToLowerInvariant(), id);
+                _names[id] = key;
             }
             return id;
         }
@@ -176,7 +184,7 @@ namespace StandIn.Droid
             {
                 return color;
             }
-            return _values.TryGetValue(value.Substring(1).ToLowerInvariant(), out var found) || _values.TryGetValue(value.Substring(1), out found)
+            return _values.TryGetValue(value.Substring(1), out var found) || _values.TryGetValue(value.Substring(1).ToLowerInvariant(), out found)
                 ? Resolve(found)
                 : throw new Android.Content.Res.Resources.NotFoundException(value);
         }

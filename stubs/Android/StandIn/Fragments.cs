@@ -211,8 +211,6 @@ namespace StandIn.Droid
 
         protected FragmentCore FindByTag(string tag) => _added.LastOrDefault(f => f.Tag == tag);
 
-        public int BackStackEntryCount => _backStack.Count;
-
         internal void Execute(List<(char Op, int ContainerId, FragmentCore Fragment, string Tag)> operations, bool addToBackStack)
         {
             var record = new List<(FragmentCore, bool)>();
@@ -260,8 +258,6 @@ namespace StandIn.Droid
             }
             return true;
         }
-
-        public bool ExecutePendingTransactions() => false;
     }
 
     public abstract class FragmentTransactionCore : Java.Lang.Object

@@ -23,8 +23,6 @@ namespace StandIn.Droid
         static readonly Dictionary<Type, Running> _running = new Dictionary<Type, Running>();
         static int _startId;
 
-        public static IEnumerable<Service> All => _running.Values.Select(r => r.Service);
-
         static Running Create(Type type)
         {
             if (!_running.TryGetValue(type, out var running))

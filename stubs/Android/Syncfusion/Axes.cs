@@ -1,5 +1,4 @@
-// Stand-in for Syncfusion's chart axes and styles (com.syncfusion.charts): an axis keeps its settings and tells its
-// actual range, as the chart's layout works it out from the set minimum/maximum or else from the points.
+// Stand-in for Syncfusion's chart axes and styles: an axis keeps its settings and tells its actual range.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,6 +44,7 @@ namespace Com.Syncfusion.Charts
 
         static double Numeric(Java.Lang.Object value) => value is Java.Util.Date date ? date.Time : (double)value;
 
+        // From the chart's layout: the range is the set minimum/maximum, else the extent of the axis's values.
         internal void UpdateRange(List<Java.Lang.Object> values)
         {
             var ordered = values.Where(v => v != null).OrderBy(Numeric).ToList();

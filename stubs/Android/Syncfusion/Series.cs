@@ -1,4 +1,4 @@
-// Stand-in for Syncfusion's chart series (com.syncfusion.charts): each keeps its data source's points and styling.
+// Stand-in for Syncfusion's chart series: each keeps its data source's points and styling.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
-// Stand-in for Syncfusion's SfChart for Xamarin.Android (com.syncfusion.charts): a chart view that keeps its axes,
-// series and their points instead of drawing them; its layout pass works out each axis's range on the UI thread.
+// Stand-in for Syncfusion's SfChart: keeps its axes and series' points instead of drawing; lays out on the UI thread.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -153,7 +152,5 @@ namespace Com.Syncfusion.Charts
             Items.Clear();
             Changed?.Invoke();
         }
-
-        public int Size() => Items.Count;
     }
 }

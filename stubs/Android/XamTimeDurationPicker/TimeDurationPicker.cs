@@ -1,29 +1,44 @@
-// Stand-in for the XamTimeDurationPicker library: a dialog fragment showing a duration picker (hours, minutes,
-// seconds) with OK/Cancel; OK hands the picked duration in milliseconds to OnDurationSet.
+// Stand-in for XamTimeDurationPicker: a duration dialog whose display (id timeDurationPicker) takes typed hhmmss.
 using System;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Util;
 using Android.Widget;
+using StandIn.Droid;
 using XamTimeDurationPicker.Droid.Views;
 
 namespace XamTimeDurationPicker.Droid.Views
 {
     public class TimeDurationPicker : FrameLayout
     {
+        readonly EditText _display;
+
         public TimeDurationPicker(Context context) : base(context)
         {
+            _display = new EditText(context) { Id = AppResources.Id("id", "timeDurationPicker") };
+            AddView(_display);
         }
 
-        public TimeDurationPicker(Context context, IAttributeSet attrs) : base(context, attrs)
+        public TimeDurationPicker(Context context, IAttributeSet attrs) : this(context)
         {
         }
 
         // Milliseconds.
-        public long Duration { get; set; }
-
-        public override string DescribeState() => TimeSpan.FromMilliseconds(Duration).ToString(@"h\:mm\:ss");
+        public long Duration
+        {
+            get
+            {
+                var digits = new string(_display.Text.Where(char.IsDigit).ToArray()).PadLeft(6, '0');
+                var seconds = int.Parse(digits.Substring(0, digits.Length - 4)) * 3600 + int.Parse(digits.Substring(digits.Length - 4, 2)) * 60 + int.Parse(digits.Substring(digits.Length - 2));
+                return seconds * 1000L;
+            }
+            set
+            {
+                _display.Text = TimeSpan.FromMilliseconds(value).ToString(@"h\:mm\:ss");
+            }
+        }
     }
 }
 
@@ -37,7 +52,6 @@ namespace XamTimeDurationPicker.Droid.Dialogs
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState) => new TimeDurationPickerDialog(Activity, this);
 
-        // The picker has the id "timeDurationPicker", so the device can set it.
         class TimeDurationPickerDialog : AlertDialog
         {
             readonly TimeDurationPickerDialogFragment _fragment;
@@ -46,7 +60,7 @@ namespace XamTimeDurationPicker.Droid.Dialogs
             public TimeDurationPickerDialog(Context context, TimeDurationPickerDialogFragment fragment) : base(context)
             {
                 _fragment = fragment;
-                _picker = new TimeDurationPicker(context) { Id = StandIn.Droid.AppResources.Id("id", "timeDurationPicker"), Duration = fragment.GetInitialDuration() };
+                _picker = new TimeDurationPicker(context) { Duration = fragment.GetInitialDuration() };
                 SetContentView(_picker);
                 SetButton(DialogButtonType.Positive, "OK", null);
                 SetButton(DialogButtonType.Negative, "Cancel", null);

@@ -24,7 +24,7 @@ namespace Android.App
             Decor = new LinearLayout(this);
             Content = new FrameLayout(this) { Id = Android.Resource.Id.Content };
             Decor.AddView(Content);
-            _title = GetType().GetCustomAttribute<ActivityAttribute>()?.Label;
+            _title = AppResources.Resolve(GetType().GetCustomAttribute<ActivityAttribute>()?.Label);
         }
 
         internal LinearLayout Decor { get; }
@@ -288,6 +288,10 @@ namespace Android.App
             State = ActivityState.Resumed;
             MoveFragments(ActivityState.Resumed);
             OnPostResume();
+            if (_optionsMenu == null)
+            {
+                PrepareOptionsMenu();
+            }
         }
 
         internal virtual void MoveFragments(ActivityState state)

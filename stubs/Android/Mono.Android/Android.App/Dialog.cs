@@ -14,7 +14,6 @@ namespace Android.App
         internal static readonly List<Dialog> Showing = new List<Dialog>();
 
         IDialogInterfaceOnKeyListener _keyListener;
-        IDialogInterfaceOnCancelListener _cancelListener;
 
         public Dialog(Context context)
         {
@@ -37,8 +36,6 @@ namespace Android.App
         internal bool Cancelable { get; private set; } = true;
 
         public event EventHandler DismissEvent;
-
-        public event EventHandler CancelEvent;
 
         public void SetTitle(string title)
         {
@@ -71,11 +68,6 @@ namespace Android.App
             _keyListener = listener;
         }
 
-        public void SetOnCancelListener(IDialogInterfaceOnCancelListener listener)
-        {
-            _cancelListener = listener;
-        }
-
         public virtual void Show()
         {
             if (!IsShowing)
@@ -99,12 +91,7 @@ namespace Android.App
 
         public void Cancel()
         {
-            if (IsShowing)
-            {
-                CancelEvent?.Invoke(this, EventArgs.Empty);
-                _cancelListener?.OnCancel(this);
-                Dismiss();
-            }
+            Dismiss();
         }
 
         // The device's back button while the dialog is open.

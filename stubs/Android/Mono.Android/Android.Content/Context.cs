@@ -12,7 +12,6 @@ namespace Android.Content
         public const string BluetoothService = "bluetooth";
         public const string LocationService = "location";
         public const string SensorService = "sensor";
-        public const string NotificationService = "notification";
 
         public virtual Context ApplicationContext => Application.Context;
 

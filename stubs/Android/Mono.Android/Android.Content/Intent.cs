@@ -33,12 +33,6 @@ namespace Android.Content
             Action = action;
         }
 
-        public Intent(string action, Net.Uri uri)
-        {
-            Action = action;
-            Data = uri;
-        }
-
         public Intent(Context packageContext, Type type)
         {
             Component = new ComponentName(packageContext, type);
@@ -101,18 +95,6 @@ namespace Android.Content
             return this;
         }
 
-        public Intent PutExtra(string name, int value)
-        {
-            Bundle.PutInt(name, value);
-            return this;
-        }
-
-        public Intent PutExtra(string name, bool value)
-        {
-            Bundle.PutBoolean(name, value);
-            return this;
-        }
-
         public Intent PutExtra(string name, IParcelable value)
         {
             Bundle.PutParcelable(name, value);
@@ -128,10 +110,6 @@ namespace Android.Content
         public bool HasExtra(string name) => Extras != null && Extras.ContainsKey(name);
 
         public string GetStringExtra(string name) => Extras?.GetString(name);
-
-        public int GetIntExtra(string name, int defaultValue) => Extras == null ? defaultValue : Extras.GetInt(name, defaultValue);
-
-        public bool GetBooleanExtra(string name, bool defaultValue) => Extras == null ? defaultValue : Extras.GetBoolean(name, defaultValue);
 
         public static Intent CreateChooser(Intent target, string title)
         {

@@ -13,18 +13,11 @@ namespace Android.OS
     {
         readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
-        public bool IsEmpty => _values.Count == 0;
-
         public bool ContainsKey(string key) => _values.ContainsKey(key);
 
         public ICollection<string> KeySet() => _values.Keys;
 
         public object Get(string key) => _values.TryGetValue(key, out var value) ? value : null;
-
-        public void Remove(string key)
-        {
-            _values.Remove(key);
-        }
 
         public void PutAll(Bundle bundle)
         {
@@ -43,10 +36,6 @@ namespace Android.OS
         public void PutInt(string key, int value) => _values[key] = value;
 
         public int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-
-        public void PutLong(string key, long value) => _values[key] = value;
-
-        public long GetLong(string key, long defaultValue = 0) => Get(key, defaultValue);
 
         public void PutBoolean(string key, bool value) => _values[key] = value;
 
@@ -94,6 +83,5 @@ namespace Android.OS
 
     public static class Environment
     {
-        public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(StandIn.Device.DataFolder);
     }
 }

@@ -161,10 +161,6 @@ namespace Android.Views
         {
         }
 
-        public void Invalidate()
-        {
-        }
-
         public Graphics.Color BackgroundColor { get; private set; }
 
         public void SetBackgroundColor(Graphics.Color color)

@@ -34,14 +34,12 @@ namespace Java.Lang
         static object Unbox(Object o) => o?._value ?? throw new InvalidCastException("not a boxed value");
 
         public static implicit operator Object(int value) => Box(value);
-        public static implicit operator Object(long value) => Box(value);
         public static implicit operator Object(float value) => Box(value);
         public static implicit operator Object(double value) => Box(value);
         public static implicit operator Object(bool value) => Box(value);
         public static implicit operator Object(string value) => value == null ? null : Box(value);
 
         public static explicit operator int(Object o) => System.Convert.ToInt32(Unbox(o), CultureInfo.InvariantCulture);
-        public static explicit operator long(Object o) => System.Convert.ToInt64(Unbox(o), CultureInfo.InvariantCulture);
         public static explicit operator float(Object o) => System.Convert.ToSingle(Unbox(o), CultureInfo.InvariantCulture);
         public static explicit operator double(Object o) => System.Convert.ToDouble(Unbox(o), CultureInfo.InvariantCulture);
         public static explicit operator bool(Object o) => System.Convert.ToBoolean(Unbox(o), CultureInfo.InvariantCulture);

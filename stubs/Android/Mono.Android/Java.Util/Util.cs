@@ -22,8 +22,6 @@ namespace Java.Util
             _guid = guid;
         }
 
-        public static UUID FromString(string name) => new UUID(Guid.Parse(name));
-
         // The first 8 bytes of the UUID as Java orders them (big-endian).
         public long MostSignificantBits => Convert.ToInt64(_guid.ToString("N").Substring(0, 16), 16);
 

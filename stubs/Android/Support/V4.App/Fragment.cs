@@ -3,7 +3,6 @@
 using System;
 using Android.App;
 using Android.Content;
-using Android.OS;
 using StandIn.Droid;
 
 namespace Android.Support.V4.App
@@ -15,13 +14,9 @@ namespace Android.Support.V4.App
         public FragmentManager FragmentManager => Activity?.SupportFragmentManager;
 
         // The fragment class by its Java name ("garverex.droid.views.fragments.SplitFragment") or C# name.
-        public static Fragment Instantiate(Context context, string fname) => Instantiate(context, fname, null);
-
-        public static Fragment Instantiate(Context context, string fname, Bundle args)
+        public static Fragment Instantiate(Context context, string fname)
         {
-            var fragment = (Fragment)Activator.CreateInstance(ViewTypes.Find(fname) ?? throw new InvalidOperationException("Unable to instantiate fragment " + fname));
-            fragment.Arguments = args;
-            return fragment;
+            return (Fragment)Activator.CreateInstance(ViewTypes.Find(fname) ?? throw new InvalidOperationException("Unable to instantiate fragment " + fname));
         }
     }
 

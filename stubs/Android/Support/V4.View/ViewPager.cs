@@ -90,11 +90,6 @@ namespace Android.Support.V4.View
             _listeners.Add(listener);
         }
 
-        public void RemoveOnPageChangeListener(IOnPageChangeListener listener)
-        {
-            _listeners.Remove(listener);
-        }
-
         // The view of the page on show (a fragment's view, or the page itself if it is a view).
         internal Views.View CurrentPageView
         {
