@@ -36,7 +36,7 @@ using GarveRex.Portable.ViewModel;
 using Xamarin.Facebook;
 using Xamarin.Facebook.Login;
 
-using Xamarin.Insights;
+using static Xamarin.Insights;
 
 using ActionBarDrawerToggle = Android.Support.V7.App.ActionBarDrawerToggle;
 using FloatingActionButton = Clans.Fab.FloatingActionButton;

@@ -2,7 +2,6 @@ using System;
 using MvvmCross.Platform.Converters;
 using System.Globalization;
 using GarveRex.Portable.Utilities;
-using GarveRex.Desktop.Droid;
 using Android.App;
 using Android.Text;
 using Android.Text.Style;

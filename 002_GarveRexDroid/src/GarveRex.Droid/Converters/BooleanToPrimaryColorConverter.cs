@@ -9,7 +9,6 @@ using MvvmCross.Platform.Core;
 using GarveRex.Portable.ViewModel;
 using System.Globalization;
 using MvvmCross.Platform.Plugins;
-using GarveRex.Desktop.Droid;
 
 namespace GarveRex.Droid.Converters
 {

@@ -6,7 +6,6 @@ using System.Globalization;
 using GarveRex.Portable.ViewModel;
 using Android.App;
 using Android.Graphics;
-using GarveRex.Desktop.Droid;
 
 namespace GarveRex.Droid.Converters
 {

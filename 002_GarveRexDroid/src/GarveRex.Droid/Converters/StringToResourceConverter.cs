@@ -1,6 +1,5 @@
 using System;
 using MvvmCross.Platform.Converters;
-using GarveRex.Desktop.Droid;
 using System.Globalization;
 
 namespace GarveRex.Droid.Converters

@@ -14,7 +14,6 @@ using MvvmCross.Platform;
 using GarveRex.Portable.Utilities;
 using GarveRex.Portable.Model.Helpers;
 using GarveRex.Portable.Services.Interfaces;
-using GarveRex.Portable.Shared;
 using GarveRex.Portable.ViewModel;
 using GarveRex.Droid.Converters;
 using GarveRex.Droid.Views.Fragments;

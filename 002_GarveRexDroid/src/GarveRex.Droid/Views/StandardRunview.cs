@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Support.V4.App;
 using MvvmCross.Droid.Views;
 using GarveRex.Portable.ViewModel;
-using static GarveRex.Portable.Utilities.Helpers.MapHelper;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using System.Collections.Generic;

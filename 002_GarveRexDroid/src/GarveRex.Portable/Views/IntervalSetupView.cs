@@ -182,8 +182,8 @@ namespace GarveRex.Droid.Views
         {
             var alert = new Android.Support.V7.App.AlertDialog.Builder(this);
             var distanceEditText = new EditText(this);
-            distanceEditText.Hint = Globals.Settings.UnitSetting == Settings.UnitsStandard ? "Enter distance in meters" : "Enter distance in miles";
-            if (Globals.Settings.UnitSetting == Settings.UnitsStandard)
+            distanceEditText.Hint = Globals.Settings.UnitSetting == (int)GarveRex.Portable.Model.UnitSetting.Metric ? "Enter distance in meters" : "Enter distance in miles";
+            if (Globals.Settings.UnitSetting == (int)GarveRex.Portable.Model.UnitSetting.Metric)
             {
                 distanceEditText.SetRawInputType(InputTypes.ClassNumber);
             }

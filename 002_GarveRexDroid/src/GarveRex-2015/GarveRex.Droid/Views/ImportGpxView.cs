@@ -6,7 +6,6 @@ using Android.Views;
 using MvvmCross.Droid.Support.V7.AppCompat;
 using System;
 using Android.Locations;
-using GarveRex.Portable.Route;
 using System.IO;
 using GarveRex.Portable.ViewModel;
 using System.Xml.Serialization;

@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.Locations;
 using Android.OS;
-using GarveRex.Desktop.Droid;
 
 namespace GarveRex.Droid.Services.Background
 {

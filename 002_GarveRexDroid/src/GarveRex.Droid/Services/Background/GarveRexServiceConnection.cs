@@ -3,7 +3,6 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using GarveRex.Desktop.Droid;
 
 namespace GarveRex.Droid.Services.Background
 {

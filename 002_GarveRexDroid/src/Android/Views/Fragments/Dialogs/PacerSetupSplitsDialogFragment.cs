@@ -24,7 +24,7 @@ namespace GarveRex.Droid.Views.Fragments
             var view = this.BindingInflate(Resource.Layout.pacersetupsplitsdialog, null);
 
             var unitTextView = view.FindViewById<TextView>(Resource.Id.UnitText);
-            unitTextView.Text = (Globals.Settings.UnitSetting == Distance.Unit.Kilometer) ? "KM" : "MILE";
+            unitTextView.Text = (Globals.Settings.UnitSetting == (int)GarveRex.Portable.Model.UnitSetting.Metric) ? "KM" : "MILE";
 
             var builder = new AlertDialog.Builder(Activity, 2131558831);
 
