@@ -61,6 +61,9 @@ namespace GarveRex.Tests
         public string Url => _url ??= Environment.GetEnvironmentVariable("GARVEREX_BACKEND") ?? Start("tests/GarveRex.Tests/answers.json");
         public string Plain => _plain ??= Start();
 
+        // What the backend behind Plain has written to its log (the GPX mail stand-in's requests among it).
+        public string PlainLog => _started.Select(folder => File.ReadAllText(Path.Combine(folder, "backend.log"))).First(log => log.Contains(Plain));
+
         string Start(params string[] answers)
         {
             var root = AppContext.BaseDirectory;
@@ -87,6 +90,9 @@ namespace GarveRex.Tests
     {
         readonly Dictionary<string, Delegate> _handlers = new Dictionary<string, Delegate>();
 
+        // the calls made to the fake, in order: method name and arguments
+        public List<(string Method, object[] Args)> Calls { get; } = new List<(string, object[])>();
+
         public static T Of<T>() => DispatchProxy.Create<T, Fake>();
 
         public void Raise(string eventName, EventArgs args)
@@ -96,6 +102,8 @@ namespace GarveRex.Tests
 
         protected override object Invoke(MethodInfo method, object[] args)
         {
+            lock (Calls)
+                Calls.Add((method.Name, args));
             if (method.Name.StartsWith("add_"))
                 _handlers[method.Name.Substring(4)] = Delegate.Combine(_handlers.GetValueOrDefault(method.Name.Substring(4)), (Delegate)args[0]);
             else if (method.Name.StartsWith("remove_"))

@@ -101,7 +101,8 @@ namespace StandIn.Droid
             foreach (var view in Shown(root))
             {
                 var name = view.Id == 0 ? null : AppResources.Name(view.Id);
-                if (name == null && !(inDialog && view is TextView))
+                // a chart the code adds without an id still shows its series
+                if (name == null && !(inDialog && view is TextView) && !(view is Com.Syncfusion.Charts.SfChart))
                 {
                     continue;
                 }

@@ -1,6 +1,7 @@
-// Stand-in for Xamarin.Insights: crash and problem reports go to the device log ("Insights: ...").
+// Stand-in for Xamarin.Insights: crash and problem reports and analytics events go to the device log ("Insights: ...").
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using StandIn;
 
@@ -28,6 +29,12 @@ namespace Xamarin
                 text += " {" + string.Join(", ", extraData.Keys.Cast<object>().Select(k => k + "=" + extraData[k])) + "}";
             }
             Device.Log("Insights", text);
+        }
+
+        // An analytics event with its parameters.
+        public static void Track(string trackIdentifier, IDictionary<string, string> table = null)
+        {
+            Device.Log("Insights", "event " + trackIdentifier + (table == null || table.Count == 0 ? "" : " {" + string.Join(", ", table.Select(p => p.Key + "=" + p.Value)) + "}"));
         }
     }
 }

@@ -258,6 +258,30 @@ namespace GarveRex.Droid
 
 			// aapt resource value: 0x7f020029
 			public const int unnamed = 2130837545;
+
+			// aapt resource value: 0x7f02002a
+			public const int ic_tab_diary = 2130837546;
+
+			// aapt resource value: 0x7f02002b
+			public const int ic_tab_diary_selected = 2130837547;
+
+			// aapt resource value: 0x7f02002c
+			public const int ic_tab_gear = 2130837548;
+
+			// aapt resource value: 0x7f02002d
+			public const int ic_tab_gear_selected = 2130837549;
+
+			// aapt resource value: 0x7f02002e
+			public const int ic_tab_home = 2130837550;
+
+			// aapt resource value: 0x7f02002f
+			public const int ic_tab_home_selected = 2130837551;
+
+			// aapt resource value: 0x7f020030
+			public const int ic_tab_stats = 2130837552;
+
+			// aapt resource value: 0x7f020031
+			public const int ic_tab_stats_selected = 2130837553;
 		}
 
 		public partial class Id

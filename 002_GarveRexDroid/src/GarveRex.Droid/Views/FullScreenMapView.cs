@@ -82,7 +82,7 @@ namespace GarveRex.Droid.Views
             _mapUtility.MapLoadedEvent -= MapLoadedEvent;
 
             var bindingSet = this.CreateBindingSet<FullScreenMapView, FullScreenMapViewModel>();
-            bindingSet.Bind(this).For(p => p.TriggerMapDrawing).To(vm => vm.MapDataReady);
+            bindingSet.Bind(this).For(p => p.TriggerMapDrawing).To(vm => vm.MapDataReady.Result);
             bindingSet.Apply();
         }
 
@@ -127,19 +127,19 @@ namespace GarveRex.Droid.Views
                 {
                     switch (polyline.Item2.Value)
                     {
-                        case Portable.Model.HeartRateZone.AerobicBase:
+                        case Portable.Model.HeartRateZone.RECOVERY:
                             background.InvokeColor(new Android.Graphics.Color(36, 91, 211));
                             break;
-                        case Portable.Model.HeartRateZone.Aerobic:
+                        case Portable.Model.HeartRateZone.LIGHT:
                             background.InvokeColor(new Android.Graphics.Color(0, 155, 255));
                             break;
-                        case Portable.Model.HeartRateZone.Threshold:
+                        case Portable.Model.HeartRateZone.MODERATE:
                             background.InvokeColor(new Android.Graphics.Color(0, 210, 0));
                             break;
-                        case Portable.Model.HeartRateZone.Intervals:
+                        case Portable.Model.HeartRateZone.HARD:
                             background.InvokeColor(new Android.Graphics.Color(255, 150, 0));
                             break;
-                        case Portable.Model.HeartRateZone.Speed:
+                        case Portable.Model.HeartRateZone.SPEED:
                             background.InvokeColor(new Android.Graphics.Color(255, 25, 0));
                             break;
                     }

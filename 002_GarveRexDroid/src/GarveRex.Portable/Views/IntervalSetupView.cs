@@ -8,6 +8,7 @@ using GarveRex.Portable.ViewModel;
 using Android.Support.V7.Widget;
 using Android.Graphics;
 using GarveRex.Droid.Converters;
+using GarveRex.Portable.Converter;
 using System;
 using GarveRex.Portable.Utilities;
 using Android.Content;
@@ -123,7 +124,7 @@ namespace GarveRex.Droid.Views
 
             var bindingSet = this.CreateBindingSet<IntervalSetupView, IntervalSessionViewModel>();
             bindingSet.Bind(this).For(p => p.TimeIntervalButton).To(vm => vm.CurrentInterval.Time).WithConversion(new TimeSpanToHrMinSecStringConverter(), "intervals");
-            bindingSet.Bind(this).For(p => p.DistanceIntervalButton).To(vm => vm.CurrentInterval.Distance).WithConversion(new LengthToStringConverter(), null);
+            bindingSet.Bind(this).For(p => p.DistanceIntervalButton).To(vm => vm.CurrentInterval.Distance).WithConversion(new LengthConverter { Fallback = "distance" }, "rounddown2unit");
             bindingSet.Bind(this).For(p => p.SelectedIntervalIndicatorPosition).To(vm => vm.CurrentIntervalCenter);
             bindingSet.Apply();
 
@@ -193,7 +194,7 @@ namespace GarveRex.Droid.Views
             }
 
             var bindingset = this.CreateBindingSet<IntervalSetupView, IntervalSessionViewModel>();
-            bindingset.Bind(distanceEditText).To(vm => vm.CurrentInterval.Distance).WithConversion(new LengthToStringConverter(), "intervallength").Mode(MvvmCross.Binding.MvxBindingMode.TwoWay);
+            bindingset.Bind(distanceEditText).To(vm => vm.CurrentInterval.Distance).WithConversion(new LengthConverter(), "intervallength").Mode(MvvmCross.Binding.MvxBindingMode.TwoWay);
             bindingset.Apply();
 
             alert.SetView(distanceEditText);

@@ -206,7 +206,7 @@ namespace GarveRex.Portable.ViewModel
         public override void GoToHelp()
         {
             FireSurviveNavigationEvent();
-            ShowViewModel<QuickHelpViewModel>(new { aboutActive = false, showQuickHelpInstead=true });
+            ShowViewModel<QuickHelpViewModel>(new { isStandardHelp = false, isIntervalHelp = true });
         }
 
         void TrainingSession_CompletedEvent (object sender, IntervalTrainingCompletedEventArgs e)

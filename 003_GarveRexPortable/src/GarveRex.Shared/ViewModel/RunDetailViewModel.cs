@@ -877,7 +877,7 @@ namespace GarveRex.Portable.ViewModel
                 await _azureService.UpdateSyncedTableAsync(track);
             }
 
-            var runs = await _azureService.GetSyncedTableListAsync<GarveRex.Portable.Model.Run>(r => r.TrackId == track.Id);
+            var runs = track == null ? null : await _azureService.GetSyncedTableListAsync<GarveRex.Portable.Model.Run>(r => r.TrackId == track.Id);
 
             if (runs != null)
             {

@@ -555,7 +555,7 @@ namespace GarveRex.Portable.ViewModel
             }
             else
             {
-                ShowViewModel<RunDetailViewModel>(new {runId = Recorder.RunId});
+                ShowViewModel<RunDetailViewModel>(new {id = Recorder.RunId});
             }
             _popupService.HideProgressPopup();
 
@@ -729,7 +729,7 @@ namespace GarveRex.Portable.ViewModel
         public virtual void GoToHelp()
         {
             FireSurviveNavigationEvent();
-            ShowViewModel<QuickHelpViewModel>(new {fromRecorder = true, fromSettings = false});
+            ShowViewModel<QuickHelpViewModel>(new {isStandardHelp = true, isIntervalHelp = false});
         }
 
         protected void FireSurviveNavigationEvent()

@@ -60,11 +60,12 @@ namespace Android.Preferences
         {
         }
 
-        protected bool PersistString(string value) => ShouldPersist() && SharedPreferences.Edit().PutString(Key, value).Commit();
+        // Like Android, a value equal to the stored one is not written again (so no change is heard).
+        protected virtual bool PersistString(string value) => ShouldPersist() && (value == GetPersistedString(null) || SharedPreferences.Edit().PutString(Key, value).Commit());
 
-        protected string GetPersistedString(string defaultReturnValue) => ShouldPersist() ? SharedPreferences.GetString(Key, defaultReturnValue) : defaultReturnValue;
+        protected virtual string GetPersistedString(string defaultReturnValue) => ShouldPersist() ? SharedPreferences.GetString(Key, defaultReturnValue) : defaultReturnValue;
 
-        protected bool PersistInt(int value) => ShouldPersist() && SharedPreferences.Edit().PutInt(Key, value).Commit();
+        protected bool PersistInt(int value) => ShouldPersist() && (value == GetPersistedInt(~value) || SharedPreferences.Edit().PutInt(Key, value).Commit());
 
         protected int GetPersistedInt(int defaultReturnValue) => ShouldPersist() ? SharedPreferences.GetInt(Key, defaultReturnValue) : defaultReturnValue;
 
@@ -72,7 +73,7 @@ namespace Android.Preferences
 
         protected float GetPersistedFloat(float defaultReturnValue) => ShouldPersist() ? SharedPreferences.GetFloat(Key, defaultReturnValue) : defaultReturnValue;
 
-        protected bool PersistBoolean(bool value) => ShouldPersist() && SharedPreferences.Edit().PutBoolean(Key, value).Commit();
+        protected bool PersistBoolean(bool value) => ShouldPersist() && (value == GetPersistedBoolean(!value) || SharedPreferences.Edit().PutBoolean(Key, value).Commit());
 
         protected bool GetPersistedBoolean(bool defaultReturnValue) => ShouldPersist() ? SharedPreferences.GetBoolean(Key, defaultReturnValue) : defaultReturnValue;
 

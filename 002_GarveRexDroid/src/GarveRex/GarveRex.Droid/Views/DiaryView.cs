@@ -625,7 +625,7 @@ namespace GarveRex.Droid.Views
             var lengthInSecsConverter = new SecondsToHrMinSecConverter();
             var paceConverter = new PaceToHrMinSecConverter();
             var intensityConverter = new IntensityToColorConverter();
-            var lengthConverter = new IntervalLengthConverter();
+            var lengthConverter = new MeterToDescriptiveConverter();
 
             foreach (var split in ViewModel.IntervalAnalysis)
             {
@@ -915,6 +915,7 @@ namespace GarveRex.Droid.Views
                 _mapControl.AnimateCamera(CameraUpdateFactory.NewLatLngBounds(_mapBounds, 25), this);
             }
 
+            _fullDistancePolylineOptions = new PolylineOptions();
             foreach (var coordinateCollection in collection)
             {
                 var lineOptions = new PolylineOptions();
@@ -927,19 +928,19 @@ namespace GarveRex.Droid.Views
                 {
                     switch (coordinateCollection.Item2.Value)
                     {
-                        case HeartRateZone.Unknown:
+                        case HeartRateZone.RECOVERY:
                             lineOptions.InvokeColor(new Color(36, 91, 211));
                             break;
-                        case HeartRateZone.Blue:
+                        case HeartRateZone.LIGHT:
                             lineOptions.InvokeColor(new Color(0, 155, 255));
                             break;
-                        case HeartRateZone.Green:
+                        case HeartRateZone.MODERATE:
                             lineOptions.InvokeColor(new Color(0, 210, 0));
                             break;
-                        case HeartRateZone.Orange:
+                        case HeartRateZone.HARD:
                             lineOptions.InvokeColor(new Color(255, 150, 0));
                             break;
-                        case HeartRateZone.Red:
+                        case HeartRateZone.SPEED:
                             lineOptions.InvokeColor(new Color(255, 25, 0));
                             break;
                     }
@@ -952,7 +953,6 @@ namespace GarveRex.Droid.Views
                 lineOptions.Add(points.ToArray());
                 myMap.AddPolyline(lineOptions);
 
-                _fullDistancePolylineOptions = new PolylineOptions();
                 _fullDistancePolylineOptions.Add(points.ToArray());
             }
 
@@ -1023,7 +1023,7 @@ namespace GarveRex.Droid.Views
             };
             horizontalAxis.LabelCreated += (sender, args) =>
             {
-                var converter = new DescriptiveSpeedPlotLabelConverter();
+                var converter = new MeterToDescriptiveConverter();
                 args.P1.LabelContent = (string)converter.Convert(args.P1.Position, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture);
             };
             horizontalAxis.LabelStyle.TextSize = fontSize;
@@ -1163,7 +1163,7 @@ namespace GarveRex.Droid.Views
             };
             horizontalAxis.LabelCreated += (sender, args) =>
             {
-                var converter = new DescriptiveSpeedPlotLabelConverter();
+                var converter = new MeterToDescriptiveConverter();
                 args.P1.LabelContent = (string)converter.Convert(args.P1.Position, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture);
             };
             horizontalAxis.LabelStyle.TextSize = fontSize;

@@ -75,7 +75,7 @@ namespace GarveRex.Portable.ViewModel
                         return;
                     }
                     Close(this);
-                    ShowViewModel<RunDetailViewModel>(new { runGuid = (r as Run).Id, shouldRefreshRuns = true });
+                    ShowViewModel<RunDetailViewModel>(new { id = (r as Run).Id, openingFromDiaryList = true });
                 }));
             }
         }
