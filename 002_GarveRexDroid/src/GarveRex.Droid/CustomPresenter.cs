@@ -39,7 +39,9 @@ namespace GarveRex.Droid
             string selectedView;
             if (presentationValues.TryGetValue(SingletonViewModelLocator.SelectedView, out selectedView))
             {
-                var viewType = selectedView == SingletonViewModelLocator.BatterySaverViewValue ? typeof(BatterySaverView) : typeof(StandardRunview);
+                // the run screen's layout setting: 1 the map (the default), 0 the battery saver
+                var batterySaver = selectedView == SingletonViewModelLocator.BatterySaverViewValue || Globals.Settings.NewRunLayoutSetting == 0;
+                var viewType = batterySaver ? typeof(BatterySaverView) : typeof(StandardRunview);
                 intent.Component = new ComponentName(Activity ?? Android.App.Application.Context, viewType);
             }
 

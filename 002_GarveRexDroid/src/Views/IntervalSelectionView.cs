@@ -9,6 +9,8 @@ using Android.Support.V7.Widget;
 using Android.Graphics;
 using Android.Widget;
 using Android.Content.PM;
+using MvvmCross.Droid.Support.V7.RecyclerView;
+using GarveRex.Droid.Views.Utilities;
 
 namespace GarveRex.Droid.Views
 {
@@ -37,6 +39,7 @@ namespace GarveRex.Droid.Views
 		{
 			base.OnCreate(bundle);
 			SetContentView(Resource.Layout.interval_training_selection_view);
+			FindViewById<MvxRecyclerView>(Resource.Id.interval_trainings).Adapter = new SectionedRecyclerViewAdapter();
 
             var titleBarTextView = FindViewById<TextView>(Resource.Id.titleBarTextView);
             var type = Typeface.CreateFromAsset(Android.App.Application.Context.Assets, "Fonts/bauhaus.ttf");

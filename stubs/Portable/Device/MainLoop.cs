@@ -19,6 +19,16 @@ namespace StandIn
         // ThreadPool.PendingWorkItemCount of the .NET the device runs on (netstandard2.0 does not name it).
         static readonly Func<long> PendingWork = (Func<long>)typeof(ThreadPool).GetProperty("PendingWorkItemCount")?.GetMethod.CreateDelegate(typeof(Func<long>)) ?? (() => 0);
 
+        static bool PoolBusy
+        {
+            get
+            {
+                ThreadPool.GetMaxThreads(out var workers, out var ports);
+                ThreadPool.GetAvailableThreads(out var idleWorkers, out var idlePorts);
+                return PendingWork() > 0 || idleWorkers < workers;
+            }
+        }
+
         public static bool IsRunning => _thread != null;
 
         public static bool IsMainThread => _thread == null || Thread.CurrentThread == _thread;
@@ -60,8 +70,9 @@ namespace StandIn
 
         // Runs queued work on the UI thread until it has been idle for quietMilliseconds, or maxMilliseconds pass.
         // Idle: nothing queued, no async void method of the UI thread still running (a command awaiting a delay), no
-        // HTTP request waiting for its answer and no work waiting for the thread pool. The quiet period counts from the last moment it was
-        // busy, so a timer posting less often than that does not hold the settle.
+        // HTTP request waiting for its answer, no work waiting for or running on the thread pool (file reads, timer
+        // callbacks). The quiet period counts from the last moment it was busy, so a timer posting less often than
+        // that does not hold the settle.
         public static void Settle(int quietMilliseconds = 200, int maxMilliseconds = 5000)
         {
             var end = DateTime.UtcNow.AddMilliseconds(maxMilliseconds);
@@ -75,7 +86,7 @@ namespace StandIn
                     {
                         next = _queue.Dequeue();
                     }
-                    else if (_operations > 0 || _requests > 0 || PendingWork() > 0)
+                    else if (_operations > 0 || _requests > 0 || PoolBusy)
                     {
                         busyAt = DateTime.UtcNow;
                         Monitor.Wait(_lock, 10);

@@ -703,6 +703,12 @@ namespace GarveRex.Droid
 			// aapt resource value: 0x7f0c023f
 			public const int pause_save = 2131493439;
 
+			// aapt resource value: 0x7f0c027c
+			public const int pause_help = 2131493500;
+
+			// aapt resource value: 0x7f0c027d
+			public const int pause_settings = 2131493501;
+
 			// aapt resource value: 0x7f0c0240
 			public const int pausedTextView = 2131493440;
 

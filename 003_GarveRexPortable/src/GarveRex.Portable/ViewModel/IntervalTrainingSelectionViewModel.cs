@@ -90,7 +90,7 @@ namespace GarveRex.Portable.ViewModel
 						if (granted) {
 							FireLongItemSelectionChangedEvent(false);
 							Close (this);
-						ShowViewModel<IntervalRunViewModel>(new { intervalId = interval.Identifier });
+						ShowViewModel<IntervalRunViewModel>(new { id = interval.Identifier });
 						}
 						}));
 			}
@@ -323,7 +323,7 @@ namespace GarveRex.Portable.ViewModel
 		{
 			_analyticsLogger.LogEvent("Interval_Setup_Opened", "Interval_Setup_Action", "Edit");
 			var session = o as IntervalSessionViewModel;
-			ShowViewModel<IntervalSessionViewModel>(new { intervalId = session.Identifier});
+			ShowViewModel<IntervalSessionViewModel>(new { id = session.Identifier});
 		}
 
 		async private void deleteIntervalTraining(object o)

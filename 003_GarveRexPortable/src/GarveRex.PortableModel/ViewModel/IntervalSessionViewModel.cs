@@ -385,7 +385,7 @@ namespace GarveRex.Portable.ViewModel
                 {
                     // ATTENTION REMOVALBACKSTACK REQUIRES EDITING IF THIS IS CALLED ALSO FROM INTERVALTRAININGSELECTION VIEWMODEL
                     Globals.RemoveFromBackStack(2);
-                    this.ShowViewModel<IntervalRunViewModel>(new { startIntervalTrainingID = this._session.Id }, NavigationHelper.CreatePresentationBundle("NavigationMode", "ClearBackstack"));
+                    this.ShowViewModel<IntervalRunViewModel>(new { id = this._session.Id }, NavigationHelper.CreatePresentationBundle("NavigationMode", "ClearBackstack"));
                 }
             }
         }

@@ -16,9 +16,10 @@ namespace Android.Support.V4.App
 
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
 
+        // As on Android, the transaction runs after the caller returns.
         public void Show(FragmentManager manager, string tag)
         {
-            manager.BeginTransaction().Add(this, tag).Commit();
+            StandIn.MainLoop.Post(() => manager.BeginTransaction().Add(this, tag).Commit());
         }
 
         public void Dismiss()
