@@ -185,7 +185,7 @@ namespace GarveRex.Tests
         }
 
         // A port nothing listens on.
-        static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -91,6 +91,69 @@ namespace GarveRex.Tests
             Assert.DoesNotContain(run.Id, Mvx.Resolve<IAzureStorageService>().OnlineRunIds);
         }
 
+        // SyncHandler resolves a conflict with the server's row: an insert of an id the server holds, an update made
+        // against an older version.
+        [Fact]
+        public async Task APushThatConflictsGivesWayToTheServersRow()
+        {
+            var user = Guid.NewGuid().ToString();
+            await SignIn(user);
+            var firstPhone = StandIn.Device.DataFolder;
+            var run = new Run { Length = 5000 };
+            await Azure.InsertSyncedTableAsync(run);
+            await Azure.PushChanges();
+
+            await SignIn(user);
+            await Azure.InsertSyncedTableAsync(new Run { Id = run.Id, Length = 9000 });
+            await Azure.PushChanges();
+            var second = await Azure.GetSyncedSingleItemtAsync<Run>(run.Id);
+            Assert.Equal(5000, second.Length);
+            second.Length = 7000;
+            await Azure.UpdateSyncedTableAsync(second);
+            await Azure.PushChanges();
+
+            await SignIn(user, firstPhone);
+            var first = await Azure.GetSyncedSingleItemtAsync<Run>(run.Id);
+            first.Length = 6000;
+            await Azure.UpdateSyncedTableAsync(first);
+            await Azure.PushChanges();
+            Assert.Equal(7000, (await Azure.GetSyncedSingleItemtAsync<Run>(run.Id)).Length);
+        }
+
+        // A run's coordinates are uploaded again when an update of its row is pushed only if the run is marked for
+        // re-upload (as the elevation fix marks it); the upload takes the mark away.
+        [Fact]
+        public async Task ChangedCoordinatesAreUploadedAgainOnlyForARunMarkedForReupload()
+        {
+            var user = Guid.NewGuid().ToString();
+            await SignIn(user);
+            var phone = StandIn.Device.DataFolder;
+            var run = new Run { Length = 5000 };
+            await SaveRunWithCoordinates(run);
+            await Azure.PushChanges();
+
+            var changed = new List<Coordinate> { new Coordinate { Order = 0, Latitude = 48.1, Longitude = 11.5, Altitude = 520 } };
+            await Coordinates.SaveCoordinates(run.Id, Globals.RUNS_FOLDER_NAME, changed);
+            await Azure.UpdateSyncedTableAsync(await Azure.GetSyncedSingleItemtAsync<Run>(run.Id));
+            await Azure.PushChanges();
+            Assert.Equal(2, (await CoordinatesOnAnotherPhone(user, run.Id)).Count);
+
+            await SignIn(user, phone);
+            Globals.Settings.RunIdsForReupload = new List<string> { run.Id };
+            await Azure.UpdateSyncedTableAsync(await Azure.GetSyncedSingleItemtAsync<Run>(run.Id));
+            await Azure.PushChanges();
+            Assert.Empty(Globals.Settings.RunIdsForReupload);
+            Assert.Equal((double?)520, (await CoordinatesOnAnotherPhone(user, run.Id)).Single().Altitude);
+        }
+
+        // the run's coordinates as a fresh phone of the user downloads them
+        async Task<List<Coordinate>> CoordinatesOnAnotherPhone(string user, string runId)
+        {
+            await SignIn(user);
+            await Mvx.Resolve<IAzureStorageService>().DownloadRunsAsync(new List<string> { runId });
+            return await Coordinates.LoadCoordinates<Coordinate>(runId, Globals.RUNS_FOLDER_NAME);
+        }
+
         [Fact]
         public async Task WeatherIsTheBackendsNearestAndNoneWhenItHasNone()
         {

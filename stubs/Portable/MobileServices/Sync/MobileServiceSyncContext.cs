@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 
@@ -26,6 +27,7 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
         IMobileServiceLocalStore _store;
         IMobileServiceSyncHandler _handler;
         OperationQueue _queue;
+        readonly SemaphoreSlim _pushing = new SemaphoreSlim(1, 1);
 
         public MobileServiceSyncContext(MobileServiceClient client)
         {
@@ -61,21 +63,31 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
             return Store.Read(tableName);
         }
 
-        public void Write(string tableName, MobileServiceTableOperationKind kind, JObject item)
+        // Waits while an operation is being pushed, as the real client locks the item it pushes, so that the push's
+        // answer does not overwrite the write.
+        public async Task Write(string tableName, MobileServiceTableOperationKind kind, JObject item)
         {
-            var id = MobileServiceSerializer.GetId(item);
-            if (kind == MobileServiceTableOperationKind.Insert && Store.Lookup(tableName, id) != null)
+            await _pushing.WaitAsync();
+            try
             {
-                throw new InvalidOperationException("An item with id '" + id + "' already exists in table '" + tableName + "'.");
+                var id = MobileServiceSerializer.GetId(item);
+                if (kind == MobileServiceTableOperationKind.Insert && Store.Lookup(tableName, id) != null)
+                {
+                    throw new InvalidOperationException("An item with id '" + id + "' already exists in table '" + tableName + "'.");
+                }
+                Queue.Enqueue(tableName, kind, item);
+                if (kind == MobileServiceTableOperationKind.Delete)
+                {
+                    Store.Delete(tableName, id);
+                }
+                else
+                {
+                    Store.Upsert(tableName, item);
+                }
             }
-            Queue.Enqueue(tableName, kind, item);
-            if (kind == MobileServiceTableOperationKind.Delete)
+            finally
             {
-                Store.Delete(tableName, id);
-            }
-            else
-            {
-                Store.Upsert(tableName, item);
+                _pushing.Release();
             }
         }
 
@@ -90,8 +102,15 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
         {
             var status = MobileServicePushStatus.Complete;
             Exception error = null;
-            foreach (var queued in Queue.Pending(tableName))
+            foreach (var pending in Queue.Pending(tableName))
             {
+                await _pushing.WaitAsync();
+                var queued = Store.Lookup(OperationQueue.TableName, (string)pending["id"]);
+                if (queued == null)
+                {
+                    _pushing.Release();
+                    continue;
+                }
                 var table = (string)queued["tableName"];
                 var kind = OperationQueue.Kind(queued);
                 var operation = new MobileServiceTableOperation(kind, new MobileServiceTable(_client, table), (JObject)queued["item"]);
@@ -119,6 +138,10 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
                 {
                     status = MobileServicePushStatus.InternalError;
                     error = error ?? e;
+                }
+                finally
+                {
+                    _pushing.Release();
                 }
             }
 
@@ -154,6 +177,11 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
                     if (updatedAt > latest)
                     {
                         latest = updatedAt;
+                    }
+                    if (Store.Lookup(OperationQueue.TableName, tableName + "|" + MobileServiceSerializer.GetId(item)) != null)
+                    {
+                        // a local change waiting for the next push is not overwritten, as in the real client
+                        continue;
                     }
                     if ((bool?)item[MobileServiceSerializer.Deleted] == true)
                     {

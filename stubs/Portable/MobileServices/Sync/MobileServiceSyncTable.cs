@@ -54,20 +54,17 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
                 item[MobileServiceSerializer.Id] = id;
                 MobileServiceSerializer.SetId(instance, id);
             }
-            Context.Write(TableName, MobileServiceTableOperationKind.Insert, item);
-            return Task.FromResult(0);
+            return Context.Write(TableName, MobileServiceTableOperationKind.Insert, item);
         }
 
         public Task UpdateAsync(T instance)
         {
-            Context.Write(TableName, MobileServiceTableOperationKind.Update, MobileServiceSerializer.ToJson(instance));
-            return Task.FromResult(0);
+            return Context.Write(TableName, MobileServiceTableOperationKind.Update, MobileServiceSerializer.ToJson(instance));
         }
 
         public Task DeleteAsync(T instance)
         {
-            Context.Write(TableName, MobileServiceTableOperationKind.Delete, MobileServiceSerializer.ToJson(instance));
-            return Task.FromResult(0);
+            return Context.Write(TableName, MobileServiceTableOperationKind.Delete, MobileServiceSerializer.ToJson(instance));
         }
 
         public Task<List<T>> ToListAsync()
