@@ -11,7 +11,8 @@ using GarveRex.Portable.ViewModel;
 namespace GarveRex.Droid
 {
     // Shows the view models as they ask: the run view named by the SelectedView bundle, a cleared back stack for
-    // NavigationMode=ClearBackstack, the user details as a popup, and takes pages off the back stack on request.
+    // NavigationMode=ClearBackstack, the user details as a popup, the quick settings, and takes pages off the back
+    // stack on request.
     public class CustomPresenter : MvxAndroidViewPresenter
     {
         public CustomPresenter()
@@ -25,6 +26,16 @@ namespace GarveRex.Droid
             {
                 var viewModel = Mvx.Resolve<IMvxViewModelLoader>().LoadViewModel(request, null);
                 Mvx.Resolve<IPopupService>().ShowCustomPopup(CustomPopup.UserDetails, (MvxViewModel)viewModel);
+                return;
+            }
+
+            // the quick settings are the preference screens the run screens' buttons open: the pacer's shows its
+            // speed-up/slow-down setting
+            if (request.ViewModelType == typeof(QuickSettingsViewModel))
+            {
+                string speedUpSlowDown;
+                var pacer = request.ParameterValues != null && request.ParameterValues.TryGetValue("speedUpSlowDownSettingVisibility", out speedUpSlowDown) && bool.Parse(speedUpSlowDown);
+                Activity.StartActivity(pacer ? typeof(QuickSettingsIntervalPacerView) : typeof(QuickSettingsStandardView));
                 return;
             }
 

@@ -16,6 +16,12 @@ namespace GarveRex.Droid
 			// aapt resource value: 0x7f0e0002
 			public const int map_style_values = 2131623938;
 
+			// aapt resource value: 0x7f0e000a
+			public const int new_run_layout_entries = 2131623946;
+
+			// aapt resource value: 0x7f0e000b
+			public const int new_run_layout_values = 2131623947;
+
 			// aapt resource value: 0x7f0e0003
 			public const int periodic_entries = 2131623939;
 
@@ -1170,6 +1176,9 @@ namespace GarveRex.Droid
 
 			// aapt resource value: 0x7f0900e1
 			public const int negative_splits = 2131296481;
+
+			// aapt resource value: 0x7f09010e
+			public const int new_run_layout = 2131296526;
 
 			// aapt resource value: 0x7f0900e2
 			public const int no_gear = 2131296482;
