@@ -11,7 +11,7 @@ namespace GarveRex.Tests
     public static class DeviceRun
     {
         // What the device printed.
-        public static string Run(string script, string folder = null, string backend = null)
+        public static string Run(string script, string folder = null, string backend = null, int seconds = 120)
         {
             folder ??= NewFolder();
             backend ??= Environment.GetEnvironmentVariable("GARVEREX_BACKEND");
@@ -28,7 +28,7 @@ namespace GarveRex.Tests
             var errors = device.StandardError.ReadToEndAsync();
             device.StandardInput.Write(script);
             device.StandardInput.Close();
-            if (!device.WaitForExit(120000))
+            if (!device.WaitForExit(seconds * 1000))
                 device.Kill(true);
             device.WaitForExit();
             if (device.ExitCode != 0)

@@ -22,9 +22,12 @@ namespace GarveRex.Tests
             _backend = backend;
         }
 
+        // The gear tab, then (the phone started again) a run with the monitor: its details show the heart rate and the
+        // default shoes count its length.
         [Fact]
-        public void ShoesAreAddedEditedDeletedAndSharedAndTheMonitorIsPairedOnce()
+        public void GearIsAddedEditedDeletedSharedAndPairedAndARunAddsToTheDefaultShoes()
         {
+            var folder = DeviceRun.NewFolder();
             var screens = DeviceRun.Screens(DeviceRun.Run($@"facebook gil{Guid.NewGuid():N}
 tap login_button
 dialog LATER
@@ -49,6 +52,7 @@ tap GearListView 0
 tap gear_menu_edit
 screen
 type gear_mileage 120.5
+check gear_default on
 dialog save
 tap GearListView 1
 tap gear_menu_delete
@@ -73,7 +77,7 @@ tap gear_add
 tap gear_type_hrm
 screen
 dialog yes
-screen", DeviceRun.NewFolder(), _backend.Url));
+screen", folder, _backend.Url));
 
             Assert.Contains("[0] \"Trail\" | \"mileage: 100 km\"", screens[0]);
             Assert.Contains("[1] \"Road\" | \"default\" | \"mileage: 50 km\"", screens[0]);
@@ -81,7 +85,7 @@ screen", DeviceRun.NewFolder(), _backend.Url));
             Assert.Contains("\"100\"", DeviceRun.View(screens[1], "gear_mileage"));
             Assert.Contains("message \"Would you like to delete Road?\"", screens[2]);
             Assert.Contains("1 items", DeviceRun.View(screens[3], "GearListView"));
-            Assert.Contains("[0] \"Trail\" | \"mileage: 120.5 km\"", screens[3]);
+            Assert.Contains("[0] \"Trail\" | \"default\" | \"mileage: 120.5 km\"", screens[3]);
             Assert.Contains("log Intent: android.intent.action.SEND text/plain android.intent.extra.TEXT=I ran a total of 120.5 km with my Trail.", screens[3]);
             // the scan finds the phone's monitor and fills in its name
             Assert.EndsWith("\"HRM Strap\"", DeviceRun.View(screens[4], "gear_name"));
@@ -89,6 +93,50 @@ screen", DeviceRun.NewFolder(), _backend.Url));
             Assert.Contains("[1] \"HRM Strap\" | \"default\" | \"mileage: 0 km\"", screens[5]);
             Assert.Contains("message \"In order to use a heart rate monitor, you need to enable Bluetooth. Would you like to do that now?\"", screens[6]);
             Assert.Contains("log Intent: android.settings.BLUETOOTH_SETTINGS", screens[7]);
+
+            // 15 fixes 1 s and 3.3 m apart, each after a heart rate of 140, 141 ... 154
+            var run = string.Concat(Enumerable.Range(0, 15).Select(i => FormattableString.Invariant($"hr {140 + i}\ngps {48 + i * 0.00003:0.00000} 11 500 5 3.3 0\nwait 1\n")));
+            screens = DeviceRun.Screens(DeviceRun.Run($@"tap fab_menu
+tap fab_menu
+wait 16
+tap button_startstop_standard
+{run}tap button_startstop_standard
+tap pause_save
+screen
+menu home
+page pager 3
+screen", folder, _backend.Url));
+
+            Assert.StartsWith("activity DiaryView", screens[0]);
+            Assert.EndsWith("\"0.04 km\"", DeviceRun.View(screens[0], "diary_run_detail_distance"));
+            Assert.EndsWith("\"147 bpm\"", DeviceRun.View(screens[0], "diary_run_detail_heart_rate_value"));
+            Assert.Contains(" into the run at 149 bpm.\"", screens[0]);
+            Assert.Contains("\"Trail\" | \"default\" | \"mileage: 120.54 km\"", screens[1]);
+        }
+
+        // The monitor's 0x2A37 notifications carry the rate in 8 bits, or in 16 bits when the flags' first bit is set
+        // (the phone sends rates above 255 so); a run shows what the app reads from them.
+        [Fact]
+        public void TheRunReadsHeartRatesOf8And16Bits()
+        {
+            var screens = DeviceRun.Screens(DeviceRun.Run($@"facebook hal{Guid.NewGuid():N}
+tap login_button
+dialog LATER
+page pager 3
+tap gear_add
+tap gear_type_hrm
+wait 16
+tap save
+tap fab_menu
+tap fab_menu
+wait 16
+hr 72
+screen
+hr 300
+screen", DeviceRun.NewFolder(), _backend.Url));
+
+            Assert.EndsWith("\"72\"", DeviceRun.View(screens[0], "text_currenthr_standard"));
+            Assert.EndsWith("\"300\"", DeviceRun.View(screens[1], "text_currenthr_standard"));
         }
 
         // The mileage is entered in the unit setting and kept in metres; a correction moves the base mileage by the

@@ -100,6 +100,24 @@ namespace GarveRex.Tests
             Assert.Contains("- 5' 10\"", DeviceRun.View(settings, "HeightSetting"));
         }
 
+        // Choosing metric in the dialog keeps the weight in kilograms and the height in centimetres.
+        [Fact]
+        public void DetailsGivenInMetricAreSavedInMetric()
+        {
+            var settings = DeviceRun.Screens(DeviceRun.Run(string.Join("\n",
+                "facebook Dora " + Guid.NewGuid().ToString("N"),
+                "tap login_button",
+                "check user_details_metric on",
+                "type user_details_weight 70",
+                "type user_details_height_cm 180",
+                "dialog SUBMIT",
+                "menu settings",
+                "screen"), DeviceRun.NewFolder(), _backend.Url)).Single();
+            Assert.Contains("[metric]", DeviceRun.View(settings, "UnitSetting"));
+            Assert.Contains("- 70 kg", DeviceRun.View(settings, "WeightSetting"));
+            Assert.Contains("- 180 cm", DeviceRun.View(settings, "HeightSetting"));
+        }
+
         [Fact]
         public void TheFourTabsShowTheHomeCardsAnEmptyDiaryZeroStatsAndNoGear()
         {

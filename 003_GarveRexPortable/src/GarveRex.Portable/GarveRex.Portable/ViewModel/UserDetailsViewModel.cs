@@ -187,6 +187,7 @@ namespace GarveRex.Portable.ViewModel
 
         public void SaveUserDetails()
         {
+			Globals.Settings.UnitSetting = IsMetric ? 0 : 1;
 			Globals.Settings.WeightSetting = Weight;
 
             // Use height in cm when using Metric unit system
