@@ -525,7 +525,7 @@ namespace GarveRex.Portable.ViewModel
                 if (e.Interval is TimeInterval) {
                     perf = (e.Split.Length / ((e.Interval as TimeInterval).Size / e.Interval.Intensity.IntensityAsPace));
                 } else if (e.Interval is DistanceInterval) {
-                    perf = (e.Split.Time / (e.Interval as DistanceInterval).Size);
+                    perf = ((e.Interval as DistanceInterval).Size * e.Interval.Intensity.IntensityAsPace / e.Split.Time);
                 }
                 if (Double.IsNaN (perf)) {
                     perf = 0;
