@@ -112,7 +112,7 @@ namespace GarveRex.Portable.ViewModel
 
         public string GoalDistanceDescription => _availableDistances[_goalSliderIndex].Description;
 
-        public bool IsFasterThanRecord => SecondsDeltaToCurrentRecord() > 0;
+        public bool IsFasterThanRecord => SecondsDeltaToCurrentRecord() < 0;
 
 
         public int AbsoluteDeltaToCurrentRecord => (int) Math.Round(Math.Abs(SecondsDeltaToCurrentRecord()));

@@ -531,7 +531,7 @@ namespace GarveRex.Portable.ViewModel
 
         public override void GoToSettings()
         {
-            ShowViewModel<QuickSettingsViewModel>(new { viewRun = true });
+            ShowViewModel<QuickSettingsViewModel>(new { speedUpSlowDownSettingVisibility = true });
         }
 
         public override void GoToHelp()
