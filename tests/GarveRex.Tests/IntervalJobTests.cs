@@ -27,7 +27,7 @@ namespace GarveRex.Tests
 
         static IAzureMobileClientService Azure => Mvx.Resolve<IAzureMobileClientService>();
 
-        // "Hills": 5 s, 0.04 mi at level 9 and 2 s. The run waits 10 s for the first interval and 5 s between intervals;
+        // "Hills": 5 s, 0.04 mi at level 9 and 4 s (longer than the gaps between the fixes). The run waits 10 s for the first interval and 5 s between intervals;
         // the fixes, 8.9 m apart, begin in the first interval, which leaves no row as no run time comes before it.
         [Fact]
         public void AnOwnTrainingIsSavedEditedRunToTheDiaryAndDeleted()
@@ -54,7 +54,7 @@ namespace GarveRex.Tests
                 "slide slider 9",
                 "tap intervalsLayout 2",
                 "tap intervalTimeButton",
-                "type timeDurationPicker 0:00:02",
+                "type timeDurationPicker 0:00:04",
                 "dialog OK",
                 "tap intervalsLayout 0",
                 "tap intervalTimeButton",
@@ -78,9 +78,9 @@ namespace GarveRex.Tests
                 "screen",
                 Fixes(7, 10),
                 "screen",
-                Fixes(10, 24),
+                Fixes(10, 26),
                 "screen",
-                Fixes(24, 25),
+                Fixes(26, 27),
                 "tap interval_startstop",
                 "tap pause_save",
                 "screen",
@@ -102,7 +102,7 @@ namespace GarveRex.Tests
             // the draft holds the saved intervals: the last one selected, then the distance one
             Assert.StartsWith("activity IntervalSetupView", screens[3]);
             Assert.Contains("\"Hills\"", DeviceRun.View(screens[3], "interval_title"));
-            Assert.EndsWith("\"2 secs\"", DeviceRun.View(screens[3], "intervalTimeButton"));
+            Assert.EndsWith("\"4 secs\"", DeviceRun.View(screens[3], "intervalTimeButton"));
             Assert.EndsWith("\"0.04 mi\"", DeviceRun.View(screens[4], "intervalDistanceButton"));
             Assert.EndsWith("9/25", DeviceRun.View(screens[4], "slider"));
             Assert.Contains("[7] \"\" unchecked | \"Hill Sprints\"", screens[5]);
@@ -117,7 +117,7 @@ namespace GarveRex.Tests
             Assert.Contains("log Speech: Now run for 200 feet", screens[8]);
             Assert.InRange(Remaining(screens[9]), 0, Remaining(screens[8]) - 0.01);
             Assert.DoesNotContain("gone", DeviceRun.View(screens[8], "interval_distance_remaining") + DeviceRun.View(screens[9], "interval_distance_remaining"));
-            Assert.Contains("log Speech: Now run for 2 seconds", screens[10]);
+            Assert.Contains("log Speech: Now run for 4 seconds", screens[10]);
             Assert.Contains("log Speech: interval training ended. well done, truly great achievement.", screens[10]);
 
             // the diary entry: the distance and the last time interval with their scores
