@@ -112,7 +112,8 @@ namespace StandIn.Droid
                     AndroidDevice.LongTap(Name(words, out item), item);
                     break;
                 case "type":
-                    AndroidDevice.Type(Word(words, 0), rest.Substring(words[0].Length).Trim());
+                    var field = words.Length > 3 && int.TryParse(words[1], out _) ? string.Join(" ", words.Take(3)) : Word(words, 0);
+                    AndroidDevice.Type(field, rest.Substring(field.Length).Trim());
                     break;
                 case "check":
                     AndroidDevice.Check(AllButLast(words), On(words, words.Length - 1));

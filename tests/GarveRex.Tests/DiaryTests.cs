@@ -134,6 +134,9 @@ screen
 
             viewModel.Trackname = "River";
             await viewModel.SaveIfUniqueTrackname();
+            // the page's own run keeps the new name when its notes are saved
+            viewModel.RunNotesForEditing = "Windy";
+            await viewModel.SaveNotes();
             Assert.Equal("River", (await Azure.GetSyncedSingleItemtAsync<Track>(park.Id)).Name);
             Assert.Equal(new[] { "River", "River", "Lake", null }, runs.Select(r => Azure.GetSyncedSingleItemtAsync<Run>(r.Id).Result.Trackname));
 

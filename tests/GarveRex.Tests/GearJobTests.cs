@@ -23,7 +23,7 @@ namespace GarveRex.Tests
         }
 
         // The gear tab, then (the phone started again) a run with the monitor: its details show the heart rate and the
-        // default shoes count its length.
+        // default gear, of which the monitor is taken off; the default shoes count its length.
         [Fact]
         public void GearIsAddedEditedDeletedSharedAndPairedAndARunAddsToTheDefaultShoes()
         {
@@ -103,6 +103,10 @@ tap button_startstop_standard
 {run}tap button_startstop_standard
 tap pause_save
 screen
+menu diary_view_menu_update_gear
+tap diary_select_gear_list 0
+screen
+dialog OK
 menu home
 page pager 3
 screen", folder, _backend.Url));
@@ -111,7 +115,11 @@ screen", folder, _backend.Url));
             Assert.EndsWith("\"0.04 km\"", DeviceRun.View(screens[0], "diary_run_detail_distance"));
             Assert.EndsWith("\"147 bpm\"", DeviceRun.View(screens[0], "diary_run_detail_heart_rate_value"));
             Assert.Contains(" into the run at 149 bpm.\"", screens[0]);
-            Assert.Contains("\"Trail\" | \"default\" | \"mileage: 120.54 km\"", screens[1]);
+            Assert.Contains("\"My gear was HRM Strap and Trail.\"", screens[0]);
+            // the monitor taken off the run: unchecked, and gone from the bullets
+            Assert.Contains("[0] \"HRM Strap\" unchecked\n    [1] \"Trail\" checked", screens[1]);
+            Assert.Contains("\"My gear was Trail.\"", screens[1]);
+            Assert.Contains("\"Trail\" | \"default\" | \"mileage: 120.54 km\"", screens[2]);
         }
 
         // The monitor's 0x2A37 notifications carry the rate in 8 bits, or in 16 bits when the flags' first bit is set

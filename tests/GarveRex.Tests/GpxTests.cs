@@ -155,6 +155,8 @@ screen
 
             Assert.Contains("message \"Run successfully imported.\"", screens[0]);
             Assert.Contains("message \"GPX import failed. GPX file does not contain aa route or track.\"", screens[1]);
+            // each run once, under its track's name
+            Assert.Contains("3 items", DeviceRun.View(screens[2], "diary_runs"));
             Assert.Equal(2, Regex.Matches(screens[2], "\"LAKE LOOP\" \\| \"0.92 mi\" \\| \"9m 56s\"").Count);
             // the track of one is the track of both
             Assert.Equal(2, Regex.Matches(screens[3], "\"HARBOUR\" \\| \"0.92 mi\"").Count);

@@ -27,7 +27,7 @@ namespace GarveRex.Tests
 
         static IAzureMobileClientService Azure => Mvx.Resolve<IAzureMobileClientService>();
 
-        // "Hills": 5 s, 0.04 mi at level 9 and 4 s (longer than the gaps between the fixes). The run waits 10 s for the first interval and 5 s between intervals;
+        // "Hills": 5 s, 0.04 mi at level 9 and 4 s (longer than the gaps between the fixes), a 9 s interval chosen and removed. The run waits 10 s for the first interval and 5 s between intervals;
         // the fixes, 8.9 m apart, begin in the first interval, which leaves no row as no run time comes before it.
         [Fact]
         public void AnOwnTrainingIsSavedEditedRunToTheDiaryAndDeleted()
@@ -47,12 +47,17 @@ namespace GarveRex.Tests
                 "type interval_title Hills",
                 "tap interval_add_segment",
                 "tap interval_add_segment",
+                "tap interval_add_segment",
                 "tap intervalsLayout 1",
+                "tap intervalTimeButton",
+                "type timeDurationPicker 0:00:09",
+                "dialog OK",
+                "tap intervalsLayout 2",
                 "tap intervalDistanceButton",
                 "type EditText 0.04",
                 "dialog ok",
                 "slide slider 9",
-                "tap intervalsLayout 2",
+                "tap intervalsLayout 3",
                 "tap intervalTimeButton",
                 "type timeDurationPicker 0:00:04",
                 "dialog OK",
@@ -60,6 +65,8 @@ namespace GarveRex.Tests
                 "tap intervalTimeButton",
                 "type timeDurationPicker 0:00:05",
                 "dialog OK",
+                "tap intervalsLayout 1",
+                "tap interval_setup_remove_button",
                 "menu action_save",
                 "screen",
                 "longtap interval_trainings 7",

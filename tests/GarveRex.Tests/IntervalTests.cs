@@ -5,7 +5,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using GarveRex.Portable.Converter;
 using GarveRex.Portable.Model;
+using GarveRex.Portable.Model.Helpers;
+using GarveRex.Portable.Services.Interfaces;
+using GarveRex.Portable.Utilities;
 using GarveRex.Portable.ViewModel;
+using MvvmCross.Platform;
 using Xunit;
 
 namespace GarveRex.Tests
@@ -88,6 +92,48 @@ namespace GarveRex.Tests
             Assert.InRange(completed[1].Split.Length, 30, 45);
             Assert.False(session.Active);
             recorder.removeTimersAndListeners();
+        }
+
+        // Two stored sessions whose intervals the store gives back out of order start with their first, 1000 m at level 20
+        // (14 km/h) and at level 1 (4.5 km/h): at the first pace check, 16 s in, a runner at 3 m/s is told to speed up in
+        // the first and to slow down in the second.
+        [Fact]
+        public async Task AStoredSessionRunsInItsOrderAndCoachesTowardsThePaceOfItsInterval()
+        {
+            Phone.Start();
+            Mvx.RegisterSingleton(Fake.Of<IScreenService>());
+            Globals.Settings.StartStopPauseResumeVoiceNotificationSetting = false;
+            var azure = Mvx.Resolve<IAzureMobileClientService>();
+            var runs = new List<(IntervalRunViewModel Run, Fake Speech)>();
+            foreach (var level in new[] { 20, 1 })
+            {
+                var training = new IntervalTraining { Name = "Level " + level };
+                await azure.InsertSyncedTableAsync(training);
+                await azure.InsertSyncedTableAsync(new IntervalTrainingSessionInterval { TrainingSessionId = training.Id, Order = 1, Time = 60, Pace = new IntervalIntesity(0).IntensityAsPace });
+                await azure.InsertSyncedTableAsync(new IntervalTrainingSessionInterval { TrainingSessionId = training.Id, Order = 0, Distance = 1000, Pace = new IntervalIntesity(level).IntensityAsPace });
+                var speech = Fake.Of<ITextToSpeech>();
+                var run = new IntervalRunViewModel(azure, Fake.Of<IBackgroundRunRecorder>(), Mvx.Resolve<IHRMService>(), speech, Fake.Of<IPopupService>(), Fake.Of<IAnalyticsLogger>());
+                await run.Init(training.Id);
+                Assert.Equal(level, run.Intervals[0].Intensity.Level);
+                runs.Add((run, (Fake)(object)speech));
+            }
+
+            var start = DateTime.Now;
+            for (int i = 0; (DateTime.Now - start).TotalSeconds < 17; i++)
+            {
+                Phone.Geolocator.Raise("PositionChanged", new PositionEventArgs(new Position(48 + (DateTime.Now - start).TotalSeconds * 3 / 111120, 11) { Speed = i % 2 == 0 ? 2.9 : 3.1 }));
+                await Task.Delay(500);
+            }
+
+            string Coaching(Fake speech)
+            {
+                lock (speech.Calls)
+                    return speech.Calls.Where(c => c.Method == "Speak").Select(c => (string)c.Args[0]).Single(s => s.Contains("speed up") || s.Contains("slow down"));
+            }
+            Assert.StartsWith("speed up", Coaching(runs[0].Speech));
+            Assert.StartsWith("slow down", Coaching(runs[1].Speech));
+            foreach (var run in runs)
+                run.Run.Dispose();
         }
 
         [Fact]

@@ -36,8 +36,8 @@ namespace GarveRex.Tests
             return string.Join("\n", lines);
         }
 
-        // A metric user looks at the splits of 5K in 25:00 with negative splits, then goes for 1000 m in 4:00: after the
-        // warm-up countdown 132 m at 3 m/s, 580 m at 7 m/s, surrenders, runs on to 1112 m and saves.
+        // A metric user looks at the splits of 5K in 25:00 with negative splits, then goes for 1000 m in 4:00: starts during
+        // the warm-up countdown, 132 m at 3 m/s, 580 m at 7 m/s, surrenders, runs on to 1112 m, opens the help and saves.
         [Fact]
         public void APacerRunCoachesTowardsTheGoalAndItsDetailsTellThatItWasMet()
         {
@@ -69,7 +69,7 @@ namespace GarveRex.Tests
                 "tap pacer_start",
                 "gps 52.5 13.4 30 5 0 0",
                 "screen",
-                "wait 120",
+                "tap pacer_startstop",
                 "screen",
                 Fixes(22, 6, 3, ref latitude),
                 Fixes(42, 14, 7, ref latitude),
@@ -80,11 +80,16 @@ namespace GarveRex.Tests
                 "screen",
                 Fixes(28, 14, 7, ref latitude),
                 "back",
+                "tap pause_help",
+                "screen",
+                "back",
                 "tap pause_save",
                 "screen",
                 "back",
                 "tap fab_menu",
                 "tap fab_menu_pacer",
+                "screen",
+                "menu menu_table",
                 "screen"), DeviceRun.NewFolder(), _backend.Url, 600);
             var screens = DeviceRun.Screens(output);
 
@@ -115,18 +120,24 @@ namespace GarveRex.Tests
             Assert.EndsWith("surrender\" disabled", DeviceRun.View(screens[6], "pacer_surrender"));
             Assert.Contains("log Speech: You have surrendered. You may continue running.", screens[6]);
 
-            Assert.StartsWith("activity DiaryView", screens[7]);
-            Assert.Contains("log Insights: event Run_Saved {Run_Type=Pacer, Run_Distance_km=1.1", screens[7]);
-            Assert.Matches("bullet_text TextView \"Today, I paced myself to run 1000m in 4mins and finished in [^\"]+ with an average pace of", screens[7]);
+            // the pause menu's help is the standard help
+            Assert.StartsWith("activity QuickHelpView", screens[7]);
+            Assert.DoesNotContain("gone", DeviceRun.View(screens[7], "quick_help_standard"));
+
+            Assert.StartsWith("activity DiaryView", screens[8]);
+            Assert.Contains("log Insights: event Run_Saved {Run_Type=Pacer, Run_Distance_km=1.1", screens[8]);
+            Assert.Matches("bullet_text TextView \"Today, I paced myself to run 1000m in 4mins and finished in [^\"]+ with an average pace of", screens[8]);
 
             // the next pacer starts from the last goal and suggests the record that run set, which the goal is slower than
-            Assert.EndsWith("\"1000m\"", DeviceRun.View(screens[8], "pacer_distance"));
-            Assert.EndsWith("\"4m 0s\"", DeviceRun.View(screens[8], "pacer_goal_time"));
-            var record = Regex.Match(DeviceRun.View(screens[8], "pacer_suggested_time"), "\"(\\d)m (\\d+)s\"$");
+            Assert.EndsWith("\"1000m\"", DeviceRun.View(screens[9], "pacer_distance"));
+            Assert.EndsWith("\"4m 0s\"", DeviceRun.View(screens[9], "pacer_goal_time"));
+            var record = Regex.Match(DeviceRun.View(screens[9], "pacer_suggested_time"), "\"(\\d)m (\\d+)s\"$");
             Assert.True(record.Success);
             var delta = 240 - int.Parse(record.Groups[1].Value) * 60 - int.Parse(record.Groups[2].Value);
-            Assert.EndsWith($"\"{delta / 60}m {delta % 60}s\"", DeviceRun.View(screens[8], "pacer_delta_to_record"));
-            Assert.EndsWith("gone", DeviceRun.View(screens[8], "pacer_faster_than_record"));
+            Assert.EndsWith($"\"{delta / 60}m {delta % 60}s\"", DeviceRun.View(screens[9], "pacer_delta_to_record"));
+            Assert.EndsWith("gone", DeviceRun.View(screens[9], "pacer_faster_than_record"));
+            // the goal's splits with the time the run took for each
+            Assert.Matches("\\[0\\] \"1\" \\| \"4:00\" \\| \"4:00\" \\| \"[23]:[0-5]\\d\"", screens[10]);
         }
 
         static PacerRunViewModel PacerRun(double length, double time, out Fake speech)

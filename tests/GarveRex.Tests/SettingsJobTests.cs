@@ -60,7 +60,6 @@ type edit runner@example.com
 dialog OK
 screen
 menu home
-tap stats_filter_total
 screen
 page pager 1
 screen
@@ -98,8 +97,9 @@ screen", null, _backend.Url));
             Assert.Contains("- 176-190 bpm", DeviceRun.View(settings, "SpeedZoneSetting"));
             Assert.Contains("- Tap to enter email", DeviceRun.View(settings, "EmailGPXSetting"));
             Assert.Contains("- runner@example.com", DeviceRun.View(screens[2], "EmailGPXSetting"));
-            // the profile counts in the calories: a heavier, taller, older runner
-            Assert.Contains("\"6.21 mi\"", DeviceRun.View(screens[3], "stats_total_distance"));
+            // back on the stats, every distance in miles; the profile counts in the calories: a heavier, taller, older runner
+            foreach (var id in new[] { "stats_total_distance", "stats_average_distance", "stats_furthest_run" })
+                Assert.EndsWith("\"6.21 mi\"", DeviceRun.View(screens[3], id));
             Assert.NotEqual(DeviceRun.View(stats, "stats_total_calories"), DeviceRun.View(screens[3], "stats_total_calories"));
             Assert.Contains("| \"6.21 mi\" |", screens[4]);
             Assert.StartsWith("activity HelpView", screens[5]);

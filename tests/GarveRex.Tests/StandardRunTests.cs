@@ -8,7 +8,8 @@ using Xunit;
 namespace GarveRex.Tests
 {
     // J4-J6 on the phone: a standard run that starts itself from the fixes, goes on in the background and is saved;
-    // a start refused without location; a run discarded after choosing the battery saver, which the next run shows.
+    // a start refused without location; a run discarded after choosing the battery saver, which the next runs show: one
+    // on a low battery, paused and saved, one discarded.
     [Collection("Phone")]
     public class StandardRunTests
     {
@@ -44,7 +45,9 @@ namespace GarveRex.Tests
                         "deny Location", "tap fab_menu", "tap fab_menu", "screen", "dialog OK", "grant Location",
                         "tap fab_menu", "tap fab_menu", "tap button_startstop_standard" })
                     .Concat(Fixes(0, 2)).Concat(new[] { "back", "tap pause_settings", "tap NewRunLayoutSetting", "dialog battery saver", "screen", "back",
-                        "tap pause_discard", "page pager 1", "screen", "tap fab_menu", "tap fab_menu", "screen" })), DeviceRun.NewFolder(), _backend.Url));
+                        "tap pause_discard", "page pager 1", "screen", "tap fab_menu", "tap fab_menu", "screen", "battery 20" })
+                    .Concat(Fixes(0, 64)).Concat(new[] { "back", "screen", "tap battery_saver_save", "screen", "back", "tap fab_menu", "tap fab_menu" })
+                    .Concat(Fixes(0, 7)).Concat(new[] { "back", "tap battery_saver_discard", "page pager 1", "screen" })), DeviceRun.NewFolder(), _backend.Url));
             }
         }
 
@@ -96,9 +99,9 @@ namespace GarveRex.Tests
             Assert.Contains("| \"0.02 mi\" | " + duration.Substring(duration.IndexOf('"')), diary);
         }
 
-        // the pause menu's settings choose the battery saver for the next run
+        // the pause menu's settings choose the battery saver for the next runs
         [Fact]
-        public void WithoutLocationNoRunStartsADiscardedRunLeavesNoTraceAndTheNextOneSavesBattery()
+        public void WithoutLocationNoRunStartsADiscardedRunLeavesNoTraceAndTheNextOnesSaveBattery()
         {
             var screens = Session();
             var denied = screens[6];
@@ -116,6 +119,15 @@ namespace GarveRex.Tests
             var batterySaver = screens[9];
             Assert.StartsWith("activity BatterySaverView", batterySaver);
             Assert.EndsWith("\"FIND MY LOCATION\"", DeviceRun.View(batterySaver, "battery_saver_progress"));
+            Assert.Contains("\"stop & save\" gone", DeviceRun.View(batterySaver, "battery_saver_save"));
+
+            // half a minute on 20 % battery, then paused: the warning spoken, stop & save and discard shown
+            var paused = screens[10];
+            Assert.Contains("log Speech: Your battery is running low.", paused);
+            Assert.EndsWith("\"stop & save\"", DeviceRun.View(paused, "battery_saver_save"));
+            Assert.EndsWith("\"discard\"", DeviceRun.View(paused, "battery_saver_discard"));
+            Assert.StartsWith("activity DiaryView", screens[11]);
+            Assert.Contains("3 items", DeviceRun.View(screens[12], "diary_runs"));
         }
     }
 }

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace GarveRex.Tests
@@ -53,13 +55,16 @@ namespace GarveRex.Tests
             }
         }
 
-        // The next start on the same phone, then the run button.
+        // The next start on the same phone: the home cards' buttons (what's new: more, send feedback; the tip: more, next,
+        // prev; the feature card, back, the social card), then the run button.
         string[] NextStart()
         {
             FirstStart();
             lock (FirstStartLock)
             {
-                return _nextStart ??= DeviceRun.Screens(DeviceRun.Run("screen\ntap fab_menu\ntap fab_menu\nscreen", _folder, _backend.Url));
+                return _nextStart ??= DeviceRun.Screens(DeviceRun.Run(string.Join("\n", "screen", "tap home_feed 1 more", "tap home_feed 1 SEND FEEDBACK",
+                    "tap home_feed 3 more", "screen", "tap home_feed 3 NEXT", "screen", "tap home_feed 3 PREV", "screen", "tap home_feed 2 home_feed_left_card",
+                    "screen", "back", "screen", "tap home_feed 2 home_feed_right_card", "screen", "tap fab_menu", "tap fab_menu", "screen"), _folder, _backend.Url));
             }
         }
 
@@ -168,7 +173,26 @@ namespace GarveRex.Tests
         [Fact]
         public void TheRunButtonOpensTheStandardRunView()
         {
-            Assert.StartsWith("activity StandardRunview", NextStart()[1]);
+            Assert.StartsWith("activity StandardRunview", NextStart()[7]);
+        }
+
+        [Fact]
+        public void TheHomeCardsButtonsDoWhatTheirCardsSay()
+        {
+            var screens = NextStart();
+            string Card(string screen, int item) => screen.Split('\n').Single(line => line.StartsWith("  [" + item + "] "));
+            Assert.Contains("| \"- Fixed a bug with excluded records", Card(screens[1], 1));
+            Assert.Contains("log Intent: android.intent.action.SENDTO mailto:", screens[1]);
+            // the tip's text shown, the next tip, and back
+            Assert.Matches("^  \\[3\\] \"Did you know\\?\" \\| \"[^\"]+\" \\| \"[^\"]+\" \\| \"more\" \\| \"PREV\" \\| \"NEXT\"$", Card(screens[1], 3));
+            Assert.NotEqual(Card(screens[1], 3), Card(screens[2], 3));
+            Assert.Equal(Card(screens[1], 3), Card(screens[3], 3));
+
+            var features = new Dictionary<string, string> { { "Tried out an interval training?", "IntervalSelectionView" }, { "How about a paced run today?", "PacerSetupView" }, { "Forgot phone? Log a run!", "LogRunView" } };
+            var social = new Dictionary<string, string> { { "Like us on Facebook", "VIEW https://www.facebook.com/" }, { "Follow us on Twitter", "VIEW https://twitter.com/" },
+                { "#garverexapp on Instagram", "VIEW https://www.instagram.com/" }, { "Challenge friends", "SEND text/plain" } };
+            Assert.StartsWith("activity " + features[Regex.Match(Card(screens[3], 2), "\\] \"([^\"]+)\"").Groups[1].Value], screens[4]);
+            Assert.Contains("log Intent: android.intent.action." + social[Regex.Match(Card(screens[5], 2), "\\| \"([^\"]+)\"").Groups[1].Value], screens[6]);
         }
 
         // A long tap selects a run, delete deletes the selection; the list of runs after it starts a new selection.

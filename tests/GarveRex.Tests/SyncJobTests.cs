@@ -47,6 +47,7 @@ namespace GarveRex.Tests
             Assert.Contains("2 items", DeviceRun.View(a[0], "diary_runs"));
             Assert.DoesNotContain("TRACK 1", a[0]);
             Assert.StartsWith("activity LoginView", a[1]);
+            Assert.Single(a[1].Split('\n'), line => line.Contains("User_Logged_Out"));
 
             // logged out, the next start shows the main screen with the login item; another user's login empties it
             a = Play(phoneA, _backend.Url, "page pager 1", "tap diary_sync", "screen", "dialog OK",

@@ -319,7 +319,6 @@ namespace GarveRex.Droid.Views
 
         private void SetupLoginManager()
         {
-            _tokenTracker = new TokenTracker(ViewModel);
             _callbackManager = CallbackManagerFactory.Create();
 
             var facebookCallback = new FacebookCallback<LoginResult>

@@ -160,15 +160,20 @@ namespace StandIn.Droid
             }
         }
 
-        // A shown view by its Resource.Id name, else by its text, else by its type name.
-        static View Find(string name)
+        static View Find(string name) => Find(name, null) ?? throw new InvalidOperationException("no view '" + name + "' on the screen");
+
+        // A shown view (under the root, else on the screen) by its Resource.Id name, else by its text, else by its type
+        // name; "home_feed 3 NEXT" is a view inside the shown item 3 of a list.
+        static View Find(string name, View root)
         {
-            var shown = Roots().SelectMany(Shown).Where(v => v.Visibility == ViewStates.Visible).ToList();
+            var shown = (root == null ? Roots().SelectMany(Shown) : Shown(root)).Where(v => v.Visibility == ViewStates.Visible).ToList();
+            var parts = name.Split(' ', 3);
             return shown.FirstOrDefault(v => v.Id != 0 && AppResources.Name(v.Id) == name)
                 ?? shown.FirstOrDefault(v => v.Id != 0 && string.Equals(AppResources.Name(v.Id), name, StringComparison.OrdinalIgnoreCase))
                 ?? shown.FirstOrDefault(v => v is TextView t && string.Equals(t.Text, name, StringComparison.OrdinalIgnoreCase))
                 ?? shown.FirstOrDefault(v => v.GetType().Name == name)
-                ?? throw new InvalidOperationException("no view '" + name + "' on the screen");
+                ?? (parts.Length == 3 && int.TryParse(parts[1], out var item) && Find(parts[0], root) is ViewGroup list && IsList(list) && item < list.ChildCount
+                    ? Find(parts[2], list.GetChildAt(item)) : null);
         }
 
         // A preference on the shown preference list (the open nested screen first) by its key or title.
@@ -217,7 +222,10 @@ namespace StandIn.Droid
                 preference.PerformClick(CurrentActivity as PreferenceActivity);
                 return;
             }
-            Target(name, item).PerformClick();
+            // as on Android, a tap the view does not take goes to the nearest parent that takes clicks
+            for (var view = Target(name, item); view != null && !view.PerformClick(); view = view.Parent as View)
+            {
+            }
         }
 
         // A long tap: the view's LongClick, else the context menu the activity registered for the view (or its list).
@@ -248,7 +256,13 @@ namespace StandIn.Droid
                     textView.Text = text;
                     break;
                 case DatePicker datePicker:
-                    datePicker.DateTime = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                    var date = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                    // as on Android, no date after the picker's MaxDate (milliseconds since 1970, 0 for none)
+                    if (datePicker.MaxDate != 0 && new DateTimeOffset(date).ToUnixTimeMilliseconds() > datePicker.MaxDate)
+                    {
+                        throw new InvalidOperationException(text + " is after the latest date '" + name + "' offers");
+                    }
+                    datePicker.DateTime = date;
                     break;
                 case TimePicker timePicker:
                     var time = TimeSpan.ParseExact(text, @"h\:mm", CultureInfo.InvariantCulture);

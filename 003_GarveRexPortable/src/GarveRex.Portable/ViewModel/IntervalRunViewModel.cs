@@ -143,7 +143,7 @@ namespace GarveRex.Portable.ViewModel
                     return i.TrainingSessionId == training.Id;
                 }).ToList();
 
-                intervalList = IntervalTrainingSelectionViewModel.IntervalTrainingSessionToIntervalList (training.Intervals);
+                intervalList = IntervalTrainingSelectionViewModel.IntervalTrainingSessionToIntervalList (training.OrderedIntervals);
                 await InitializeIntervals (intervalList, training.Name);
                 _analyticsLogger.LogEvent("Interval_Run_Started", "Interval_Training_Type", "Custom");
             }

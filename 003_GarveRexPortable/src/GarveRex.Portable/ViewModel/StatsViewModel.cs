@@ -600,7 +600,7 @@ namespace GarveRex.Portable.ViewModel
 			if (Globals.Settings.UnitSetting != _oldUnitsSetting) 
 			{
 				_oldUnitsSetting = Globals.Settings.UnitSetting;
-				RaisePropertyChanged (() => TotalDistance);
+				Settings_PropertyChanged (this, new PropertyChangedEventArgs ("UnitSetting"));
 			}
 		}
 

@@ -881,6 +881,7 @@ namespace GarveRex.Portable.ViewModel
 
             if (runs != null)
             {
+                Run.Trackname = trackname;
                 foreach (var run in runs)
                 {
                     run.Trackname = trackname;

@@ -376,12 +376,12 @@ namespace GarveRex.Portable.ViewModel
 
             // PACE FOR A LONG TIME WRONG
             if (!slowerThanRequired && propPaceOnPace < 2*alpha && reliablePValue < alphaReliable &&
-                Recorder.Pace < requiredPace)
+                Recorder.Pace > requiredPace)
             {
                 slowerThanRequired = true;
             }
             if (!fasterThanRequired && propPaceOnPace < 2*alpha && reliablePValue < alphaReliable &&
-                Recorder.Pace > requiredPace)
+                Recorder.Pace < requiredPace)
             {
                 fasterThanRequired = true;
             }
@@ -826,8 +826,9 @@ namespace GarveRex.Portable.ViewModel
         {
             var recorder = sender as RunRecorder;
 
+            var couldStop = StopRunCommand.CanExecute();
             RunDistance = recorder.RunDistance;
-            if (!StopRunCommand.CanExecute())
+            if (couldStop != StopRunCommand.CanExecute())
             {
                 Dispatcher.RequestMainThreadAction(() => { StopRunCommand.RaiseCanExecuteChanged(); });
             }

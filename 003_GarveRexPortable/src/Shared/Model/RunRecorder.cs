@@ -217,6 +217,7 @@ namespace GarveRex.Portable.Model
 
             _saveToDBTimer = new TimerPCL.Timer(SaveToDBTimer_Tick, null, new TimeSpan(0, 10, 0), new TimeSpan(0, 10, 0));
             _gpsWatcherTimer = new TimerPCL.Timer(GPSWatcherTimer_Tick, null, new TimeSpan(0, 0, 30), new TimeSpan(0, 0, 60));
+            _batteryCheckTimer = new TimerPCL.Timer(BatteryCheckTimer_Tick, null, new TimeSpan(0, 0, 30), new TimeSpan(0, 5, 0));
             _weatherDataTimer = new TimerPCL.Timer(WeatherDataTimer_Tick, null, new TimeSpan(0, 2, 0), new TimeSpan(0, 2, 0));
             _runIsVeryLongTimer = new TimerPCL.Timer(RunIsVeryLongTimer_Tick, null, new TimeSpan(3, 30, 0), new TimeSpan(0, 10, 0));
 

@@ -57,6 +57,13 @@ namespace MvvmCross.Binding.Bindings
                     TargetName = space < 0 ? head : head.Substring(0, space),
                     SourcePath = path == "." ? "" : path
                 };
+                // "Click CommandParameter(RemoveIntervalCommand, CurrentInterval)": the command runs with the second path's value
+                if (path.StartsWith("CommandParameter(") && path.EndsWith(")"))
+                {
+                    var paths = Split(path.Substring(17, path.Length - 18), ',');
+                    description.SourcePath = paths[0].Trim();
+                    description.CommandParameter = new MvxSourcePath(paths[1].Trim(), false, () => { });
+                }
                 foreach (var clause in clauses.Skip(1))
                 {
                     var equals = clause.IndexOf('=');

@@ -27,7 +27,9 @@ namespace MvvmCross.Binding.Bindings
         public MvxFullBinding(object target, MvxBindingDescription description)
         {
             _description = description;
-            _target = MvxTargetBinding.Create(target, description.TargetName, description.CommandParameter);
+            var parameterPath = description.CommandParameter as MvxSourcePath;
+            Func<object> parameter = () => parameterPath.Read(_dataContext) is var value && value != MvxSourcePath.Missing && value != MvxSourcePath.Unset ? value : null;
+            _target = MvxTargetBinding.Create(target, description.TargetName, parameterPath == null ? description.CommandParameter : parameter);
             _source = new MvxSourcePath(description.SourcePath, description.Mode != MvxBindingMode.OneTime, () => MainLoop.Run(UpdateTarget));
             if (_target.CanUpdateSource && (description.Mode == MvxBindingMode.Default || description.Mode == MvxBindingMode.TwoWay))
             {

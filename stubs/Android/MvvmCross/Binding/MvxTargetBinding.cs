@@ -104,12 +104,13 @@ namespace MvvmCross.Binding.Droid.Target
             CanUpdateSource = true;
         }
 
-        // A tap runs the command (with the binding's CommandParameter) if it can execute; a Click binding also keeps
-        // the view enabled as the command's CanExecute says.
-        static MvxTargetBinding Command(View view, bool longClick, object parameter)
+        // A tap runs the command (with the binding's CommandParameter, or the value its path has then) if it can execute;
+        // a Click binding also keeps the view enabled as the command's CanExecute says.
+        static MvxTargetBinding Command(View view, bool longClick, object commandParameter)
         {
             ICommand command = null;
-            EventHandler refreshEnabled = (sender, e) => MainLoop.Run(() => view.Enabled = command != null && command.CanExecute(parameter));
+            Func<object> parameter = () => commandParameter is Func<object> read ? read() : commandParameter;
+            EventHandler refreshEnabled = (sender, e) => MainLoop.Run(() => view.Enabled = command != null && command.CanExecute(parameter()));
             var binding = new MvxTargetBinding(typeof(ICommand), v =>
             {
                 if (command != null)
@@ -128,9 +129,9 @@ namespace MvvmCross.Binding.Droid.Target
             });
             EventHandler click = (sender, e) =>
             {
-                if (command != null && command.CanExecute(parameter))
+                if (command != null && command.CanExecute(parameter()))
                 {
-                    command.Execute(parameter);
+                    command.Execute(parameter());
                 }
             };
             EventHandler<View.LongClickEventArgs> longClickHandler = (sender, e) =>

@@ -222,7 +222,7 @@ namespace GarveRex.Portable.ViewModel
 			}
 
 			// Call whatever maintenance tasks apply to older objects now
-			await GarveRex.Portable.Utilities.MaintenanceTasks.generateAuxilliaryRunData(run, false);
+			await GarveRex.Portable.Utilities.MaintenanceTasks.generateAuxilliaryRunData(run, false, fireAddedRun: false);
 
 			// Change the track name if it has one and the track still has a default name
 			if (trackname != null)

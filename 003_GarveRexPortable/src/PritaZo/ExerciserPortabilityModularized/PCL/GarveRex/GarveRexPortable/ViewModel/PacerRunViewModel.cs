@@ -536,7 +536,7 @@ namespace GarveRex.Portable.ViewModel
 
         public override void GoToHelp()
         {
-            ShowViewModel<QuickHelpViewModel>();
+            ShowViewModel<QuickHelpViewModel>(new {isStandardHelp = true, isIntervalHelp = false});
         }
 
         public void SurrenderGoalTraining()
