@@ -36,6 +36,13 @@ namespace GarveRex.Tests
             return output.Result;
         }
 
+        // The first lines of a script: a new user of that name signs in and leaves the details for later, in metric units
+        // if asked.
+        public static string SignIn(string name, bool metric = false)
+        {
+            return "facebook " + name + " " + Guid.NewGuid().ToString("N") + "\ntap login_button\ndialog LATER" + (metric ? "\nmenu settings\ntap UnitSetting\ndialog metric\nback" : "");
+        }
+
         public static string NewFolder() => Path.Combine(Path.GetTempPath(), "garverex-device", Guid.NewGuid().ToString("N"));
 
         // The screen prints in the output, each from its "activity" (or "no activity") line to the next.

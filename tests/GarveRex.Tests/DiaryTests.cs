@@ -15,15 +15,8 @@ namespace GarveRex.Tests
 {
     // The diary on the phone, and the rules of its run details (RunDetailViewModel, Run) that RunTests leaves out.
     [Collection("Phone")]
-    public class DiaryTests
+    public class DiaryTests(Backend backend)
     {
-        readonly Backend _backend;
-
-        public DiaryTests(Backend backend)
-        {
-            _backend = backend;
-        }
-
         static IAzureMobileClientService Azure => Mvx.Resolve<IAzureMobileClientService>();
 
         [Fact]
@@ -32,13 +25,7 @@ namespace GarveRex.Tests
             DateTime May(int day) => new DateTime(2016, 5, day, 8, 0, 0, DateTimeKind.Utc);
             var files = GpxTests.Files(GpxTests.Gpx(150, "Lake loop", hr: i => 140 + i % 40), GpxTests.Gpx(150, "River run", north: 5000, start: May(5)), GpxTests.Gpx(150, "Lake loop", start: May(3)));
 
-            var screens = DeviceRun.Screens(DeviceRun.Run($@"facebook dora{Guid.NewGuid():N}
-tap login_button
-dialog LATER
-menu menu_item_settings
-tap UnitSetting
-dialog metric
-back
+            var screens = DeviceRun.Screens(DeviceRun.Run($@"{DeviceRun.SignIn("dora", true)}
 open {files[0]}
 dialog OK
 open {files[1]}
@@ -74,7 +61,7 @@ longtap diary_runs 2
 tap diary_delete
 dialog DELETE
 screen
-", backend: _backend.Url));
+", backend: backend.Url));
 
             Assert.Contains("  [0] \"2016 May\"\n  [1] \"\" unchecked | \"RIVER RUN\" | \"1.48 km\" | \"9m 56s\"\n  [2] \"\" unchecked | \"LAKE LOOP\"", screens[0]);
             var details = screens[1];
@@ -88,7 +75,8 @@ screen
             Assert.Matches("fastest_distances_map MapView .*; polylines: 1[5-9][0-9] points #ffe3e3e3, 100 points #ffe30613", details);
             Assert.Contains("RadioButton \"1k - 6:41 \" checked", details);
             Assert.Contains("TabLayout [500 m*] [Lap]", details);
-            Assert.Contains("  [0] \"1\" | \"3:20\" | \"6:41\" | \"fastest\"", details);
+            Assert.Contains("split_heart_rate_header TextView \"heart rate\"", details);
+            Assert.Contains("  [0] \"1\" | \"3:20\" | \"6:41\" | \"157 bpm\" | \"fastest\"", details);
             Assert.Matches("activity FullScreenMapView .*\n(.*\n)*map MapView .*, 1 km at .*; polylines: 11 points", screens[2]);
             Assert.Contains("message \"The track name is already in use. Please enter a different name.\"", screens[3]);
             // renamed, the notes shown, the records excluded, and no gear to choose

@@ -13,28 +13,15 @@ namespace GarveRex.Tests
     // J19 and J7: the gear tab on the phone (shoes, the heart-rate monitor found by the Bluetooth scan), and the rules of
     // saving gear.
     [Collection("Phone")]
-    public class GearJobTests
+    public class GearJobTests(Backend backend)
     {
-        readonly Backend _backend;
-
-        public GearJobTests(Backend backend)
-        {
-            _backend = backend;
-        }
-
         // The gear tab, then (the phone started again) a run with the monitor: its details show the heart rate and the
         // default gear, of which the monitor is taken off; the default shoes count its length.
         [Fact]
         public void GearIsAddedEditedDeletedSharedAndPairedAndARunAddsToTheDefaultShoes()
         {
             var folder = DeviceRun.NewFolder();
-            var screens = DeviceRun.Screens(DeviceRun.Run($@"facebook gil{Guid.NewGuid():N}
-tap login_button
-dialog LATER
-menu settings
-tap UnitSetting
-dialog metric
-back
+            var screens = DeviceRun.Screens(DeviceRun.Run($@"{DeviceRun.SignIn("gil", true)}
 page pager 3
 tap gear_add
 tap gear_type_shoes
@@ -77,7 +64,7 @@ tap gear_add
 tap gear_type_hrm
 screen
 dialog yes
-screen", folder, _backend.Url));
+screen", folder, backend.Url));
 
             Assert.Contains("[0] \"Trail\" | \"mileage: 100 km\"", screens[0]);
             Assert.Contains("[1] \"Road\" | \"default\" | \"mileage: 50 km\"", screens[0]);
@@ -109,7 +96,7 @@ screen
 dialog OK
 menu home
 page pager 3
-screen", folder, _backend.Url));
+screen", folder, backend.Url));
 
             Assert.StartsWith("activity DiaryView", screens[0]);
             Assert.EndsWith("\"0.04 km\"", DeviceRun.View(screens[0], "diary_run_detail_distance"));
@@ -127,9 +114,7 @@ screen", folder, _backend.Url));
         [Fact]
         public void TheRunReadsHeartRatesOf8And16Bits()
         {
-            var screens = DeviceRun.Screens(DeviceRun.Run($@"facebook hal{Guid.NewGuid():N}
-tap login_button
-dialog LATER
+            var screens = DeviceRun.Screens(DeviceRun.Run($@"{DeviceRun.SignIn("hal")}
 page pager 3
 tap gear_add
 tap gear_type_hrm
@@ -141,7 +126,7 @@ wait 16
 hr 72
 screen
 hr 300
-screen", DeviceRun.NewFolder(), _backend.Url));
+screen", DeviceRun.NewFolder(), backend.Url));
 
             Assert.EndsWith("\"72\"", DeviceRun.View(screens[0], "text_currenthr_standard"));
             Assert.EndsWith("\"300\"", DeviceRun.View(screens[1], "text_currenthr_standard"));

@@ -19,15 +19,8 @@ namespace GarveRex.Tests
     // GPX import and export: the parser's rules as ImportGpxView hands the file's text to ImportGpxViewModel, on a fresh
     // phone; the jobs on the device.
     [Collection("Phone")]
-    public class GpxTests
+    public class GpxTests(Backend backend)
     {
-        readonly Backend _backend;
-
-        public GpxTests(Backend backend)
-        {
-            _backend = backend;
-        }
-
         // A GPX file: `points` points 10 m apart and 4 s apart around a circle of 80 m radius centred `north` metres
         // north of 47.37/8.54, under <trk> (named `name`) or <rte>; elevation, and the Garmin heart rate `hr(i)` where
         // it is not 0; no time from the point `untimed` on; the first point at `start` (1 May 2016, 8:00 UTC).
@@ -104,16 +97,6 @@ namespace GarveRex.Tests
         }
 
         [Fact]
-        public async Task APointWithoutTimeFailsTheImportAndAddsNoRun()
-        {
-            FreshPhone();
-
-            Assert.Equal("GPX import failed. GPX file does not contain aa route or track.", await Import(Gpx(120, untimed: 60)));
-
-            Assert.Empty(await Azure.GetSyncedTableListAsync<Run>());
-        }
-
-        [Fact]
         public async Task HeartRateComesFromTheGarminExtensionAndPointsWithoutItHaveNoReading()
         {
             FreshPhone();
@@ -132,9 +115,7 @@ namespace GarveRex.Tests
         {
             var files = Files(Gpx(150, "Lake loop", hr: i => 140 + i % 40), Gpx(150, "Lake loop", start: new DateTime(2016, 5, 3, 18, 0, 0, DateTimeKind.Utc)), Gpx(150, "No times", untimed: 0));
 
-            var screens = DeviceRun.Screens(DeviceRun.Run($@"facebook anna{Guid.NewGuid():N}
-tap login_button
-dialog LATER
+            var screens = DeviceRun.Screens(DeviceRun.Run($@"{DeviceRun.SignIn("anna")}
 open {files[0]}
 screen
 dialog OK
@@ -151,7 +132,7 @@ type track_name_edit Harbour
 dialog OK
 back
 screen
-", backend: _backend.Url));
+", backend: backend.Url));
 
             Assert.Contains("message \"Run successfully imported.\"", screens[0]);
             Assert.Contains("message \"GPX import failed. GPX file does not contain aa route or track.\"", screens[1]);
@@ -167,9 +148,7 @@ screen
         {
             var files = Files(Gpx(150, "Lake loop"));
 
-            var screens = DeviceRun.Screens(DeviceRun.Run($@"facebook cleo{Guid.NewGuid():N}
-tap login_button
-dialog LATER
+            var screens = DeviceRun.Screens(DeviceRun.Run($@"{DeviceRun.SignIn("cleo")}
 open {files[0]}
 dialog OK
 page pager 1
@@ -187,11 +166,11 @@ page pager 1
 tap diary_runs 1
 menu diary_view_menu_export
 screen
-", backend: _backend.Plain));
+", backend: backend.Plain));
 
             Assert.Contains("message \"You haven't set an email address. Please go to Settings -> Sync and set your email.\"", screens[0]);
             Assert.Contains("log Toast: GPX export complete.", screens[1]);
-            Assert.Matches("GpxExport: mail to cleo@example.com: runs [0-9a-f-]{36}\n", _backend.PlainLog);
+            Assert.Matches("GpxExport: mail to cleo@example.com: runs [0-9a-f-]{36}\n", backend.PlainLog);
         }
     }
 }

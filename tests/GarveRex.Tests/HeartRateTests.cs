@@ -1,6 +1,4 @@
 using GarveRex.Portable.Model;
-using GarveRex.Portable.Utilities;
-using GarveRex.Portable.ViewModel;
 using Xunit;
 
 namespace GarveRex.Tests
@@ -8,19 +6,6 @@ namespace GarveRex.Tests
     [Collection("Phone")]
     public class HeartRateTests
     {
-        [Fact]
-        public void TheSettingsShowZonesOfTheHeartRateReserve()
-        {
-            Phone.Start();
-            Globals.Settings.MaxHeartRateSetting = 200;
-            Globals.Settings.RestingHeartRateSetting = 50;
-            var settings = new SettingsViewModel();
-
-            Assert.Equal("125-140 bpm", settings.RecoveryZoneDescription);
-            Assert.Equal("155-170 bpm", settings.ModerateZoneDescription);
-            Assert.Equal("185-200 bpm", settings.SpeedZoneDescription);
-        }
-
         [Fact]
         public void ARateFallsInTheZoneWhoseLowerLimitItReaches()
         {

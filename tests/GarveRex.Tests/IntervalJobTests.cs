@@ -16,15 +16,8 @@ namespace GarveRex.Tests
     // J10-J11 on the phone: an own interval training created, edited, run to a diary entry and deleted; the presets'
     // intensities and the diary's interval scores.
     [Collection("Phone")]
-    public class IntervalJobTests
+    public class IntervalJobTests(Backend backend)
     {
-        readonly Backend _backend;
-
-        public IntervalJobTests(Backend backend)
-        {
-            _backend = backend;
-        }
-
         static IAzureMobileClientService Azure => Mvx.Resolve<IAzureMobileClientService>();
 
         // "Hills": 5 s, 0.04 mi at level 9 and 4 s (longer than the gaps between the fixes), a 9 s interval chosen and removed. The run waits 10 s for the first interval and 5 s between intervals;
@@ -34,10 +27,8 @@ namespace GarveRex.Tests
         {
             string Fixes(int from, int to) => string.Join("\n", Enumerable.Range(from, to - from).Select(i => $"gps {48.1 + i * 0.00008:0.00000} 11.5 500 5 3\nwait 1"));
             var screens = DeviceRun.Screens(DeviceRun.Run(string.Join("\n",
-                "facebook Ivy " + Guid.NewGuid().ToString("N"),
-                "tap login_button",
-                "dialog LATER",
-                "tap fab_menu",
+                DeviceRun.SignIn("Ivy"),
+                                "tap fab_menu",
                 "tap fab_menu_intervals",
                 "screen",
                 "tap interval_add",
@@ -98,7 +89,7 @@ namespace GarveRex.Tests
                 "menu delete",
                 "screen",
                 "dialog DELETE",
-                "screen"), DeviceRun.NewFolder(), _backend.Url));
+                "screen"), DeviceRun.NewFolder(), backend.Url));
 
             Assert.Contains("6 items", DeviceRun.View(screens[0], "interval_trainings"));
             Assert.Contains("[1] \"\" unchecked | \"Marathon Speedwork Boost\" | \"approximately 57 minutes\"", screens[0]);

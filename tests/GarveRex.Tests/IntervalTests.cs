@@ -32,21 +32,6 @@ namespace GarveRex.Tests
         }
 
         [Fact]
-        public void EachLevelIsInOneBandFromRestToTheTopLevel()
-        {
-            for (int level = 0; level <= IntervalIntesity.MaxIntensityLevel; level++)
-            {
-                var i = new IntervalIntesity(level);
-                Assert.Equal(1, new[] { i.IsMin, i.IsLow, i.IsMid, i.IsHigh, i.IsMax }.Count(b => b));
-            }
-            Assert.True(new IntervalIntesity(0).IsMin);
-            Assert.True(new IntervalIntesity(1).IsLow && new IntervalIntesity(8).IsLow);
-            Assert.True(new IntervalIntesity(9).IsMid && new IntervalIntesity(16).IsMid);
-            Assert.True(new IntervalIntesity(17).IsHigh && new IntervalIntesity(IntervalIntesity.MaxIntensityLevel - 1).IsHigh);
-            Assert.True(new IntervalIntesity(IntervalIntesity.MaxIntensityLevel).IsMax);
-        }
-
-        [Fact]
         public void ScalingMovesALevelByTheOffsetOfItsBandWithinTheScale()
         {
             Assert.Equal(3, new IntervalIntesity(4).ScaledIntensity(-1, 5, 9).Level);

@@ -6,17 +6,10 @@ namespace GarveRex.Tests
     // J12 on the phone: runs logged by hand from the main screen reach the diary and the stats; an entry without a
     // distance is refused with an alert.
     [Collection("Phone")]
-    public class LogRunJobTests
+    public class LogRunJobTests(Backend backend)
     {
         static readonly object Lock = new object();
         static string[] _screens;
-
-        readonly Backend _backend;
-
-        public LogRunJobTests(Backend backend)
-        {
-            _backend = backend;
-        }
 
         // A metric user logs 5 km in 25 minutes on 10 May 2016 at 7:30, then 10 km in 50 minutes today, then saves an
         // entry without a distance: the diary, the first run's details, the stats after each run, the alert, the stats.
@@ -25,14 +18,8 @@ namespace GarveRex.Tests
             lock (Lock)
             {
                 return _screens ??= DeviceRun.Screens(DeviceRun.Run(string.Join("\n",
-                    "facebook Lou " + Guid.NewGuid().ToString("N"),
-                    "tap login_button",
-                    "dialog LATER",
-                    "menu settings",
-                    "tap UnitSetting",
-                    "dialog metric",
-                    "back",
-                    "tap fab_menu",
+                    DeviceRun.SignIn("Lou", true),
+                                        "tap fab_menu",
                     "tap fab_menu_log",
                     "tap log_run_date",
                     "type datePicker 2016-05-10",
@@ -63,7 +50,7 @@ namespace GarveRex.Tests
                     "screen",
                     "dialog ok",
                     "back",
-                    "screen"), DeviceRun.NewFolder(), _backend.Url));
+                    "screen"), DeviceRun.NewFolder(), backend.Url));
             }
         }
 

@@ -15,15 +15,8 @@ namespace GarveRex.Tests
 {
     // J8-J9: the splits of a pacer goal, the pace still required on the way and the coaching it gives.
     [Collection("Phone")]
-    public class PacerTests
+    public class PacerTests(Backend backend)
     {
-        readonly Backend _backend;
-
-        public PacerTests(Backend backend)
-        {
-            _backend = backend;
-        }
-
         // Fixes northwards, one a second and a half, each the given metres on from the last, at that speed (m/s).
         static string Fixes(int count, double metres, double speed, ref double latitude)
         {
@@ -43,14 +36,8 @@ namespace GarveRex.Tests
         {
             double latitude = 52.5;
             var output = DeviceRun.Run(string.Join("\n",
-                "facebook Pia " + Guid.NewGuid().ToString("N"),
-                "tap login_button",
-                "dialog LATER",
-                "menu settings",
-                "tap UnitSetting",
-                "dialog metric",
-                "back",
-                "tap fab_menu",
+                DeviceRun.SignIn("Pia", true),
+                                "tap fab_menu",
                 "tap fab_menu_pacer",
                 "slide pacerSlider 4",
                 "tap pacer_goal_time",
@@ -90,7 +77,7 @@ namespace GarveRex.Tests
                 "tap fab_menu_pacer",
                 "screen",
                 "menu menu_table",
-                "screen"), DeviceRun.NewFolder(), _backend.Url, 600);
+                "screen"), DeviceRun.NewFolder(), backend.Url, 600);
             var screens = DeviceRun.Screens(output);
 
             Assert.Contains("title \"Splits for 5K in 25:00\"", screens[0]);

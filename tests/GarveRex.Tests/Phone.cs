@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using GarveRex.Portable.Model.Helpers;
 using GarveRex.Portable.Utilities;
 using GarveRex.Portable.Services;
@@ -42,6 +43,16 @@ namespace GarveRex.Tests
             var geolocator = Fake.Of<IGeolocator>();
             Mvx.RegisterSingleton(geolocator);
             Geolocator = (Fake)(object)geolocator;
+        }
+
+        // The phone (a fresh one, or the one whose data folder is given) on the backend, signed in with the Facebook token
+        // (a new user's unless given): the token.
+        public static async Task<string> SignIn(string backend, string user = null, string folder = null)
+        {
+            Start(backend, folder);
+            user ??= Guid.NewGuid().ToString();
+            Assert.True(await Mvx.Resolve<IAzureMobileClientService>().LoginAsync(user));
+            return user;
         }
 
         // a location fix, as the Android geolocator reports it

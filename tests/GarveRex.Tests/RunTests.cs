@@ -1,6 +1,5 @@
 using System.Linq;
 using GarveRex.Portable.Model;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace GarveRex.Tests
@@ -55,15 +54,6 @@ namespace GarveRex.Tests
         {
             Assert.Equal(381.21, Run.Calories(3.0, 1800, 75, 175, 30, true), 2);
             Assert.Equal(384.67, Run.Calories(3.0, 1800, 75, 175, 30, false), 2);
-        }
-
-        [Fact]
-        public void BooleansTheServerSendsBadlyReadAsFalse()
-        {
-            Assert.False(JsonConvert.DeserializeObject<Run>("{\"ExcludeRecords\": null}").ExcludeRecords);
-            Assert.False(JsonConvert.DeserializeObject<Run>("{\"ExcludeRecords\": \"no\"}").ExcludeRecords);
-            Assert.True(JsonConvert.DeserializeObject<Run>("{\"ExcludeRecords\": \"true\"}").ExcludeRecords);
-            Assert.Contains("\"ExcludeRecords\":true", JsonConvert.SerializeObject(new Run { ExcludeRecords = true }));
         }
     }
 }

@@ -7,25 +7,12 @@ namespace GarveRex.Tests
 {
     // J22-J24, J27: the settings screens, quick settings, help, feedback and rating on the phone, and the settings' rules.
     [Collection("Phone")]
-    public class SettingsJobTests
+    public class SettingsJobTests(Backend backend)
     {
-        readonly Backend _backend;
-
-        public SettingsJobTests(Backend backend)
-        {
-            _backend = backend;
-        }
-
         [Fact]
         public void SettingsChangeUnitsCaloriesZonesAndEmailTheMenuOpensHelpFeedbackAndRatingAndARunItsQuickHelpAndSettings()
         {
-            var screens = DeviceRun.Screens(DeviceRun.Run($@"facebook sam{Guid.NewGuid():N}
-tap login_button
-dialog LATER
-menu settings
-tap UnitSetting
-dialog metric
-back
+            var screens = DeviceRun.Screens(DeviceRun.Run($@"{DeviceRun.SignIn("sam", true)}
 tap fab_menu
 tap fab_menu_log
 type log_run_distance 10
@@ -85,7 +72,7 @@ gps 48.10003 11.5 500 5 3
 wait 1
 gps 48.10006 11.5 500 5 3
 tap button_startstop_standard
-screen", null, _backend.Url));
+screen", null, backend.Url));
 
             var stats = screens[0];
             Assert.Contains("\"10 km\"", DeviceRun.View(stats, "stats_total_distance"));

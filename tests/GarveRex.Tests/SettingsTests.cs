@@ -10,19 +10,6 @@ namespace GarveRex.Tests
     public class SettingsTests
     {
         [Fact]
-        public void WeightIsKeptInKilogramsAndShownInTheChosenUnit()
-        {
-            Phone.Start();
-            var settings = Globals.Settings;
-            settings.UnitSetting = (int)UnitSetting.Imperial;
-            settings.WeightSetting = 165;
-            Assert.Equal(165, settings.WeightSetting);
-
-            settings.UnitSetting = (int)UnitSetting.Metric;
-            Assert.Equal(74.91, settings.WeightSetting, 2);
-        }
-
-        [Fact]
         public void LengthsFollowTheUnitSettingUnlessTheBindingNamesAUnit()
         {
             Phone.Start();

@@ -11,17 +11,10 @@ namespace GarveRex.Tests
     // a start refused without location; a run discarded after choosing the battery saver, which the next runs show: one
     // on a low battery, paused and saved, one discarded.
     [Collection("Phone")]
-    public class StandardRunTests
+    public class StandardRunTests(Backend backend)
     {
         static readonly object SessionLock = new object();
         static string[] _screens;
-
-        readonly Backend _backend;
-
-        public StandardRunTests(Backend backend)
-        {
-            _backend = backend;
-        }
 
         // fixes half a second apart, 3.5 m further north each
         static IEnumerable<string> Fixes(int from, int count)
@@ -34,10 +27,8 @@ namespace GarveRex.Tests
             lock (SessionLock)
             {
                 return _screens ??= DeviceRun.Screens(DeviceRun.Run(string.Join("\n", new[] {
-                        "facebook Ann " + Guid.NewGuid().ToString("N"),
-                        "tap login_button",
-                        "dialog LATER",
-                        "tap fab_menu",
+                        DeviceRun.SignIn("Ann"),
+                                                "tap fab_menu",
                         "tap fab_menu",
                         "screen" }
                     .Concat(Fixes(0, 7)).Concat(new[] { "screen", "home" })
@@ -47,7 +38,7 @@ namespace GarveRex.Tests
                     .Concat(Fixes(0, 2)).Concat(new[] { "back", "tap pause_settings", "tap NewRunLayoutSetting", "dialog battery saver", "screen", "back",
                         "tap pause_discard", "page pager 1", "screen", "tap fab_menu", "tap fab_menu", "screen", "battery 20" })
                     .Concat(Fixes(0, 64)).Concat(new[] { "back", "screen", "tap battery_saver_save", "screen", "back", "tap fab_menu", "tap fab_menu" })
-                    .Concat(Fixes(0, 7)).Concat(new[] { "back", "tap battery_saver_discard", "page pager 1", "screen" })), DeviceRun.NewFolder(), _backend.Url));
+                    .Concat(Fixes(0, 7)).Concat(new[] { "back", "tap battery_saver_discard", "page pager 1", "screen" })), DeviceRun.NewFolder(), backend.Url));
             }
         }
 

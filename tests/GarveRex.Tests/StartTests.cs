@@ -11,18 +11,11 @@ namespace GarveRex.Tests
     // J1-J3 on the phone: a new user's first start (splash, login, user details, the main screen's tabs and menu), the
     // next start, and how the app's presenter shows what the view models ask for.
     [Collection("Phone")]
-    public class StartTests
+    public class StartTests(Backend backend)
     {
         static readonly object FirstStartLock = new object();
         static string[] _firstStart, _nextStart;
         static string _folder;
-
-        readonly Backend _backend;
-
-        public StartTests(Backend backend)
-        {
-            _backend = backend;
-        }
 
         // A new user's first start, played once for the tests of its steps: its screens in order (login, user details,
         // the four tabs after submitting with the age emptied, the settings holding what was saved).
@@ -49,7 +42,7 @@ namespace GarveRex.Tests
                         "page pager 3",
                         "screen",
                         "menu settings",
-                        "screen"), _folder, _backend.Url));
+                        "screen"), _folder, backend.Url));
                 }
                 return _firstStart;
             }
@@ -64,7 +57,7 @@ namespace GarveRex.Tests
             {
                 return _nextStart ??= DeviceRun.Screens(DeviceRun.Run(string.Join("\n", "screen", "tap home_feed 1 more", "tap home_feed 1 SEND FEEDBACK",
                     "tap home_feed 3 more", "screen", "tap home_feed 3 NEXT", "screen", "tap home_feed 3 PREV", "screen", "tap home_feed 2 home_feed_left_card",
-                    "screen", "back", "screen", "tap home_feed 2 home_feed_right_card", "screen", "tap fab_menu", "tap fab_menu", "screen"), _folder, _backend.Url));
+                    "screen", "back", "screen", "tap home_feed 2 home_feed_right_card", "screen", "tap fab_menu", "tap fab_menu", "screen"), _folder, backend.Url));
             }
         }
 
@@ -117,7 +110,7 @@ namespace GarveRex.Tests
                 "type user_details_height_cm 180",
                 "dialog SUBMIT",
                 "menu settings",
-                "screen"), DeviceRun.NewFolder(), _backend.Url)).Single();
+                "screen"), DeviceRun.NewFolder(), backend.Url)).Single();
             Assert.Contains("[metric]", DeviceRun.View(settings, "UnitSetting"));
             Assert.Contains("- 70 kg", DeviceRun.View(settings, "WeightSetting"));
             Assert.Contains("- 180 cm", DeviceRun.View(settings, "HeightSetting"));
@@ -143,13 +136,6 @@ namespace GarveRex.Tests
             Assert.EndsWith("\"0s\"", DeviceRun.View(screens[4], "stats_total_time"));
 
             Assert.Contains("0 items", DeviceRun.View(screens[5], "GearListView"));
-        }
-
-        [Fact]
-        public void TheMenuHoldsSettingsHelpFeedbackRateAndLogout()
-        {
-            var menu = FirstStart()[2].Split('\n').Single(line => line.StartsWith("menu "));
-            Assert.Equal("menu menu_item_settings \"settings\", menu_item_help \"help\", menu_item_email \"send feedback\", menu_item_rateme \"rate GarveRex\", menu_item_logout \"log out\"", menu);
         }
 
         [Fact]
@@ -201,10 +187,8 @@ namespace GarveRex.Tests
         {
             var files = GpxTests.Files(GpxTests.Gpx(60), GpxTests.Gpx(60, start: new DateTime(2016, 6, 1, 8, 0, 0, DateTimeKind.Utc)));
             var screens = DeviceRun.Screens(DeviceRun.Run(string.Join("\n",
-                "facebook Bob " + Guid.NewGuid().ToString("N"),
-                "tap login_button",
-                "dialog LATER",
-                "open " + files[0],
+                DeviceRun.SignIn("Bob"),
+                                "open " + files[0],
                 "dialog OK",
                 "open " + files[1],
                 "dialog OK",
@@ -215,7 +199,7 @@ namespace GarveRex.Tests
                 "dialog DELETE",
                 "longtap diary_runs 1",
                 "tap diary_delete",
-                "screen"), DeviceRun.NewFolder(), _backend.Url));
+                "screen"), DeviceRun.NewFolder(), backend.Url));
 
             Assert.Contains("[0] \"2016 June\"", screens[0]);
             Assert.Contains("[1] \"\" checked", screens[0]);

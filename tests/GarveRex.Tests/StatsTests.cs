@@ -15,15 +15,8 @@ namespace GarveRex.Tests
     // J20-J21: the stats tab and full statistics on the phone, with runs imported and logged on different dates; the
     // rules of their totals and weekly charts.
     [Collection("Phone")]
-    public class StatsTests
+    public class StatsTests(Backend backend)
     {
-        readonly Backend _backend;
-
-        public StatsTests(Backend backend)
-        {
-            _backend = backend;
-        }
-
         // A metric user (75 kg, 175 cm, 30, male) with a GPX run of 1 May 2016 (1.49 km in 9m 56s, heart rate 150),
         // 10 km in 50 minutes logged on 15 June 2016 and 5 km in 25 minutes logged today.
         [Fact]
@@ -31,14 +24,8 @@ namespace GarveRex.Tests
         {
             var file = GpxTests.Files(GpxTests.Gpx(150, "Lake loop", hr: i => 150))[0];
             var screens = DeviceRun.Screens(DeviceRun.Run(string.Join("\n",
-                "facebook Sue " + Guid.NewGuid().ToString("N"),
-                "tap login_button",
-                "dialog LATER",
-                "menu settings",
-                "tap UnitSetting",
-                "dialog metric",
-                "back",
-                "open " + file,
+                DeviceRun.SignIn("Sue", true),
+                                "open " + file,
                 "dialog OK",
                 "tap fab_menu",
                 "tap fab_menu_log",
@@ -73,7 +60,7 @@ namespace GarveRex.Tests
                 "tap stats_details",
                 "screen",
                 "tap full_stats_records 0",
-                "screen"), DeviceRun.NewFolder(), _backend.Url));
+                "screen"), DeviceRun.NewFolder(), backend.Url));
 
             // calories (75 kg) of the GPX run, the 5 km and the 10 km: 103.7 + 355.6 + 711.1
             Assert.Equal(new[] { "\"3\"", "\"16.48 km\"", "\"1hr 24m 56s\"", "\"1170\"", "\"150\"", "\"10 km\"", "\"711\"" }, Totals(screens[0]));

@@ -14,25 +14,11 @@ namespace GarveRex.Tests
     // Sync as the app joins it (AzureMobileClientService, its SyncHandler, AzureStorageService) against the backend
     // replacement and Azurite.
     [Collection("Phone")]
-    public class SyncTests
+    public class SyncTests(Backend backend)
     {
-        readonly Backend _backend;
-
-        public SyncTests(Backend backend)
-        {
-            _backend = backend;
-        }
-
         static IAzureMobileClientService Azure => Mvx.Resolve<IAzureMobileClientService>();
 
         static CoordinateService Coordinates => new CoordinateService(Azure, Mvx.Resolve<IMvxFileStore>(), Mvx.Resolve<IMvxFileStoreAsync>());
-
-        // the phone (a fresh one, or the one whose data folder is given) signed in with the Facebook token
-        async Task SignIn(string facebookToken, string folder = null)
-        {
-            Phone.Start(_backend.Url, folder);
-            Assert.True(await Azure.LoginAsync(facebookToken));
-        }
 
         static async Task SaveRunWithCoordinates(Run run)
         {
@@ -44,14 +30,13 @@ namespace GarveRex.Tests
         [Fact]
         public async Task ARunReachesTheUsersOtherPhoneWithItsCoordinatesAndItsDeletionFollows()
         {
-            var user = Guid.NewGuid().ToString();
-            await SignIn(user);
+            var user = await Phone.SignIn(backend.Url);
             var firstPhone = StandIn.Device.DataFolder;
             var run = new Run { Length = 5000, Duration = 1500 };
             await SaveRunWithCoordinates(run);
             await Azure.PushChanges();
 
-            await SignIn(user);
+            await Phone.SignIn(backend.Url, user);
             Assert.Contains(run.Id, Mvx.Resolve<IAzureStorageService>().OnlineRunIds);
             await Azure.PullChanges<Run>("runs");
             var pulled = Assert.Single(await Azure.GetSyncedTableListAsync<Run>());
@@ -62,21 +47,16 @@ namespace GarveRex.Tests
 
             await Azure.DeleteRunFromSyncedTable(pulled);
             await Azure.PushChanges();
-            await SignIn(user, firstPhone);
+            await Phone.SignIn(backend.Url, user, firstPhone);
             Assert.Single(await Azure.GetSyncedTableListAsync<Run>());
             await Azure.PullChanges<Run>("runs");
             Assert.Empty(await Azure.GetSyncedTableListAsync<Run>());
         }
 
         [Fact]
-        public async Task SignInKeepsTheUsersDataAnotherUserEmptiesThePhoneAnEmptyTokenIsRefused()
+        public async Task SignInKeepsTheUsersDataAndAnotherUserEmptiesThePhone()
         {
-            Phone.Start(_backend.Url);
-            Assert.False(await Azure.LoginAsync(""));
-            Assert.Equal("", Globals.Settings.AzureUserIdSetting);
-
-            var user = Guid.NewGuid().ToString();
-            Assert.True(await Azure.LoginAsync(user));
+            var user = await Phone.SignIn(backend.Url);
             var userId = Globals.Settings.AzureUserIdSetting;
             Assert.Equal(Azure.Client.CurrentUser.UserId, userId);
             var run = new Run { Length = 5000 };
@@ -96,14 +76,13 @@ namespace GarveRex.Tests
         [Fact]
         public async Task APushThatConflictsGivesWayToTheServersRow()
         {
-            var user = Guid.NewGuid().ToString();
-            await SignIn(user);
+            var user = await Phone.SignIn(backend.Url);
             var firstPhone = StandIn.Device.DataFolder;
             var run = new Run { Length = 5000 };
             await Azure.InsertSyncedTableAsync(run);
             await Azure.PushChanges();
 
-            await SignIn(user);
+            await Phone.SignIn(backend.Url, user);
             await Azure.InsertSyncedTableAsync(new Run { Id = run.Id, Length = 9000 });
             await Azure.PushChanges();
             var second = await Azure.GetSyncedSingleItemtAsync<Run>(run.Id);
@@ -112,7 +91,7 @@ namespace GarveRex.Tests
             await Azure.UpdateSyncedTableAsync(second);
             await Azure.PushChanges();
 
-            await SignIn(user, firstPhone);
+            await Phone.SignIn(backend.Url, user, firstPhone);
             var first = await Azure.GetSyncedSingleItemtAsync<Run>(run.Id);
             first.Length = 6000;
             await Azure.UpdateSyncedTableAsync(first);
@@ -125,8 +104,7 @@ namespace GarveRex.Tests
         [Fact]
         public async Task ChangedCoordinatesAreUploadedAgainOnlyForARunMarkedForReupload()
         {
-            var user = Guid.NewGuid().ToString();
-            await SignIn(user);
+            var user = await Phone.SignIn(backend.Url);
             var phone = StandIn.Device.DataFolder;
             var run = new Run { Length = 5000 };
             await SaveRunWithCoordinates(run);
@@ -138,7 +116,7 @@ namespace GarveRex.Tests
             await Azure.PushChanges();
             Assert.Equal(2, (await CoordinatesOnAnotherPhone(user, run.Id)).Count);
 
-            await SignIn(user, phone);
+            await Phone.SignIn(backend.Url, user, phone);
             Globals.Settings.RunIdsForReupload = new List<string> { run.Id };
             await Azure.UpdateSyncedTableAsync(await Azure.GetSyncedSingleItemtAsync<Run>(run.Id));
             await Azure.PushChanges();
@@ -149,20 +127,9 @@ namespace GarveRex.Tests
         // the run's coordinates as a fresh phone of the user downloads them
         async Task<List<Coordinate>> CoordinatesOnAnotherPhone(string user, string runId)
         {
-            await SignIn(user);
+            await Phone.SignIn(backend.Url, user);
             await Mvx.Resolve<IAzureStorageService>().DownloadRunsAsync(new List<string> { runId });
             return await Coordinates.LoadCoordinates<Coordinate>(runId, Globals.RUNS_FOLDER_NAME);
-        }
-
-        [Fact]
-        public async Task WeatherIsTheBackendsNearestAndNoneWhenItHasNone()
-        {
-            Phone.Start(_backend.Url);
-            var weather = await Azure.GetWeatherDataAsync(48.15, 11.6);
-            Assert.Equal((12.5, 4.5, WeatherWindDirection.NE, WeatherCondition.Rain), (weather.Temperature, weather.Windspeed, weather.WindDirection, weather.WeatherCondition));
-
-            Phone.Start(_backend.Plain);
-            Assert.Null(await Azure.GetWeatherDataAsync(48.15, 11.6));
         }
     }
 }

@@ -13,9 +13,7 @@ namespace Android.Bluetooth
     public enum ProfileState
     {
         Disconnected = 0,
-        Connecting = 1,
         Connected = 2,
-        Disconnecting = 3
     }
 
     public enum GattStatus

@@ -50,25 +50,6 @@ namespace StandIn.Droid
             }
         }
 
-        // Another monitor comes in range (the default one, "HRM Strap", is there from the start).
-        public static void AddMonitor(string name, string address)
-        {
-            var device = new BluetoothDevice(name, address);
-            lock (_lock)
-            {
-                _monitors.Add(device);
-            }
-            BluetoothAdapter.Instance.Advertise(device);
-        }
-
-        public static void ClearMonitors()
-        {
-            lock (_lock)
-            {
-                _monitors.Clear();
-            }
-        }
-
         // A Heart Rate Measurement (0x2A37) notification: flags, then the value in 8 bits, or 16 bits above 255.
         public static void HeartRate(int bpm)
         {

@@ -21,8 +21,6 @@ namespace Xamarin.Facebook
 
         public string Token { get; }
 
-        public string UserId => "fb-user-" + Name;
-
         internal string Name { get; }
 
         public static AccessToken CurrentAccessToken

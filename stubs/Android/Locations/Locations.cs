@@ -31,15 +31,11 @@ namespace Android.Locations
             set => _altitude = value;
         }
 
-        public bool HasAltitude => _altitude.HasValue;
-
         public float Accuracy
         {
             get => _accuracy ?? 0;
             set => _accuracy = value;
         }
-
-        public bool HasAccuracy => _accuracy.HasValue;
 
         public float Speed
         {
@@ -47,15 +43,11 @@ namespace Android.Locations
             set => _speed = value;
         }
 
-        public bool HasSpeed => _speed.HasValue;
-
         public float Bearing
         {
             get => _bearing ?? 0;
             set => _bearing = value;
         }
-
-        public bool HasBearing => _bearing.HasValue;
 
         // Milliseconds since 1970 (UTC).
         public long Time { get; set; }
@@ -64,8 +56,6 @@ namespace Android.Locations
     public enum Availability
     {
         OutOfService = 0,
-        TemporarilyUnavailable = 1,
-        Available = 2
     }
 
     public interface ILocationListener : IJavaObject
@@ -95,7 +85,5 @@ namespace Android.Locations
         {
             Sensors.RemoveLocationListener(listener);
         }
-
-        public Location GetLastKnownLocation(string provider) => Sensors.LastLocation;
     }
 }

@@ -21,8 +21,5 @@ namespace Plugin.CurrentActivity
     // The activity in front, as the app's own lifecycle callbacks set it.
     public class CrossCurrentActivity
     {
-        public static CrossCurrentActivity Current { get; } = new CrossCurrentActivity();
-
-        public Activity Activity { get; set; }
     }
 }

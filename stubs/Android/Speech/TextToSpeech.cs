@@ -8,7 +8,6 @@ namespace Android.Speech.Tts
 {
     public enum OperationResult
     {
-        Error = -1,
         Success = 0
     }
 
@@ -18,14 +17,6 @@ namespace Android.Speech.Tts
         Add = 1
     }
 
-    public enum LanguageAvailableResult
-    {
-        NotSupported = -2,
-        MissingData = -1,
-        Available = 0,
-        CountryAvailable = 1
-    }
-
     public class TextToSpeech : Java.Lang.Object
     {
         public TextToSpeech(Context context, IOnInitListener listener)
@@ -33,15 +24,11 @@ namespace Android.Speech.Tts
             MainLoop.Post(() => listener?.OnInit(OperationResult.Success));
         }
 
-        public bool IsSpeaking => false;
-
         public OperationResult Speak(string text, QueueMode queueMode, Bundle @params, string utteranceId)
         {
             Device.Log("Speech", text);
             return OperationResult.Success;
         }
-
-        public LanguageAvailableResult SetLanguage(Java.Util.Locale loc) => LanguageAvailableResult.CountryAvailable;
 
         public OperationResult SetSpeechRate(float speechRate) => OperationResult.Success;
 

@@ -14,7 +14,6 @@ namespace StandIn.Droid
 {
     public enum ActivityState
     {
-        Initialized,
         Created,
         Started,
         Resumed,

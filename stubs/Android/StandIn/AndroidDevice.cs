@@ -39,8 +39,6 @@ namespace StandIn.Droid
         // The last dialog shown over the current activity.
         public static Dialog OpenDialog => Android.App.Dialog.Showing.LastOrDefault(d => d.Context == CurrentActivity || !(d.Context is Activity));
 
-        public static void Settle() => MainLoop.Settle();
-
         // The current screen: activity, views with ids, list items, menus, the open dialog, then the device log.
         public static string Screen()
         {

@@ -29,11 +29,7 @@ namespace StandIn.Droid
 
         public View View { get; private set; }
 
-        public Bundle Arguments { get; set; }
-
         public bool IsAdded => Host != null;
-
-        public Context Context => Host;
 
         public Resources Resources => Host.Resources;
 
@@ -151,7 +147,6 @@ namespace StandIn.Droid
     public abstract class FragmentManagerCore : Java.Lang.Object
     {
         readonly List<FragmentCore> _added = new List<FragmentCore>();
-        readonly Stack<List<(FragmentCore Fragment, bool Added)>> _backStack = new Stack<List<(FragmentCore, bool)>>();
 
         protected FragmentManagerCore(Activity host)
         {
@@ -210,83 +205,30 @@ namespace StandIn.Droid
         protected FragmentCore FindById(int id) => _added.LastOrDefault(f => f.Id == id);
 
         protected FragmentCore FindByTag(string tag) => _added.LastOrDefault(f => f.Tag == tag);
-
-        internal void Execute(List<(char Op, int ContainerId, FragmentCore Fragment, string Tag)> operations, bool addToBackStack)
-        {
-            var record = new List<(FragmentCore, bool)>();
-            foreach (var (op, containerId, fragment, tag) in operations)
-            {
-                if (op == 'r' || op == '-')
-                {
-                    var removed = op == '-' ? new[] { fragment } : _added.Where(f => f.ContainerId == containerId && containerId != 0).ToArray();
-                    foreach (var old in removed)
-                    {
-                        Remove(old);
-                        record.Add((old, false));
-                    }
-                }
-                if (op == 'r' || op == '+')
-                {
-                    Add(fragment, null, containerId, tag);
-                    record.Add((fragment, true));
-                }
-            }
-            if (addToBackStack)
-            {
-                _backStack.Push(record);
-            }
-        }
-
-        public bool PopBackStackImmediate()
-        {
-            if (_backStack.Count == 0)
-            {
-                return false;
-            }
-            var record = _backStack.Pop();
-            for (var i = record.Count - 1; i >= 0; i--)
-            {
-                var (fragment, added) = record[i];
-                if (added)
-                {
-                    Remove(fragment);
-                }
-                else
-                {
-                    Add(fragment, null, fragment.ContainerId, fragment.Tag);
-                }
-            }
-            return true;
-        }
     }
 
     public abstract class FragmentTransactionCore : Java.Lang.Object
     {
         readonly FragmentManagerCore _manager;
-        readonly List<(char, int, FragmentCore, string)> _operations = new List<(char, int, FragmentCore, string)>();
-        bool _addToBackStack;
+        readonly List<(int, FragmentCore, string)> _added = new List<(int, FragmentCore, string)>();
 
         protected FragmentTransactionCore(FragmentManagerCore manager)
         {
             _manager = manager;
         }
 
-        protected void Operation(char op, int containerId, FragmentCore fragment, string tag)
+        protected void Queue(int containerId, FragmentCore fragment, string tag)
         {
-            _operations.Add((op, containerId, fragment, tag));
-        }
-
-        protected void BackStack()
-        {
-            _addToBackStack = true;
+            _added.Add((containerId, fragment, tag));
         }
 
         public int Commit()
         {
-            _manager.Execute(_operations, _addToBackStack);
+            foreach (var (containerId, fragment, tag) in _added)
+            {
+                _manager.Add(fragment, null, containerId, tag);
+            }
             return 0;
         }
-
-        public int CommitAllowingStateLoss() => Commit();
     }
 }

@@ -173,21 +173,18 @@ namespace Com.Syncfusion.Charts.Enums
 {
     public enum DateTimeIntervalType
     {
-        Auto,
         Days,
         Months
     }
 
     public enum DateTimeDeltaType
     {
-        Auto,
         Days,
         Months
     }
 
     public enum EdgeLabelsDrawingMode
     {
-        Center,
         Shift
     }
 

@@ -29,8 +29,6 @@ namespace StandIn
             }
         }
 
-        public static bool IsRunning => _thread != null;
-
         public static bool IsMainThread => _thread == null || Thread.CurrentThread == _thread;
 
         // Makes the calling thread the UI thread, with a synchronization context that posts to it.

@@ -12,8 +12,6 @@ namespace Xamarin
         public enum Severity
         {
             Warning,
-            Error,
-            Critical
         }
 
         public static void Report(Exception exception = null, Severity warningLevel = Severity.Warning)

@@ -22,11 +22,6 @@ namespace MvvmCross.Platform
             MvxSimpleIoCContainer.Instance.RegisterType(constructor);
         }
 
-        public static void RegisterType<TInterface, TType>() where TInterface : class where TType : class, TInterface
-        {
-            MvxSimpleIoCContainer.Instance.RegisterType(typeof(TInterface), typeof(TType));
-        }
-
         public static void ConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface
         {
             MvxSimpleIoCContainer.Instance.RegisterSingleton((TInterface)IocConstruct(typeof(TType)));
@@ -43,11 +38,6 @@ namespace MvvmCross.Platform
             var found = MvxSimpleIoCContainer.Instance.TryResolve(typeof(T), out value);
             resolved = (T)value;
             return found;
-        }
-
-        public static bool CanResolve<T>() where T : class
-        {
-            return MvxSimpleIoCContainer.Instance.CanResolve(typeof(T));
         }
 
         public static T IocConstruct<T>() where T : class

@@ -39,11 +39,6 @@ namespace MvvmCross.Platform.IoC
             Register(typeof(TInterface), () => constructor());
         }
 
-        public void RegisterType(Type interfaceType, Type type)
-        {
-            Register(interfaceType, () => IocConstruct(type));
-        }
-
         public bool CanResolve(Type type)
         {
             lock (_lock)

@@ -48,11 +48,7 @@ namespace Android.App
 
         public Intent Intent { get; set; }
 
-        public Application Application => (Application)Application.Context;
-
         public bool IsFinishing { get; internal set; }
-
-        public bool IsDestroyed => State == ActivityState.Destroyed;
 
         public string Title
         {
@@ -63,8 +59,6 @@ namespace Android.App
                 OnTitleChanged(new Java.Lang.String(value), Graphics.Color.Black);
             }
         }
-
-        public ICharSequence TitleFormatted => new Java.Lang.String(_title);
 
         public FragmentManager FragmentManager => _fragmentManager ?? (_fragmentManager = new FragmentManager(this));
 
@@ -107,27 +101,6 @@ namespace Android.App
         public override void StartActivity(Intent intent)
         {
             Activities.Start(intent, this, -1);
-        }
-
-        public void StartActivityForResult(Intent intent, int requestCode)
-        {
-            Activities.Start(intent, this, requestCode);
-        }
-
-        public void StartActivityForResult(Type activityType, int requestCode)
-        {
-            StartActivityForResult(new Intent(this, activityType), requestCode);
-        }
-
-        public void SetResult(Result resultCode)
-        {
-            ResultCode = resultCode;
-        }
-
-        public void SetResult(Result resultCode, Intent data)
-        {
-            ResultCode = resultCode;
-            ResultData = data;
         }
 
         public virtual void Finish()
@@ -200,10 +173,7 @@ namespace Android.App
 
         public virtual void OnBackPressed()
         {
-            if (!FragmentManager.PopBackStackImmediate())
-            {
-                Finish();
-            }
+            Finish();
         }
 
         public virtual void OnConfigurationChanged(Configuration newConfig)
@@ -328,8 +298,6 @@ namespace Android.App
     public enum Result
     {
         Canceled = 0,
-        Ok = -1,
-        FirstUser = 1
     }
 
     public class ActivityManager : Java.Lang.Object

@@ -53,15 +53,7 @@ namespace Android.App
             ContentView.AddView(view);
         }
 
-        public void SetContentView(int layoutResID)
-        {
-            ContentView.RemoveAllViews();
-            new LayoutInflater(Context).Inflate(layoutResID, ContentView, true);
-        }
-
         public View FindViewById(int id) => ContentView.FindViewById(id);
-
-        public T FindViewById<T>(int id) where T : View => ContentView.FindViewById<T>(id);
 
         public void SetOnKeyListener(IDialogInterfaceOnKeyListener listener)
         {
@@ -248,18 +240,6 @@ namespace Android.App
                 return this;
             }
 
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                Dialog.SetButton(DialogButtonType.Neutral, text, handler);
-                return this;
-            }
-
-            public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler)
-            {
-                Dialog.SetItems(items, -1, false, handler);
-                return this;
-            }
-
             public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler)
             {
                 Dialog.SetItems(items, checkedItem, true, handler);
@@ -279,12 +259,6 @@ namespace Android.App
             }
 
             public AlertDialog Create() => Dialog;
-
-            public AlertDialog Show()
-            {
-                Dialog.Show();
-                return Dialog;
-            }
         }
     }
 

@@ -30,28 +30,15 @@ namespace Android.App
         {
             StandIn.Device.Log("Notification", notification.ToString());
         }
-
-        public void StopForeground(bool removeNotification)
-        {
-        }
-
-        public void StopSelf()
-        {
-            StandIn.Droid.Services.StopSelf(this);
-        }
     }
 
     public enum StartCommandFlags
     {
-        Redelivery = 1,
-        Retry = 2
     }
 
     public enum StartCommandResult
     {
-        NotSticky = 2,
         Sticky = 1,
-        RedeliverIntent = 3
     }
 
     public class Notification : Java.Lang.Object
@@ -107,6 +94,5 @@ namespace Android.App
     public enum PendingIntentFlags
     {
         CancelCurrent = 0x10000000,
-        UpdateCurrent = 0x8000000
     }
 }

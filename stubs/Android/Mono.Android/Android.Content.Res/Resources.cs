@@ -15,19 +15,13 @@ namespace Android.Content.Res
 
         public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics();
 
-        public Configuration Configuration { get; } = new Configuration();
-
         public string GetString(int id) => AppResources.Value(id);
-
-        public string[] GetStringArray(int id) => AppResources.Array(AppResources.Name(id));
 
         public Color GetColor(int id) => Color.ParseColor(AppResources.Value(id));
 
         public float GetDimension(int id) => AppResources.Dimension(AppResources.Value(id), DisplayMetrics.Density);
 
         public int GetDimensionPixelOffset(int id) => (int)GetDimension(id);
-
-        public int GetDimensionPixelSize(int id) => (int)Math.Round(GetDimension(id));
 
         public Drawable GetDrawable(int id) => new Drawable(id);
 

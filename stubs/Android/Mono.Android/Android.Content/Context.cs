@@ -23,8 +23,6 @@ namespace Android.Content
 
         public virtual string PackageName => AppResources.PackageName;
 
-        public virtual Java.IO.File FilesDir => AppFolder("files");
-
         public virtual Java.IO.File CacheDir => AppFolder("cache");
 
         static Java.IO.File AppFolder(string name)
@@ -35,8 +33,6 @@ namespace Android.Content
         }
 
         public virtual Java.Lang.Object GetSystemService(string name) => SystemServices.Get(name, this);
-
-        public string GetString(int resId) => Resources.GetString(resId);
 
         public virtual void StartActivity(Intent intent)
         {

@@ -38,6 +38,5 @@ namespace Android.Content
     {
         Positive = -1,
         Negative = -2,
-        Neutral = -3
     }
 }

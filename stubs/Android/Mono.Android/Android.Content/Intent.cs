@@ -16,11 +16,9 @@ namespace Android.Content
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
-        public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraStream = "android.intent.extra.STREAM";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
-        public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
 
@@ -101,14 +99,6 @@ namespace Android.Content
             return this;
         }
 
-        public Intent PutExtras(Bundle extras)
-        {
-            Bundle.PutAll(extras);
-            return this;
-        }
-
-        public bool HasExtra(string name) => Extras != null && Extras.ContainsKey(name);
-
         public string GetStringExtra(string name) => Extras?.GetString(name);
 
         public static Intent CreateChooser(Intent target, string title)
@@ -143,11 +133,9 @@ namespace Android.Content
     public enum ActivityFlags
     {
         GrantReadUriPermission = 0x1,
-        NoHistory = 0x40000000,
         SingleTop = 0x20000000,
         NewTask = 0x10000000,
         ClearTop = 0x4000000,
-        ReorderToFront = 0x20000,
         ClearTask = 0x8000
     }
 }

@@ -23,17 +23,8 @@ namespace Android.Graphics
             _argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff);
         }
 
-        public byte A => (byte)(_argb >> 24);
-        public byte R => (byte)(_argb >> 16);
-        public byte G => (byte)(_argb >> 8);
-        public byte B => (byte)_argb;
-
-        public int ToArgb() => _argb;
-
         public static Color Transparent => new Color(0);
         public static Color Black => new Color(unchecked((int)0xff000000));
-        public static Color White => new Color(unchecked((int)0xffffffff));
-
         // "#RGB", "#ARGB", "#RRGGBB" or "#AARRGGBB".
         public static Color ParseColor(string colorString)
         {

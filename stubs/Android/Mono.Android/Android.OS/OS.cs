@@ -13,33 +13,15 @@ namespace Android.OS
     {
         readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
-        public bool ContainsKey(string key) => _values.ContainsKey(key);
-
         public ICollection<string> KeySet() => _values.Keys;
 
         public object Get(string key) => _values.TryGetValue(key, out var value) ? value : null;
-
-        public void PutAll(Bundle bundle)
-        {
-            foreach (var pair in bundle._values)
-            {
-                _values[pair.Key] = pair.Value;
-            }
-        }
 
         T Get<T>(string key, T defaultValue) => _values.TryGetValue(key, out var value) && value is T t ? t : defaultValue;
 
         public void PutString(string key, string value) => _values[key] = value;
 
         public string GetString(string key) => Get<string>(key, null);
-
-        public void PutInt(string key, int value) => _values[key] = value;
-
-        public int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-
-        public void PutBoolean(string key, bool value) => _values[key] = value;
-
-        public bool GetBoolean(string key, bool defaultValue = false) => Get(key, defaultValue);
 
         public void PutParcelable(string key, IParcelable value) => _values[key] = value;
 
@@ -65,19 +47,6 @@ namespace Android.OS
         public static class VERSION
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.NMr1;
-        }
-    }
-
-    public class Handler : Java.Lang.Object
-    {
-        public Handler()
-        {
-        }
-
-        public bool Post(Action action)
-        {
-            StandIn.MainLoop.Post(action);
-            return true;
         }
     }
 

@@ -69,10 +69,6 @@ namespace Android.Preferences
 
         protected int GetPersistedInt(int defaultReturnValue) => ShouldPersist() ? SharedPreferences.GetInt(Key, defaultReturnValue) : defaultReturnValue;
 
-        protected bool PersistFloat(float value) => ShouldPersist() && SharedPreferences.Edit().PutFloat(Key, value).Commit();
-
-        protected float GetPersistedFloat(float defaultReturnValue) => ShouldPersist() ? SharedPreferences.GetFloat(Key, defaultReturnValue) : defaultReturnValue;
-
         protected bool PersistBoolean(bool value) => ShouldPersist() && (value == GetPersistedBoolean(!value) || SharedPreferences.Edit().PutBoolean(Key, value).Commit());
 
         protected bool GetPersistedBoolean(bool defaultReturnValue) => ShouldPersist() ? SharedPreferences.GetBoolean(Key, defaultReturnValue) : defaultReturnValue;
@@ -208,17 +204,5 @@ namespace Android.Preferences
         public CheckBoxPreference(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
-    }
-
-    public class SwitchPreference : TwoStatePreference
-    {
-        public SwitchPreference(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
-    public static class PreferenceManager
-    {
-        public static ISharedPreferences GetDefaultSharedPreferences(Context context) => Content.SharedPreferences.Default;
     }
 }

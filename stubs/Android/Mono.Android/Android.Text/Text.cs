@@ -45,7 +45,6 @@ namespace Android.Text
     [Flags]
     public enum InputTypes
     {
-        ClassText = 1,
         ClassNumber = 2,
         NumberFlagDecimal = 0x2000
     }

@@ -4,8 +4,6 @@ namespace Android.Util
     public enum ComplexUnitType
     {
         Px = 0,
-        Dip = 1,
-        Sp = 2
     }
 
     public class DisplayMetrics : Java.Lang.Object
@@ -13,8 +11,6 @@ namespace Android.Util
         public float Density { get; set; } = 2f;
 
         public int WidthPixels { get; set; } = 720;
-
-        public int HeightPixels { get; set; } = 1280;
     }
 
     // The attributes of one XML element, keyed by their prefixed name ("android:text", "local:MvxBind").

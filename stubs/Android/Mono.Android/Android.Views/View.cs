@@ -12,8 +12,6 @@ namespace Android.Views
     {
         static readonly IReadOnlyDictionary<string, string> NoAttributes = new Dictionary<string, string>();
 
-        IOnClickListener _clickListener;
-
         public View(Context context)
         {
             Context = context;
@@ -59,19 +57,13 @@ namespace Android.Views
 
         public event EventHandler<LongClickEventArgs> LongClick;
 
-        public void SetOnClickListener(IOnClickListener listener)
-        {
-            _clickListener = listener;
-        }
-
         public virtual bool PerformClick()
         {
-            if (Click == null && _clickListener == null)
+            if (Click == null)
             {
                 return false;
             }
             Click?.Invoke(this, EventArgs.Empty);
-            _clickListener?.OnClick(this);
             return true;
         }
 
@@ -120,8 +112,6 @@ namespace Android.Views
         public int MeasuredHeight { get; private set; }
 
         public int Width => MeasuredWidth;
-
-        public int Height => MeasuredHeight;
 
         public int Bottom => MeasuredHeight;
 

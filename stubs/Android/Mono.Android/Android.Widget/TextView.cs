@@ -44,12 +44,6 @@ namespace Android.Widget
             }
         }
 
-        public ICharSequence TextFormatted
-        {
-            get { return new Java.Lang.String(Text); }
-            set { Text = value?.ToString(); }
-        }
-
         public string Hint { get; set; }
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
@@ -116,9 +110,7 @@ namespace Android.Widget
 
         public enum BufferType
         {
-            Normal = 0,
             Spannable = 1,
-            Editable = 2
         }
     }
 
@@ -220,17 +212,6 @@ namespace Android.Widget
         }
 
         public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
-    public class Switch : CompoundButton
-    {
-        public Switch(Context context) : base(context)
-        {
-        }
-
-        public Switch(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
     }

@@ -158,11 +158,6 @@ namespace Android.Widget
             Drawable = drawable;
         }
 
-        public void SetImageBitmap(Bitmap bitmap)
-        {
-            Drawable = null;
-        }
-
         internal override void ApplyAttributes(IReadOnlyDictionary<string, string> attributes)
         {
             base.ApplyAttributes(attributes);
@@ -327,8 +322,6 @@ namespace Android.Widget
 
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
 
-        public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context.GetString(resId));
-
         public void Show()
         {
             StandIn.Device.Log("Toast", _text);
@@ -338,6 +331,5 @@ namespace Android.Widget
     public enum ToastLength
     {
         Short = 0,
-        Long = 1
     }
 }

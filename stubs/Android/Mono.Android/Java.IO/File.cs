@@ -16,8 +16,6 @@ namespace Java.IO
 
         public string AbsolutePath { get; }
 
-        public bool Exists() => System.IO.File.Exists(AbsolutePath) || Directory.Exists(AbsolutePath);
-
         public bool Mkdirs()
         {
             if (Directory.Exists(AbsolutePath))

@@ -43,7 +43,6 @@ namespace Java.Lang
         public static explicit operator float(Object o) => System.Convert.ToSingle(Unbox(o), CultureInfo.InvariantCulture);
         public static explicit operator double(Object o) => System.Convert.ToDouble(Unbox(o), CultureInfo.InvariantCulture);
         public static explicit operator bool(Object o) => System.Convert.ToBoolean(Unbox(o), CultureInfo.InvariantCulture);
-        public static explicit operator string(Object o) => o?.ToString();
     }
 
     public interface ICharSequence

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Android.App;
 using Android.OS;
+using Android.Support.V7.App;
 using Android.Views;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Binding.Droid.BindingContext;
@@ -88,7 +89,9 @@ namespace MvvmCross.Droid.Views
         }
     }
 
-    public class MvxActivity : Activity, IMvxAndroidView
+    // The view plumbing of every MvvmCross activity; an AppCompatActivity here, so that MvxAppCompatActivity and
+    // MvxFragmentActivity share it.
+    public class MvxActivity : AppCompatActivity, IMvxAndroidView
     {
         protected MvxActivity()
         {

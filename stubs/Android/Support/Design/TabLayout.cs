@@ -77,12 +77,6 @@ namespace Android.Support.Design.Widget
                 return this;
             }
 
-            public Tab SetIcon(Drawable icon)
-            {
-                Icon = icon;
-                return this;
-            }
-
             public void Select()
             {
                 _parent.Select(Position);

@@ -1,5 +1,6 @@
 // Stand-in for the support library's DialogFragment: a fragment that shows the dialog OnCreateDialog makes (with the
-// view OnCreateView returns, if any) while it is started, and goes when the dialog is dismissed.
+// view OnCreateView returns, if any) while it is started, and goes when the dialog is dismissed; without ShowsDialog,
+// a plain fragment.
 using System;
 using Android.App;
 using Android.OS;
@@ -13,6 +14,8 @@ namespace Android.Support.V4.App
         public Dialog Dialog { get; private set; }
 
         public bool Cancelable { get; set; } = true;
+
+        public bool ShowsDialog { get; set; } = true;
 
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
 
@@ -34,6 +37,11 @@ namespace Android.Support.V4.App
 
         internal override void CreateView()
         {
+            if (!ShowsDialog)
+            {
+                base.CreateView();
+                return;
+            }
             Dialog = OnCreateDialog(null);
             Dialog.DismissEvent += (sender, e) => Dismiss();
             base.CreateView();
@@ -46,20 +54,20 @@ namespace Android.Support.V4.App
         public override void OnStart()
         {
             base.OnStart();
-            Dialog.SetCancelable(Cancelable);
-            Dialog.Show();
+            Dialog?.SetCancelable(Cancelable);
+            Dialog?.Show();
         }
 
         public override void OnStop()
         {
-            Dialog.Hide();
+            Dialog?.Hide();
             base.OnStop();
         }
 
         internal override void DestroyView()
         {
             _dismissing = true;
-            Dialog.Dismiss();
+            Dialog?.Dismiss();
             _dismissing = false;
             base.DestroyView();
         }

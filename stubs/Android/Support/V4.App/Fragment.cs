@@ -11,8 +11,6 @@ namespace Android.Support.V4.App
     {
         public FragmentActivity Activity => Host as FragmentActivity;
 
-        public FragmentManager FragmentManager => Activity?.SupportFragmentManager;
-
         // The fragment class by its Java name ("garverex.droid.views.fragments.SplitFragment") or C# name.
         public static Fragment Instantiate(Context context, string fname)
         {
@@ -25,8 +23,6 @@ namespace Android.Support.V4.App
         internal FragmentManager(Activity host) : base(host)
         {
         }
-
-        public Fragment FindFragmentById(int id) => FindById(id) as Fragment;
 
         public Fragment FindFragmentByTag(string tag) => FindByTag(tag) as Fragment;
 
@@ -41,31 +37,13 @@ namespace Android.Support.V4.App
 
         public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag = null)
         {
-            Operation('+', containerViewId, fragment, tag);
+            Queue(containerViewId, fragment, tag);
             return this;
         }
 
         public FragmentTransaction Add(Fragment fragment, string tag)
         {
-            Operation('+', 0, fragment, tag);
-            return this;
-        }
-
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag = null)
-        {
-            Operation('r', containerViewId, fragment, tag);
-            return this;
-        }
-
-        public FragmentTransaction Remove(Fragment fragment)
-        {
-            Operation('-', 0, fragment, null);
-            return this;
-        }
-
-        public FragmentTransaction AddToBackStack(string name)
-        {
-            BackStack();
+            Queue(0, fragment, tag);
             return this;
         }
     }
@@ -80,14 +58,6 @@ namespace Android.Support.V4.App
         {
             base.MoveFragments(state);
             _supportFragmentManager?.Move(state);
-        }
-
-        public override void OnBackPressed()
-        {
-            if (!SupportFragmentManager.PopBackStackImmediate())
-            {
-                base.OnBackPressed();
-            }
         }
     }
 }

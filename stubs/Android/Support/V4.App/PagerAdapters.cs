@@ -5,30 +5,6 @@ using Android.Views;
 
 namespace Android.Support.V4.App
 {
-    public abstract class FragmentStatePagerAdapter : PagerAdapter
-    {
-        readonly FragmentManager _fragmentManager;
-
-        protected FragmentStatePagerAdapter(FragmentManager fm)
-        {
-            _fragmentManager = fm;
-        }
-
-        public abstract Fragment GetItem(int position);
-
-        public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
-        {
-            var fragment = GetItem(position);
-            _fragmentManager.BeginTransaction().Add(container.Id, fragment).Commit();
-            return fragment;
-        }
-
-        public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
-        {
-            _fragmentManager.BeginTransaction().Remove((Fragment)@object).Commit();
-        }
-    }
-
     public abstract class FragmentPagerAdapter : PagerAdapter
     {
         readonly FragmentManager _fragmentManager;

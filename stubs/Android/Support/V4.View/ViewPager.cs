@@ -151,11 +151,6 @@ namespace Android.Support.V4.View
         public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
         {
         }
-
-        public virtual void NotifyDataSetChanged()
-        {
-            Pager?.Populate();
-        }
     }
 
     public class ActionProvider : Java.Lang.Object

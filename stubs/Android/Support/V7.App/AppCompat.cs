@@ -176,19 +176,13 @@ namespace Android.Support.V7.App
 
             public new Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => (Builder)base.SetNegativeButton(text, handler);
 
-            public new Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => (Builder)base.SetNeutralButton(text, handler);
-
-            public new Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) => (Builder)base.SetItems(items, handler);
-
-            public new Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler) => (Builder)base.SetSingleChoiceItems(items, checkedItem, handler);
-
             public new Builder SetView(View view) => (Builder)base.SetView(view);
 
             public new Builder SetCancelable(bool cancelable) => (Builder)base.SetCancelable(cancelable);
 
             public new AlertDialog Create() => (AlertDialog)Dialog;
 
-            public new AlertDialog Show()
+            public AlertDialog Show()
             {
                 Dialog.Show();
                 return (AlertDialog)Dialog;

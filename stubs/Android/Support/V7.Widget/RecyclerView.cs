@@ -41,8 +41,6 @@ namespace Android.Support.V7.Widget
             Refresh();
         }
 
-        public LayoutManager GetLayoutManager() => _layoutManager;
-
         public void SetLayoutManager(LayoutManager layout)
         {
             _layoutManager = layout;
@@ -109,20 +107,6 @@ namespace Android.Support.V7.Widget
             }
 
             public void NotifyDataSetChanged() => Changed?.Invoke();
-
-            public void NotifyItemChanged(int position) => Changed?.Invoke();
-
-            public void NotifyItemInserted(int position) => Changed?.Invoke();
-
-            public void NotifyItemRemoved(int position) => Changed?.Invoke();
-
-            public void NotifyItemMoved(int fromPosition, int toPosition) => Changed?.Invoke();
-
-            public void NotifyItemRangeChanged(int positionStart, int itemCount) => Changed?.Invoke();
-
-            public void NotifyItemRangeInserted(int positionStart, int itemCount) => Changed?.Invoke();
-
-            public void NotifyItemRangeRemoved(int positionStart, int itemCount) => Changed?.Invoke();
         }
 
         public abstract class ViewHolder : Java.Lang.Object

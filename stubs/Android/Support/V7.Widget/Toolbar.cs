@@ -112,17 +112,6 @@ namespace Android.Support.V7.Widget
         }
     }
 
-    public class SwitchCompat : CompoundButton
-    {
-        public SwitchCompat(Context context) : base(context)
-        {
-        }
-
-        public SwitchCompat(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
     public class ShareActionProvider : V4.View.ActionProvider
     {
         Intent _shareIntent;

@@ -4,8 +4,7 @@ using Newtonsoft.Json;
 namespace GarveRex.Portable.Converter.Json
 {
     /// <summary>
-    /// Reads a boolean that the server may send as null, as text, as a number or malformed: anything that is not
-    /// a clear true reads as false. Writes a plain boolean.
+    /// Reads a boolean that the server may send as null: null reads as false. Writes a plain boolean.
     /// </summary>
     public class JsonNullToBooleanConverter : JsonConverter
     {
@@ -16,19 +15,7 @@ namespace GarveRex.Portable.Converter.Json
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            bool result;
-            switch (reader.TokenType)
-            {
-                case JsonToken.Boolean:
-                    return (bool)reader.Value;
-                case JsonToken.String:
-                    return bool.TryParse((string)reader.Value, out result) && result;
-                case JsonToken.Integer:
-                    return Convert.ToInt64(reader.Value) != 0;
-                default:
-                    reader.Skip();
-                    return false;
-            }
+            return reader.TokenType == JsonToken.Boolean && (bool)reader.Value;
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
