@@ -179,6 +179,7 @@ namespace GarveRex.Droid.Services
             {
                 var device = filteredDevices.Dequeue();
                 _device = device;
+                _bluetoothGatt?.Close();
                 _bluetoothGatt = _device.ConnectGatt(Application.Context, false, new GattCallback());
                 break;
             }
@@ -253,6 +254,7 @@ namespace GarveRex.Droid.Services
                 if (!useDefault || device.Address == hrmDeviceId)
                 {
                     _device = device;
+                    _bluetoothGatt?.Close();
                     _bluetoothGatt = _device.ConnectGatt(Application.Context, false, new GattCallback());
                     break;
                 }

@@ -27,6 +27,12 @@ namespace GarveRex.Droid.Services
                 foreach (var speak in _waitingForEngine)
                     speak();
             }
+            else
+            {
+                // the next request starts the engine again
+                _engine?.Shutdown();
+                _engine = null;
+            }
             _waitingForEngine.Clear();
         }
 

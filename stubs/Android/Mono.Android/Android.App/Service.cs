@@ -39,6 +39,7 @@ namespace Android.App
     public enum StartCommandResult
     {
         Sticky = 1,
+        NotSticky = 2,
     }
 
     public class Notification : Java.Lang.Object

@@ -68,7 +68,7 @@ namespace GarveRex.Droid.Views
 			}
 		}
 
-		private void HandleIntent() {
+		private async void HandleIntent() {
 			string action = Intent.Action;
 			string gpxText = string.Empty;
 			Android.Net.Uri data = null;
@@ -93,6 +93,16 @@ namespace GarveRex.Droid.Views
 			if (data != null && data.Scheme == "file") {
 				try {
 					gpxText = System.IO.File.ReadAllText (data.Path);
+				} catch (Exception ex) {
+					Globals.FireLogExceptionEvent (ex);
+				}
+			}
+
+			if (data != null && (data.Scheme == "http" || data.Scheme == "https")) {
+				try {
+					using (var client = new System.Net.Http.HttpClient ()) {
+						gpxText = await client.GetStringAsync (data.ToString ());
+					}
 				} catch (Exception ex) {
 					Globals.FireLogExceptionEvent (ex);
 				}

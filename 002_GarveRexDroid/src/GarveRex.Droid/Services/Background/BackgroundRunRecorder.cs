@@ -12,6 +12,7 @@ namespace GarveRex.Droid.Services.Background
 	public class BackgroundRunRecorder : IBackgroundRunRecorder
     {
 		bool _isRunning = false;
+		Task _serviceTask = Task.FromResult(0);
         GarveRexServiceConnection _garveRexServiceConnection;
 
 		public bool IsRunning
@@ -41,9 +42,11 @@ namespace GarveRex.Droid.Services.Background
 		{
 			if (_isRunning)
 				return;
-			
-			var start_service = new Task(() =>
-{
+			_isRunning = true;
+
+			// the service's tasks run in the order they were asked for
+			_serviceTask = _serviceTask.ContinueWith(previous =>
+			{
 				Application.Context.StartService(new Intent(Application.Context, typeof(GarveRexService)));
 
 				_garveRexServiceConnection = new GarveRexServiceConnection(null);
@@ -54,24 +57,21 @@ namespace GarveRex.Droid.Services.Background
 
 				var locationServiceIntent = new Intent(Application.Context, typeof(GarveRexService));
 				Application.Context.BindService(locationServiceIntent, _garveRexServiceConnection, Bind.AutoCreate);
-				_isRunning = true;
 			});
-			start_service.Start();
 		}
 
 		public void StopBackgroundService()
 		{
 			if (!_isRunning)
 				return;
+			_isRunning = false;
 
-			var stop_service = new Task(() =>
+			_serviceTask = _serviceTask.ContinueWith(previous =>
 			{
 				var locationServiceIntent = new Intent(Application.Context, typeof(GarveRexService));
 				Application.Context.UnbindService(_garveRexServiceConnection);
 				Application.Context.StopService(locationServiceIntent);
-				_isRunning = false;
 			});
-			stop_service.Start();
 		}
     }
 }

@@ -31,25 +31,24 @@ namespace GarveRex.Droid.Services.Background
 		// Use start command here instead of inside Activity
 	  public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
 		{
-			var context = Mvx.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
-
 			MvxViewModelRequest request = MvxViewModelRequest.GetDefaultRequest(SingletonViewModelLocator.TrackingViewModel.GetType());
 
 			Intent viewModelIntent = Mvx.Resolve<IMvxAndroidViewModelRequestTranslator>().GetIntentFor(request);
 
 			PendingIntent pendingContentIntent = PendingIntent.GetActivity(
-				context.ApplicationContext, 1, viewModelIntent, PendingIntentFlags.CancelCurrent);
+				ApplicationContext, 1, viewModelIntent, PendingIntentFlags.CancelCurrent);
 
-			Notification.Builder builder = new Notification.Builder(context.ApplicationContext)
+			Notification.Builder builder = new Notification.Builder(ApplicationContext)
 				 .SetContentTitle("GarveRex")
-				 .SetSmallIcon(2130837769)
+				 .SetSmallIcon(Resource.Drawable.ic_notification)
 				 .SetContentText("GarveRex is tracking your run.")
 				 .SetTicker("Tracking in background.")
 				.SetContentIntent(pendingContentIntent);
 
 			StartForeground(64, builder.Build());
 
-			return Android.App.StartCommandResult.Sticky;
+			// the run lives in this process: a service the system started again after killing it has none to track
+			return Android.App.StartCommandResult.NotSticky;
 		}
 
         public RunRecorder RunRecorder { get; set; }

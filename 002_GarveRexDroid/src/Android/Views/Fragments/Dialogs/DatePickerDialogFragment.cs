@@ -16,19 +16,30 @@ namespace GarveRex.Droid.Views.Fragments
     {
         DateTime _date;
         PickerType _pickerType;
-        Context _context;
+
+        // the system makes the fragment again by this one after a rotation or a restore
+        public DatePickerDialogFragment()
+        {
+        }
 
         public DatePickerDialogFragment(Context context, DateTime date, PickerType pickerType)  
         {
-            _context = context;
             _date = date;
             _pickerType = pickerType;
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            // made again by the system: the view model that takes the date is gone
+            if (ViewModel == null)
+                Dismiss();
         }
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
             EnsureBindingContextSet(savedInstanceState);
-            var datePickerDialog = new DatePickerDialog(_context, DateSet, _date.Year, _date.Month - 1, _date.Day);
+            var datePickerDialog = new DatePickerDialog(Activity, DateSet, _date.Year, _date.Month - 1, _date.Day);
 
             datePickerDialog.SetTitle("enter date");
             datePickerDialog.DatePicker.MaxDate = Helpers.ToJavaDateMillis(DateTime.Today);

@@ -1,4 +1,5 @@
 using System;
+using Android.OS;
 using XamTimeDurationPicker.Droid.Dialogs;
 using XamTimeDurationPicker.Droid.Views;
 
@@ -9,10 +10,23 @@ namespace GarveRex.Droid.Views.Fragments
         private Action<TimeSpan> _onDurationSet;
         private long _defaultDuration;
 
+        // the system makes the fragment again by this one after a rotation or a restore
+        public DurationPickerDialogFragment()
+        {
+        }
+
         public DurationPickerDialogFragment(long defaultDuration, Action<TimeSpan> onDurationSetAction)
         {
             _defaultDuration = defaultDuration;
             _onDurationSet = onDurationSetAction;
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            // made again by the system: the action that takes the duration is gone
+            if (_onDurationSet == null)
+                Dismiss();
         }
 
         protected override long GetInitialDuration()

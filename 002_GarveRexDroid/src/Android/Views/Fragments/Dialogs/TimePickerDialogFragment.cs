@@ -15,23 +15,34 @@ namespace GarveRex.Droid.Views.Fragments
     public class TimePickerDialogFragment : MvxDialogFragment
     {
         TimeSpan _time;
-        Context _context;
 
         public LogRunViewModel LogRunViewModel
         {
             get { return (LogRunViewModel)this.ViewModel; }
         }
 
+        // the system makes the fragment again by this one after a rotation or a restore
+        public TimePickerDialogFragment()
+        {
+        }
+
         public TimePickerDialogFragment(Context context, TimeSpan time)
         {
-            _context = context;
             _time = time;
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            // made again by the system: the view model that takes the time is gone
+            if (ViewModel == null)
+                Dismiss();
         }
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
             EnsureBindingContextSet(savedInstanceState);
-            var timePickerDialog = new TimePickerDialog(_context, TimeSet, _time.Hours, _time.Minutes, DateFormat.Is24HourFormat(_context));
+            var timePickerDialog = new TimePickerDialog(Activity, TimeSet, _time.Hours, _time.Minutes, DateFormat.Is24HourFormat(Activity));
 
             timePickerDialog.SetTitle("enter start time");
             return timePickerDialog;

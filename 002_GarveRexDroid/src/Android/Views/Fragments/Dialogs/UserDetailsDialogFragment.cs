@@ -26,7 +26,7 @@ namespace GarveRex.Droid.Views.Fragments
             var bauhausFontFace = Typeface.CreateFromAsset(Application.Context.Assets, "Fonts/bauhaus.ttf");
             userDetailsTimeoutText.SetTypeface(bauhausFontFace, TypefaceStyle.Normal);
 
-            var builder = new AlertDialog.Builder(Activity, 2131558831);
+            var builder = new AlertDialog.Builder(Activity, Resource.Style.MyAlertDialogStyle);
             builder.SetView(view);
             builder.SetPositiveButton("SUBMIT", (s, e) =>
             {
