@@ -245,6 +245,14 @@ namespace StandIn.Droid
             _contextMenu = menu.Items.Count > 0 ? menu : null;
         }
 
+        // Activity.OpenContextMenu: the activity's context menu for the view, without menu info.
+        internal static void OpenContextMenu(Activity activity, View view)
+        {
+            var menu = new Menu(activity);
+            activity.OnCreateContextMenu(menu, view, null);
+            _contextMenu = menu.Items.Count > 0 ? menu : null;
+        }
+
         public static void Type(string name, string text)
         {
             var view = Target(name, null);

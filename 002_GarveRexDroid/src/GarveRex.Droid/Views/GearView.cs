@@ -1,6 +1,7 @@
 using Android.App;
 using Android.Views;
 using Android.Widget;
+using MvvmCross.Core.ViewModels;
 using MvvmCross.Droid.Support.V4;
 using MvvmCross.Droid.Support.V7.RecyclerView;
 using GarveRex.Droid.Views.Fragments;
@@ -13,6 +14,7 @@ namespace GarveRex.Droid.Views
 	public class GearView : MvxFragmentActivity
 	{
         const string addGearTag = "Add Edit Gear Dialog";
+        private Gear _contextMenuGear;
 
 	    public new GearViewModel ViewModel
 	    {
@@ -56,6 +58,12 @@ namespace GarveRex.Droid.Views
 
             var gearRecyclerView = FindViewById<MvxRecyclerView>(Resource.Id.gearRecyclerView);
             RegisterForContextMenu(gearRecyclerView);
+            // a recycler view gives its context menu no position: the long-pressed gear is kept for it
+            gearRecyclerView.ItemLongClick = new MvxCommand<Gear>(gear =>
+            {
+                _contextMenuGear = gear;
+                OpenContextMenu(gearRecyclerView);
+            });
         }
 
         public override void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo)
@@ -66,15 +74,13 @@ namespace GarveRex.Droid.Views
 
         public override bool OnContextItemSelected(IMenuItem item)
         {
-            var info = (AdapterView.AdapterContextMenuInfo)item.MenuInfo;
-            int listPosition = info.Position;
             var menuItemId = item.ItemId;
 
             switch (menuItemId)
             {
                 case Resource.Id.menu_delete:
                     {
-                        ViewModel.DeleteGear(ViewModel.GearItems[listPosition]);
+                        ViewModel.DeleteGear(_contextMenuGear);
                         return true;
                     }
             }

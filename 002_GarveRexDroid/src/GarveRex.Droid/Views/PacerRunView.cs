@@ -215,9 +215,9 @@ namespace GarveRex.Droid.Views
 				_mapPolylines.Add(_mapControl.AddPolyline(GeneratePiecewiseLinearCurve(CopyPositionList(segments[i]))));
 			}
 
-			if (count == segments.Count && count > 0)
+			if (count > 0)
 			{
-				var line = _mapPolylines.Last();
+				var line = _mapPolylines[count - 1];
 				var points = new List<LatLng>();
 				CopyPositionList(segments[count - 1]).ForEach(c => points.Add(new LatLng(c.Latitude, c.Longitude)));
 				line.Points = points;

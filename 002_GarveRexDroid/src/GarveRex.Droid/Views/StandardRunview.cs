@@ -253,9 +253,9 @@ namespace GarveRex.Droid.Views
                 }
             }
 
-            if (polylinesCount == pathSegs.Count && polylinesCount > 0)
+            if (polylinesCount > 0)
             {
-                var polyline = _mapPolylines.Last();
+                var polyline = _mapPolylines[polylinesCount - 1];
 
                 var points = new List<LatLng>();
                 CopyPositionList(pathSegs.ElementAt(polylinesCount - 1)).ForEach(c => points.Add(new LatLng(c.Latitude, c.Longitude)));

@@ -122,6 +122,11 @@ namespace Android.App
             view.HasContextMenu = true;
         }
 
+        public void OpenContextMenu(View view)
+        {
+            AndroidDevice.OpenContextMenu(this, view);
+        }
+
         public ActionMode StartActionMode(ActionMode.ICallback callback)
         {
             ActionMode?.Finish();

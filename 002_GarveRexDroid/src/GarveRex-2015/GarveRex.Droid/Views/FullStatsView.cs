@@ -396,6 +396,7 @@ namespace GarveRex.Droid.Views
 		{
 			ViewModel.LoadDataEvent -= LoadDataEvent;
 			ViewModel.GraphDataReadyEvent -= OnGraphDataReady;
+			ViewModel.SetupCompleted -= OnSetupCompleted;
 
 			base.OnDestroy();
 		}

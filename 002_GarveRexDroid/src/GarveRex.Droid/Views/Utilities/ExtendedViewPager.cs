@@ -19,6 +19,7 @@ namespace GarveRex.Droid.Views.Utilities
 
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
+            _maxHeight = 0;
             for (var i = 0; i < ChildCount; i++)
             {
                 var child = GetChildAt(i);

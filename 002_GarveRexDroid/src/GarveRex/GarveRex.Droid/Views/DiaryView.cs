@@ -52,6 +52,7 @@ namespace GarveRex.Droid.Views
         private GoogleMap _fastestDistancesMap;
         private MapUtility _fastestDistancesMapUtility;
         private bool _isFastestDistancesRegionSet;
+        private bool _isFastestDistancesMapLoaded;
         private PolylineOptions _fullDistancePolylineOptions;
         private Polyline _fastestDistancePolyline;
         private RadioGroup _fastestDistanceGroup1;
@@ -141,6 +142,7 @@ namespace GarveRex.Droid.Views
 
             var provider = MenuItemCompat.GetActionProvider(menu.FindItem(Resource.Id.diary_view_menu_share));
             _shareProvider = provider.JavaCast<ShareActionProvider>();
+            SetupSharing();
 
             return true;
         }
@@ -239,11 +241,12 @@ namespace GarveRex.Droid.Views
             if (ViewModel.Run.IsIntervalTrainingRun) CreateIntervalsTable();
 
             ViewModel.RunDataGeneratedEvent -= RunDataGenerated;
+            SetupSharing();
         }
 
         private void RenderFastestDistancesMap()
         {
-            if (_isFastestDistancesRegionSet || _mapBounds == null || _fastestDistancesMap == null) return;
+            if (_isFastestDistancesRegionSet || _mapBounds == null || !_isFastestDistancesMapLoaded) return;
 
             _fastestDistancesMap.MoveCamera(CameraUpdateFactory.NewLatLngBounds(_mapBounds, 25));
 
@@ -270,6 +273,7 @@ namespace GarveRex.Droid.Views
         private void FastestDistancesMapLoaded(object sender, MapEventArgs mapEventArgs)
         {
             _fastestDistancesMapUtility.MapLoadedEvent -= FastestDistancesMapLoaded;
+            _isFastestDistancesMapLoaded = true;
             RenderFastestDistancesMap();
         }
 
@@ -290,7 +294,7 @@ namespace GarveRex.Droid.Views
             var coordinates = ViewModel.FastestDistancesMapData[distance];
 
             // if no data - i.e. this fastest distance for whatever reason was not achieved
-            if (coordinates == null || coordinates.Count < 1) return;
+            if (coordinates == null || coordinates.Count < 1 || _fastestDistancesMap == null) return;
 
             // remove first
             if (_fastestDistancePolyline != null) _fastestDistancePolyline.Remove();
@@ -883,6 +887,7 @@ namespace GarveRex.Droid.Views
             {
                 SetupMap(_mapControl, 9);
                 _mapDataLoaded = true;
+                RenderFastestDistancesMap();
             }
         }
 
@@ -1209,7 +1214,7 @@ namespace GarveRex.Droid.Views
             string textMessage = $"{statusText} w #GarveRexApp http://app.example";
 
             // Image attachment.
-            if (ViewModel.ShowMap)
+            if (ViewModel.ShowMap && _shareMapPath != null)
             {
                 var cacheDir = new Java.IO.File(CacheDir, "images");
                 var file = new Java.IO.File(cacheDir, "tr_shared_map.png");
@@ -1243,6 +1248,7 @@ namespace GarveRex.Droid.Views
                 {
                     bitmap.Compress(Bitmap.CompressFormat.Png, 100, os);
                 }
+                SetupSharing();
             }
             catch (Exception exception)
             {

@@ -263,16 +263,16 @@ namespace GarveRex.Droid.Views
                 {
                     _mapPolylines.Add(_mapControl.AddPolyline(GeneratePiecewiseLinearCurve(CopyPositionList(path[j]))));
                 }
-                //Extending the last segment
-                if (i == path.Count && i > 0)
+                //Extending the last segment drawn before, which a new segment may have followed
+                if (i > 0)
                 {
-                    var lastSegment = _mapPolylines.Last();
+                    var lastSegment = _mapPolylines[i - 1];
                     var points = new List<LatLng>();
                     CopyPositionList(path[i - 1]).ForEach(c => points.Add(new LatLng(c.Latitude, c.Longitude)));
                     lastSegment.Points = points;
                 }
 
-                var p = path.SelectMany(l => l);
+                var p = path.ToList().SelectMany(CopyPositionList);
                 if (p.Any())
                 {
                     var builder = new LatLngBounds.Builder();
@@ -290,7 +290,7 @@ namespace GarveRex.Droid.Views
         {
             var shallowCopyOfPath = new List<Position>();
             var i = 0;
-            path.Where(c => c != null).ToList().ForEach(c => shallowCopyOfPath.Insert(i++, c));
+            path.ToList().Where(c => c != null).ToList().ForEach(c => shallowCopyOfPath.Insert(i++, c));
             return shallowCopyOfPath;
         }
 
