@@ -19,7 +19,7 @@ namespace GarveRex.Droid.Views.Fragments
             base.EnsureBindingContextSet(savedInstanceState);
             var view = this.BindingInflate(Resource.Layout.diaryselectgearfragment, null);
 
-            var builder = new AlertDialog.Builder(Activity, 2131558831);
+            var builder = new AlertDialog.Builder(Activity, Resource.Style.MyAlertDialogStyle);
             builder.SetView(view);
             builder.SetTitle("select gear used on your run");
             builder.SetPositiveButton("OK", (s, e) =>

@@ -26,7 +26,7 @@ namespace GarveRex.Droid.Views.Fragments
             var unitTextView = view.FindViewById<TextView>(Resource.Id.UnitText);
             unitTextView.Text = (Globals.Settings.UnitSetting == (int)GarveRex.Portable.Model.UnitSetting.Metric) ? "KM" : "MILE";
 
-            var builder = new AlertDialog.Builder(Activity, 2131558831);
+            var builder = new AlertDialog.Builder(Activity, Resource.Style.MyAlertDialogStyle);
 
             string goalPaceDescriptionShortened = new GarveRex.Portable.Converter.SecondsToHrMinSecConverter().Convert(PacerSetupViewModel.GoalTime, null, "short", null).ToString();
             builder.SetTitle($"Splits for {PacerSetupViewModel.GoalDistanceDescription} in {goalPaceDescriptionShortened}");
