@@ -40,6 +40,30 @@ namespace GarveRex.Tests
             Assert.True(new IntervalIntesity(0).ScaledIntensity(-1, 5, 9).IsMin);
         }
 
+        // two stretches of 10 m every 4 s, the first ending in a 35 m jump that the filter cuts: the interval of the
+        // second stretch starts 4 s earlier and keeps its length
+        [Fact]
+        public void AJumpCutAtAStretchsEndMovesTheLaterIntervalsWithoutShorteningThem()
+        {
+            var coordinates = new List<Coordinate>();
+            double latitude = 48;
+            for (int i = 0; i <= 62; i++)
+            {
+                latitude += i == 31 ? 0.000315 : i == 32 ? 0.01 : 0.00009;
+                coordinates.Add(new Coordinate { Order = i, Latitude = latitude, Longitude = 11, Delta = i == 0 || i == 32 ? 0 : 4 });
+            }
+            var first = new RunInterval { End = 60, Duration = 60 };
+            var second = new RunInterval { End = 240, Duration = 100 };
+            var run = new Run { Type = RunType.Interval, Coordinates = coordinates, RunIntervals = new List<RunInterval> { first, second } };
+            Assert.Equal(63, run.ComputedCoordinates.Count);
+
+            run.FilterCoordinates(3);
+
+            Assert.Equal(62, run.Coordinates.Count);
+            Assert.Equal((60.0, 60.0), (first.End, first.Duration));
+            Assert.Equal((236.0, 100.0), (second.End, second.Duration));
+        }
+
         [Fact]
         public async Task ASessionRunsATimeIntervalThenADistanceIntervalOnItsRecorder()
         {

@@ -50,6 +50,27 @@ namespace GarveRex.Tests
         }
 
         [Fact]
+        public async Task ReliablePaceIsSecondsAMetreAndWarnsAboveTheMaximalSpeed()
+        {
+            Phone.Start();
+            var recorder = new RunRecorder(null);
+            var warned = false;
+            recorder.MaximalSpeedWarningEvent += (s, e) => warned = true;
+            await recorder.StartRun();
+            const double step = 0.000036; // 4 m north, every 0.2 s: faster than a runner
+            for (int i = 0; i <= 10; i++)
+                Fix(48 + i * step);
+            Assert.InRange(recorder.ReliablePace, 0.04, 0.08);
+            Assert.True(warned);
+
+            // ten fixes with a GPS speed of 3 m/s: two thirds of the pace from it, one third from the fixes
+            for (int i = 11; i <= 20; i++)
+                Fix(48 + i * step, speed: 3);
+            Assert.InRange(recorder.ReliablePace, 0.333 * (2.0 / 3 + 0.04), 0.333 * (2.0 / 3 + 0.08));
+            recorder.removeTimersAndListeners();
+        }
+
+        [Fact]
         public async Task AutoStartWaitsForThreeFixesFasterThanWalkingOnOneHeading()
         {
             Phone.Start();
@@ -65,12 +86,11 @@ namespace GarveRex.Tests
             // fast, but turning east
             Fix(latitude += north);
             Fix(latitude, 11 + east);
-            Fix(latitude, 11 + 2 * east);
             Assert.False(started.Task.IsCompleted);
             Assert.False(recorder.isTracking);
 
             // fast and straight on
-            Fix(latitude, 11 + 3 * east);
+            Fix(latitude, 11 + 2 * east);
             Assert.True(await started.Task.WaitAsync(TimeSpan.FromSeconds(5)));
             Assert.True(recorder.isTracking);
             Assert.Equal(2 * 1.1, recorder.RunDistance, 1); // the two steps of the fixes that started it

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using GarveRex.Portable.Model;
 using Xunit;
@@ -47,6 +48,32 @@ namespace GarveRex.Tests
             Assert.Equal(50 * Step, run.DistanceForTimeSegment(400, 500), 0);
             Assert.Equal(150, run.HeartrateForTimeSegment(0, 400));
             Assert.Equal(170, run.HeartrateForTimeSegment(900, 1100));
+        }
+
+        // 20 fixes 10 m and 4 s apart, eastwards over the 180th meridian at 16.8 S
+        [Fact]
+        public void ARunOverTheDateLineIsAsLongAsItsSteps()
+        {
+            var run = new Run();
+            for (int i = 0; i < 20; i++)
+            {
+                double longitude = 179.999 + i * 10 / (111320 * Math.Cos(16.8 * Math.PI / 180));
+                run.AddCoordinate(new Coordinate { Order = i, Latitude = -16.8, Longitude = longitude > 180 ? longitude - 360 : longitude, Delta = i == 0 ? 0 : 4 });
+            }
+
+            Assert.InRange(run.Length, 189, 191);
+            Assert.InRange(run.ComputedCoordinates.Last().TotalDistance, 189, 191);
+            // the last fix before the meridian lies 10 m west of the first one after it
+            Assert.InRange(Coordinate.PointFromCoordinateAndReference(run.Coordinates[10], run.Coordinates[11]).X, -11, -9);
+        }
+
+        // the fastest stretch ends at a fix that stood still: the 10 m beyond the distance are cut at the moving fix's pace
+        [Fact]
+        public void TrimmingAtAStandingFixKeepsTheMovingFixsPace()
+        {
+            var moving = new Coordinate { Delta = 4, DistanceDelta = 10, TotalDistance = 100, TotalTime = 40 };
+            var standing = new Coordinate { Delta = 4, DistanceDelta = 0, TotalDistance = 200, TotalTime = 84 };
+            Assert.Equal(44, Coordinate.TrimUsingLinearInterpolation(100, moving, standing), 3);
         }
 
         [Fact]

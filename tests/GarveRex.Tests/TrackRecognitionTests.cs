@@ -60,6 +60,7 @@ namespace GarveRex.Tests
             Assert.Equal(run.Laps[0].Start + run.Laps[0].Length, run.Laps[1].Start, 3);
             Assert.Equal(1, run.Orientation);
             Assert.Equal(-1, Loop(200, 120, 30, 2.3, 6, -1).Orientation);
+            Assert.Equal(0, Loop(200, 120, 30, 0.01, 6).Orientation); // two fixes: no direction
         }
 
         [Fact]

@@ -47,7 +47,7 @@ namespace GarveRex.Portable.Model
             double metricFiveThreshold = 1000.0 * DistanceToNearestInteger (distance / 1000);
             double imperialFiveThreshold = (1609.344) * DistanceToNearestInteger (distance / (1609.344));
             double metricBaseThreshold = metricBaseUnit * DistanceToNearestInteger (distance / metricBaseUnit);
-            double feetBaseThreshold = feetBaseUnit * DistanceToNearestInteger (distance / metricBaseUnit);
+            double feetBaseThreshold = feetBaseUnit * DistanceToNearestInteger (distance * 10 / (3 * feetBaseUnit));
             if (distance <= 900 && imperialFiveThreshold > feetBaseThreshold && !useMetricAsDefault) {
                 return string.Format ("{0:0}ft", Math.Round (distance * 10 / (3 * feetBaseUnit)) * feetBaseUnit);
             }
@@ -181,7 +181,7 @@ namespace GarveRex.Portable.Model
             int hours, minutes;
             seconds = SecondsToHrsMinsSecs (seconds, out hours, out minutes);
             if (hours >= 1 && minutes > 0 ) {
-                return string.Format ("{0:d}:{1:d} hrs", hours, minutes);
+                return string.Format ("{0:d}:{1:d2} hrs", hours, minutes);
             }
             else if (hours > 1 && minutes == 0) {
                 return string.Format ("{0:d} hrs", hours);
@@ -190,7 +190,7 @@ namespace GarveRex.Portable.Model
                 return string.Format ("{0:d} hr", hours);
             }
             else if (minutes >= 1 && seconds > 0) {
-                return string.Format ("{0:d}:{1:d} mins", minutes, seconds);
+                return string.Format ("{0:d}:{1:d2} mins", minutes, seconds);
             }
             else if (minutes > 1 && seconds == 0) {
                 return string.Format ("{0:d} mins", minutes);
@@ -254,6 +254,8 @@ namespace GarveRex.Portable.Model
                 return string.Format ("{0:d}min {1:d}secs", minutes, seconds);
             } else if (minutes == 1 && seconds == 1) {
                 return string.Format ("{0:d}min {1:d}sec", minutes, seconds);
+            } else if (minutes == 1 && seconds == 0) {
+                return string.Format ("{0:d}min 0 secs", minutes);
             } else {
                 return string.Format ("{0:d}secs", seconds);
             }

@@ -226,6 +226,8 @@ namespace GarveRex.Portable.Model
             // Handle long distances and angle back-conversion here.
             if (deltalongMiddlelat < -Math.PI)
                 deltalongMiddlelat += 2 * Math.PI;
+            else if (deltalongMiddlelat > Math.PI)
+                deltalongMiddlelat -= 2 * Math.PI;
             if (deltalat < -Math.PI)
                 deltalat += 2 * Math.PI;
 
@@ -265,6 +267,8 @@ namespace GarveRex.Portable.Model
             // Handle long distances and angle back-conversion here.
             if (deltalongMiddlelat < -Math.PI)
                 deltalongMiddlelat += 2 * Math.PI;
+            else if (deltalongMiddlelat > Math.PI)
+                deltalongMiddlelat -= 2 * Math.PI;
             if (deltalat < -Math.PI)
                 deltalat += 2 * Math.PI;
 
@@ -284,13 +288,17 @@ namespace GarveRex.Portable.Model
             if (deltaDistance > 0) {
                 startUsingSpeedDistance = Math.Min (deltaDistance, coordSlow.DistanceDelta);
                 remainingDistance = deltaDistance - startUsingSpeedDistance;
-                deltaTime -= coordSlow.Pace * startUsingSpeedDistance;
-                deltaTime -= coordFast.Pace * remainingDistance;
+                if (startUsingSpeedDistance > 0)
+                    deltaTime -= coordSlow.Pace * startUsingSpeedDistance;
+                if (remainingDistance > 0)
+                    deltaTime -= coordFast.Pace * remainingDistance;
             } else {
                 startUsingSpeedDistance = Math.Min (-deltaDistance, coordFast.DistanceDelta);
                 remainingDistance = -deltaDistance - startUsingSpeedDistance;
-                deltaTime += coordFast.Pace * startUsingSpeedDistance;
-                deltaTime += coordSlow.Pace * remainingDistance;
+                if (startUsingSpeedDistance > 0)
+                    deltaTime += coordFast.Pace * startUsingSpeedDistance;
+                if (remainingDistance > 0)
+                    deltaTime += coordSlow.Pace * remainingDistance;
             }
             return deltaTime;
         }

@@ -18,7 +18,7 @@ namespace GarveRex.Portable.Utilities
 
         public static DateTimeOffset StartOfWeek(this DateTimeOffset dt, DayOfWeek startOfWeek)
         {
-            return (DateTimeOffset) StartOfWeek(dt.DateTime, startOfWeek);
+            return new DateTimeOffset(StartOfWeek(dt.DateTime, startOfWeek), dt.Offset);
         }
 
         public static int WeekOfYear(this DateTime dt, CultureInfo ci = null)

@@ -752,7 +752,7 @@ namespace GarveRex.Portable.Model
                         _lastFewCoordinates.RemoveAt(0);
                     }
 
-                    int DTime = Math.Max(_lastFewCoordinates.Count - 1 - PACE_AVERAGE_SAMPLE_SIZE, 0);
+                    int DTime = Math.Max(_lastFewCoordinates.Count - PACE_AVERAGE_SAMPLE_SIZE, 0);
                     int DCount = Math.Min(_lastFewCoordinates.Count, PACE_AVERAGE_SAMPLE_SIZE);
                     var recentCoords = _lastFewCoordinates.GetRange(DTime, DCount).Where(c => c.Delta > 0 && c.DistanceDelta > 0);
 					if (recentCoords.Count() > 2)
@@ -819,14 +819,14 @@ namespace GarveRex.Portable.Model
 
                     if (_speedMeasurements.Where(c => c != null && c.Value > 0 && c.Value < MaxAllowedSpeed).Count() >= RELIABLE_PACE_AVERAGE_SAMPLE_SIZE && lastFewCoordinatesAveragePace > 0)
                     {
-                        ReliablePace = 0.333 * (2.0 / _speedMeasurements.Average(c => c.Value) + (1.0 / lastFewCoordinatesAveragePace));
+                        ReliablePace = 0.333 * (2.0 / _speedMeasurements.Average(c => c.Value) + lastFewCoordinatesAveragePace);
                     }
                     else if(_speedMeasurements.Where(c => c != null && c.Value > 0 && c.Value < MaxAllowedSpeed).Count() >= RELIABLE_PACE_AVERAGE_SAMPLE_SIZE)
                     {
                         ReliablePace = 1/_speedMeasurements.Average(c => c.Value);
                     } else if (lastFewCoordinatesAveragePace > 0)
                     {
-                        ReliablePace = 1/lastFewCoordinatesAveragePace;
+                        ReliablePace = lastFewCoordinatesAveragePace;
                     }
                 }
                 CheckMaxSpeed();
@@ -929,7 +929,7 @@ namespace GarveRex.Portable.Model
             lock (_lastFewCoordinates)
             {
 
-                int DTime = Math.Max(_lastFewCoordinates.Count - 1 - AUTOSTART_COORDINATES_IN_RANGE_SAMPLE_SIZE, 0);
+                int DTime = Math.Max(_lastFewCoordinates.Count - AUTOSTART_COORDINATES_IN_RANGE_SAMPLE_SIZE, 0);
                 int DCount = Math.Min(_lastFewCoordinates.Count, AUTOSTART_COORDINATES_IN_RANGE_SAMPLE_SIZE);
                 coords = _lastFewCoordinates.GetRange(DTime, DCount).OrderBy(c => c.UTCTimeRecorded).ToList();
                 List<double> speeds = new List<double>(); // instantaneous speed of the three last coordinate pairs
@@ -1019,7 +1019,8 @@ namespace GarveRex.Portable.Model
 
         private async Task SaveTempCoordinatesAsync()
         {
-            var coordString = JsonConvert.SerializeObject(_coordinatesToBeSaved.OrderBy(c=> c.Order).ToList());
+            var savedCoordinates = _coordinatesToBeSaved.OrderBy(c=> c.Order).ToList();
+            var coordString = JsonConvert.SerializeObject(savedCoordinates);
 
             _fileStore.EnsureFolderExists("TRTemp");
             int fileCounter = _fileStore.GetFilesIn("TRTemp").Where(f => f.Contains(RunId)).Count() + 1;
@@ -1029,7 +1030,7 @@ namespace GarveRex.Portable.Model
             var path = _fileStore.PathCombine("TRTemp", fileName);
             await _fileStoreAsync.WriteFileAsync(path, coordString);
             
-            _coordinatesToBeSaved = new List<Coordinate>();
+            _coordinatesToBeSaved = _coordinatesToBeSaved.Except(savedCoordinates).ToList();
         }
 
         private void DeleteTempCoordinates()

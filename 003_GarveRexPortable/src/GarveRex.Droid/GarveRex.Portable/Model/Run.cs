@@ -510,7 +510,7 @@ namespace GarveRex.Portable.Model
 
 		public void AddCoordinate(Coordinate coordinate)
 		{
-			if (_coordinates.Count > 0 && coordinate.Delta == 0)
+			if (_coordinates.Count > 0 && coordinate.Delta != 0)
 			{
 				// Calculate delta in Length from last coordinate.
 				coordinate.DistanceDelta = Coordinate.ApproximateD(coordinate, _coordinates.Last ());
@@ -601,7 +601,7 @@ namespace GarveRex.Portable.Model
 
 					if (end < interval.End - interval.Duration)
 						interval.End -= trimmedOffAtEnd;
-					if (end < interval.End)
+					else if (end < interval.End)
 						interval.Duration -= trimmedOffAtEnd;
 				}
 			}
@@ -806,14 +806,14 @@ namespace GarveRex.Portable.Model
 		public int? ComputeMaxHeartRate()
 		{
 			List<Coordinate> computedCoordinates = this.ComputedCoordinates;
-			if (computedCoordinates.Select(c => c.HasHRMReading).Count() >= 5)
+			if (computedCoordinates.Count(c => c.HasHRMReading) >= 5)
 			{
 
 				int maxHR = int.MinValue;
 				double distance = 0;
 
 				// Looking 5 points forward is a hack, but is fairly sufficient in practice
-				for (int i = 0; i < computedCoordinates.Count - 5; i++)
+				for (int i = 0; i <= computedCoordinates.Count - 5; i++)
 				{
 					// This is a bit cheeky, but we just want to bomb out the non-HR stuff
 					// we don't want them showing a value of 0
@@ -1035,7 +1035,7 @@ namespace GarveRex.Portable.Model
 			{
 				if (!_orientation.HasValue)
 					RefreshLapData ();
-				return (int)_orientation;
+				return _orientation ?? 0;
 			}
 		}
 

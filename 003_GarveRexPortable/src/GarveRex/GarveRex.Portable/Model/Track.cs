@@ -251,7 +251,7 @@ namespace GarveRex.Portable.Model
 
             var points = this._points.GetRange(indexStart, indexEnd - indexStart + 1);
 
-            points[0] = points[0] + (start - this._distances[indexStart]) * (points[1] - points[0]).Direction();
+            points[0] = points[0] + (start - this._distances[indexStart]) * (this._points[indexStart + 1] - this._points[indexStart]).Direction();
             if (indexEnd < this._distances.Count - 1)
             {
                 points.Add(this._points[indexEnd] + (start + length - this._distances[indexEnd]) * (this._points[indexEnd + 1] - this._points[indexEnd]).Direction());
@@ -309,12 +309,12 @@ namespace GarveRex.Portable.Model
             int partitionResult;
 
             wholeResult =
-                (from double start in new List<double>() { 0, 1 * Math.PI, 1 * Math.PI, -1 * Math.PI / 2 }
+                (from double start in new List<double>() { 0, 1 * Math.PI / 2, 1 * Math.PI, -1 * Math.PI / 2 }
                  select (from Dictionary<int, double> dict in Track.RadialIntersections(start, this._polars)
                          select (from double r in dict.Values.ToList() select Math.Sign(r)).Sum()).Sum()).Min();
 
             partitionResult =
-                (from double start in new List<double>() { 0, 1 * Math.PI, 1 * Math.PI, -1 * Math.PI / 2 }
+                (from double start in new List<double>() { 0, 1 * Math.PI / 2, 1 * Math.PI, -1 * Math.PI / 2 }
                  select (from Dictionary<int, double> dict in Track.RadialIntersections(start, this._polars)
                          select (from double r in dict.Values.ToList() select Math.Sign(r)).Sum()).Sum()).Min();
 
@@ -394,7 +394,7 @@ namespace GarveRex.Portable.Model
                     right = pos;
             }
 
-            if (distances[right] == distance)
+            if (right < distances.Count && distances[right] == distance)
                 return right;
 
             return left;
@@ -702,7 +702,7 @@ namespace GarveRex.Portable.Model
 
                 if (cand.Count > candidate.Count)
                 {
-                    direction = cand.Aggregate(new Vector(0, 0), (total, next) => total + (this._points[next.Key + 1] - this._points[next.Key]));
+                    direction = cand.Aggregate(new Vector(0, 0), (total, next) => total + (this._points[next.Key + 1] - this._points[next.Key])).Direction();
                     intersections = this.IntersectionWithLine(new Line(direction.Normal(), localStart));
                     var betterCand = MathStatic.GroupFunctionPoints(this.SegmentsInDirection(direction, intersections).ToDictionary(d => d.Key, d => d.Value.X), Track.VARIANCE_FIND_START_CANDIDATE).Where(dict => dict.ContainsKey(indexCandidate)).FirstOrDefault();
 
