@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using GarveRex.Portable.Converter;
 using GarveRex.Portable.Model;
+using MvvmCross.Platform.Converters;
 using Xunit;
 
 namespace GarveRex.Tests
@@ -39,6 +40,26 @@ namespace GarveRex.Tests
             Assert.Equal("PARK LOOP", Convert(c, "Park loop"));
             Assert.Equal("UNNAMED TRACK", Convert(c, ""));
             Assert.Equal(new string('A', 30) + "...", Convert(c, new string('a', 40)));
+        }
+
+        [Fact]
+        public void RunPacesAreNumbersOrNumericStringsAndDashesOutOfRange()
+        {
+            var c = new NewRunPaceConverter();
+            Assert.Equal("5m 0s", Convert(c, 0.3, "metric"));
+            Assert.Equal("5m 0s", Convert(c, "0.3", "metric"));
+            Assert.Equal("--", Convert(c, "5", "metric"));
+        }
+
+        // found by its name, as a binding finds it
+        [Fact]
+        public void WeekLabelsNameThisWeekAndLastWeek()
+        {
+            var registry = new MvxValueConverterRegistry();
+            new MvxValueConverterRegistryFiller().FillFrom(registry, typeof(DescriptiveWeekLabelConverter).Assembly);
+            var c = registry.Find("DescriptiveWeekLabel");
+            Assert.Equal("current", Convert(c, DateTime.Now.ToString()));
+            Assert.Equal("last", Convert(c, DateTime.Now.AddDays(-7).ToString()));
         }
 
         [Fact]

@@ -109,6 +109,26 @@ screen", folder, backend.Url));
             Assert.Contains("\"Trail\" | \"default\" | \"mileage: 120.54 km\"", screens[2]);
         }
 
+        // A scan that pairs no monitor (Bluetooth turned off during it) leaves the next one to open the monitor's form.
+        [Fact]
+        public void AfterAScanThatPairedNothingTheNextOneOpensTheMonitor()
+        {
+            var screen = DeviceRun.Screens(DeviceRun.Run($@"{DeviceRun.SignIn("ivo")}
+page pager 3
+tap gear_add
+tap gear_type_hrm
+bluetooth off
+wait 16
+bluetooth on
+tap gear_add
+tap gear_type_hrm
+wait 16
+screen", DeviceRun.NewFolder(), backend.Url)).Single();
+
+            Assert.EndsWith("gone", DeviceRun.View(screen, "gear_add"));
+            Assert.EndsWith("\"HRM Strap\"", DeviceRun.View(screen, "gear_name"));
+        }
+
         // The monitor's 0x2A37 notifications carry the rate in 8 bits, or in 16 bits when the flags' first bit is set
         // (the phone sends rates above 255 so); a run shows what the app reads from them.
         [Fact]

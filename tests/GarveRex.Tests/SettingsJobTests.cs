@@ -1,6 +1,8 @@
 using System;
+using GarveRex.Portable.Services.Interfaces;
 using GarveRex.Portable.Utilities;
 using GarveRex.Portable.ViewModel;
+using MvvmCross.Platform;
 using Xunit;
 
 namespace GarveRex.Tests
@@ -116,6 +118,17 @@ screen", null, backend.Url));
             settings.MaxHeartRateSetting = 195;
             settings.AgeSetting = 60;
             Assert.Equal(195, settings.MaxHeartRateSetting);
+        }
+
+        // the details dialog takes the country's units (here metric) until units are saved, then keeps those
+        [Fact]
+        public void TheDetailsDialogKeepsTheSavedUnits()
+        {
+            Phone.Start();
+            Mvx.RegisterSingleton(Fake.Of<IUtilityService>());
+            Assert.True(new UserDetailsViewModel().IsMetric);
+            new UserDetailsViewModel { IsImperial = true }.SaveUserDetails();
+            Assert.True(new UserDetailsViewModel().IsImperial);
         }
 
         [Fact]

@@ -22,6 +22,9 @@ namespace GarveRex.Tests
 
             Globals.Settings.UnitSetting = (int)UnitSetting.Metric;
             Assert.Equal("16.09 km", Convert("rounddown2unit"));
+            // an interval's length, in metres, leaves the next lengths in kilometres
+            Assert.Equal(16093.44, Convert("intervallength"));
+            Assert.Equal("16.09 km", Convert("rounddown2unit"));
         }
     }
 }

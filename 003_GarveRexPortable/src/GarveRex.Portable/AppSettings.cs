@@ -151,7 +151,7 @@ namespace GarveRex.Portable.Model
                 return double_val;
             }
             set {
-                AddOrUpdateValue(WalkingSpeedSettingKeyName, value);
+                AddOrUpdateValue(WalkingSpeedSettingStringKeyName, value >= 8.0 / 3.6 ? "fast" : (value >= 6.0 / 3.6 ? "normal" : "slow"));
                 NotifyPropertyChanged(WalkingSpeedSettingKeyName);
             }
 
@@ -349,7 +349,7 @@ namespace GarveRex.Portable.Model
             }
             set {
                 AddOrUpdateValue(SpeechSplitNotificationSettingKeyName, value);
-                NotifyPropertyChanged("SpeechNotificationSetting");
+                NotifyPropertyChanged(SpeechSplitNotificationSettingKeyName);
             }
         }
 

@@ -5,7 +5,7 @@ using MvvmCross.Platform.Converters;
 
 namespace GarveRex.Portable.Converter
 {
-	public class DescriptiveWeekLabelConverter
+	public class DescriptiveWeekLabelConverter : IMvxValueConverter
 	{	
 		public object Convert (object value, Type targetType, object parameter, CultureInfo culture)
 		{	

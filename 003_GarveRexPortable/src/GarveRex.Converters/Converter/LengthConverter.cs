@@ -18,10 +18,11 @@ namespace GarveRex.Portable.Converter
 		public virtual object Convert (object value, System.Type targetType, object parameter, CultureInfo culture)
 		{
 			var parameters = SettingsAwareSplitParameter (parameter);
+			double metricFactor = MetricFactor;
 			if (parameters.Contains ("intervallength")) {
-				MetricFactor = 1;
+				metricFactor = 1;
 			}
-			double factor = parameters.Contains ("metric") ? MetricFactor : 1609.344;
+			double factor = parameters.Contains ("metric") ? metricFactor : 1609.344;
 
 			if (value == null) { return Fallback; }
 
@@ -66,11 +67,12 @@ namespace GarveRex.Portable.Converter
 		public object ConvertBack (object value, System.Type targetType, object parameter, CultureInfo culture)
 		{
 			var parameters = SettingsAwareSplitParameter (parameter);
+			double metricFactor = MetricFactor;
 			if (parameters.Contains ("intervallength")) {
-				MetricFactor = 1;
+				metricFactor = 1;
 			}
 
-			double factor = parameters.Contains("metric") ? MetricFactor : 1609.344;
+			double factor = parameters.Contains("metric") ? metricFactor : 1609.344;
 
             decimal number = 0;
             string valuestr = value as string;
@@ -95,7 +97,7 @@ namespace GarveRex.Portable.Converter
 
             // Distance to the nearest multiple of the base units
             var DistanceInNiceUnits = metricBaseUnit * DistanceToNearestInteger(distance / metricBaseUnit);
-			var DistanceInNiceFeetUnits = feetBaseUnit * DistanceToNearestInteger(distance / metricBaseUnit);
+			var DistanceInNiceFeetUnits = feetBaseUnit * DistanceToNearestInteger(distance * 10 / (3 * feetBaseUnit));
 
 			// Perhaps we're using non-standard lengths, but SMALL lengths            
 			if (distance <= 900 && DistanceInMiles > DistanceInNiceFeetUnits && !useMetricAsDefault) {

@@ -11,9 +11,9 @@ namespace GarveRex.Portable.Converter
 		public override object Convert (object value, Type targetType, object parameter, CultureInfo culture)
 		{	
 			var parameters = SettingsAwareSplitParameter (parameter);
-			double unitFactor = parameters.Contains("metric") ? 1.0 :  1.69344;
+			double unitFactor = parameters.Contains("metric") ? 1.0 :  1.609344;
 			// any numbers must be between 0.06 and 3.59
-			if (((double)value < 0.06/unitFactor) || ((double)value > 3.59/unitFactor)) {
+			if ((System.Convert.ToDouble (value) < 0.06/unitFactor) || (System.Convert.ToDouble (value) > 3.59/unitFactor)) {
 				return IfValueIsImpossible;
 			}
 			return base.Convert (value, targetType, parameter, culture);

@@ -27,7 +27,7 @@ namespace GarveRex.Portable.Services
         public MobileServiceClient Client { get { return _client;} }
 
 		IAzureStorageService _azureStorage;
-		bool _contextInitializing;
+		readonly SemaphoreSlim _contextInitializing = new SemaphoreSlim(1);
 
 		public AzureMobileClientService(IAzureStorageService azureStorage)
 		{
@@ -38,11 +38,7 @@ namespace GarveRex.Portable.Services
 
 		public async Task InitializeSyncContext()
 		{
-			if (_contextInitializing) {
-				return;
-			}
-				
-			_contextInitializing = true;
+			await _contextInitializing.WaitAsync();
 
 			try {
 				if (!_client.SyncContext.IsInitialized) {
@@ -63,10 +59,9 @@ namespace GarveRex.Portable.Services
 
 			} catch (Exception e) {
 				Globals.FireLogExceptionEvent(e);
-				_contextInitializing = false;
 			}
 
-			_contextInitializing = false;
+			_contextInitializing.Release();
 		}
 
 		public async Task<T> GetSyncedSingleItemtAsync<T>(string id) where T : BaseEntity
@@ -223,8 +218,8 @@ namespace GarveRex.Portable.Services
                 else
                 {
                     //we have resigned in with user A after user B
-                    Globals.Settings.AzureUserIdSetting = _client.CurrentUser.UserId;
                     await PurgeLocalData();
+                    Globals.Settings.AzureUserIdSetting = _client.CurrentUser.UserId;
                 }
 
                 ret = true;

@@ -209,7 +209,7 @@ namespace GarveRex.Portable.Utilities
         public const string StartImage = "res:ic_FAB_play.png";
         
         public const string ExpanderExpand = "res:ic_home_feedback_expand";
-        public const string ExpanderCollapse = "ic_home_feedback_collapse";
+        public const string ExpanderCollapse = "res:ic_home_feedback_collapse";
 
         public const string GearShoesImage = "res:gear_shoes";
         public const string GearHrmImage = "res:gear_hmr";

@@ -543,6 +543,9 @@ namespace GarveRex.Portable.ViewModel
                 return syncComplete;
             }
 
+            // start sync
+            SyncInProgress = true;
+
             // login to azure
             if (!_loginService.IsAzureLoggedIn)
             {
@@ -557,9 +560,6 @@ namespace GarveRex.Portable.ViewModel
                     return syncComplete;
                 }
             }
-
-            // start sync
-            SyncInProgress = true;
 
             // runs
             syncComplete = await SyncRuns();

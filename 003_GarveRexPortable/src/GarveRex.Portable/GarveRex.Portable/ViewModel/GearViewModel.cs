@@ -160,6 +160,7 @@ namespace GarveRex.Portable.ViewModel
                     else
                     {
                         _hrmService.StartScanning(15, true);
+                        _hrmService.HeartRateMonitorConnected -= OnHeartRateMonitorConnected;
                         _hrmService.HeartRateMonitorConnected += OnHeartRateMonitorConnected;
                     }
                 }));
@@ -497,7 +498,7 @@ namespace GarveRex.Portable.ViewModel
             var unitConversion = Settings.UnitSetting == 0 ? 1000.0 : 1609.344;
             var gear = GearForEditing ?? new Gear();
 
-            var difference = (GearMileage ?? 0) * unitConversion - gear.Mileage; // in meters, depends on current meters-mile setting
+            var difference = GearMileage == Math.Round(gear.Mileage / unitConversion, 1) ? 0 : (GearMileage ?? 0) * unitConversion - gear.Mileage; // in meters, depends on current meters-mile setting
 
             gear.Name = GearName;
             gear.IsDefault = GearDefault;

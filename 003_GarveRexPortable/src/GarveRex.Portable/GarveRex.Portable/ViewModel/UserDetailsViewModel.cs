@@ -4,6 +4,7 @@ using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using GarveRex.Portable.Services.Interfaces;
 using GarveRex.Portable.Utilities;
+using GarveRex.Portable.Model;
 using Microsoft.WindowsAzure.MobileServices;
 
 namespace GarveRex.Portable.ViewModel
@@ -28,8 +29,9 @@ namespace GarveRex.Portable.ViewModel
 
         public UserDetailsViewModel()
         {
-            // set unit setting
-			Globals.Settings.UnitSetting = Mvx.Resolve<IUtilityService>().IsImperialCountryCode() ? 1 : 0;
+            // set unit setting from the country unless one has been saved
+			if (Globals.Settings.GetValueOrDefault(AppSettings.UnitSettingKeyName, -1) < 0)
+				Globals.Settings.UnitSetting = Mvx.Resolve<IUtilityService>().IsImperialCountryCode() ? 1 : 0;
 
 			_isMetric = Globals.Settings.UnitSetting == 0;
             _isImperial = !_isMetric;

@@ -87,7 +87,7 @@ namespace GarveRex.Portable.ViewModel.HomeFeed
                 }
             };
             var r = new Random();
-            _helpItemIndex = r.Next(_helpItems.Count - 1);
+            _helpItemIndex = r.Next(_helpItems.Count);
             Message = _helpItems[_helpItemIndex].Title;
             FullText = _helpItems[_helpItemIndex].Explanation;
         }
