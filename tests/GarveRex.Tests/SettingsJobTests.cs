@@ -135,15 +135,15 @@ screen", null, backend.Url));
         public void HeightsTurnIntoFeetAndInchesAndBack()
         {
             int feet, inches;
-            MathStatic.HeightToFeetInches(175, out feet, out inches);
+            MathStatic.HeightToFeetInches(178, out feet, out inches);
             Assert.Equal((5, 10), (feet, inches));
-            // within an inch of the next foot it counts as that foot
-            MathStatic.HeightToFeetInches(179, out feet, out inches);
+            // within half an inch of the next foot it counts as that foot
+            MathStatic.HeightToFeetInches(182, out feet, out inches);
             Assert.Equal((6, 0), (feet, inches));
 
             Phone.Start();
             new SettingsViewModel().updateHeightInImperial(5, 10);
-            Assert.Equal(175, Globals.Settings.HeightSetting);
+            Assert.Equal(178, Globals.Settings.HeightSetting);
         }
     }
 }

@@ -79,7 +79,7 @@ namespace GarveRex.Tests
             // the phone's locale (en_US) is imperial: the height in feet and inches
             Assert.Contains("\"165\"", DeviceRun.View(details, "user_details_weight"));
             Assert.Contains("\"5\"", DeviceRun.View(details, "user_details_height_ft"));
-            Assert.Contains("\"10\"", DeviceRun.View(details, "user_details_height_in"));
+            Assert.Contains("\"9\"", DeviceRun.View(details, "user_details_height_in"));
             Assert.EndsWith("gone", DeviceRun.View(details, "user_details_height_cm"));
             Assert.Contains("\"30\"", DeviceRun.View(details, "user_details_age"));
             Assert.Contains("\"0\"", DeviceRun.View(details, "user_details_sex"));
@@ -95,7 +95,7 @@ namespace GarveRex.Tests
             Assert.Contains("- 150 lbs", DeviceRun.View(settings, "WeightSetting"));
             // the emptied age is no number: the age stays as it was
             Assert.Contains("- 30 yrs", DeviceRun.View(settings, "AgeSetting"));
-            Assert.Contains("- 5' 10\"", DeviceRun.View(settings, "HeightSetting"));
+            Assert.Contains("- 5' 9\"", DeviceRun.View(settings, "HeightSetting"));
         }
 
         // Choosing metric in the dialog keeps the weight in kilograms and the height in centimetres.

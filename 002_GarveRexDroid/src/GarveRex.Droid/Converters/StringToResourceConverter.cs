@@ -18,7 +18,7 @@ namespace GarveRex.Droid.Converters
 			    case "res:ic_FAB_play.png":
 					return Resource.Drawable.ic_FAB_play;
 
-			    case "ic_home_feedback_collapse":
+			    case "res:ic_home_feedback_collapse":
 					return Resource.Drawable.ic_home_feedback_collapse;
 
 			    case "res:ic_home_feedback_expand":

@@ -40,7 +40,7 @@ namespace GarveRex.Droid.Utilities
             }
             Globals.Settings.HeightSetting = Globals.Settings.UnitSetting == 0
                 ? numbers[0]
-                : (int)Math.Round(30 * numbers[0] + 2.5 * numbers.Skip(1).FirstOrDefault());
+                : (int)Math.Round(30.48 * numbers[0] + 2.54 * numbers.Skip(1).FirstOrDefault());
             return true;
         }
 

@@ -186,15 +186,15 @@ namespace GarveRex.Portable.Utilities
 
         public static void HeightToFeetInches(int heightInCm, out int feet, out int inches)
         {
-            if (heightInCm % 30 > 28)
+            if (heightInCm % 30.48 > 29.21)
             {
-                feet = (heightInCm / 30) + 1;
+                feet = (int)(heightInCm / 30.48) + 1;
             }
             else
             {
-                feet = (heightInCm / 30);
+                feet = (int)(heightInCm / 30.48);
             }
-            inches = (int)Math.Round((heightInCm - 30 * feet) / 2.5);
+            inches = (int)Math.Round((heightInCm - 30.48 * feet) / 2.54);
         }
     }
 }

@@ -178,14 +178,14 @@ namespace GarveRex.Portable.ViewModel
 		/// <param name="inches">number of inches</param>
 		public static void HeightToFeetInches(int heightInCm, out int feet, out int inches)
 		{
-			if (heightInCm % 30 > 28)
+			if (heightInCm % 30.48 > 29.21)
 			{
-				feet = heightInCm / 30 + 1;
+				feet = (int)(heightInCm / 30.48) + 1;
 			}
 			else
-				feet = heightInCm / 30;
+				feet = (int)(heightInCm / 30.48);
 			
-			inches = (int)Math.Round((heightInCm - 30 * feet) / 2.5);
+			inches = (int)Math.Round((heightInCm - 30.48 * feet) / 2.54);
 		}
 		private async void CheckSensorCoreSupport()
 		{
@@ -210,7 +210,7 @@ namespace GarveRex.Portable.ViewModel
 		/// <param name="inches">number of inches in user height (not cumulative and should be 0-11 or so)</param>
 		public void updateHeightInImperial(int feet, int inches)
 		{
-			this.Settings.HeightSetting = (int)Math.Round(30 * feet + 2.5 * inches);
+			this.Settings.HeightSetting = (int)Math.Round(30.48 * feet + 2.54 * inches);
 		}
 
 		public void SendNotifyChangedToUIElements()

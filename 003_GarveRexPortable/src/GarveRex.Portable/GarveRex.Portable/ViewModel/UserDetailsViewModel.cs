@@ -194,8 +194,8 @@ namespace GarveRex.Portable.ViewModel
 
             // Use height in cm when using Metric unit system
             // Round fthninches to nearest inch and calculate total number of inches, then convert total_imperial_inches to cm:
-            // 2.5x(Imp) = in(cm) , 30x(Imp) = ft(cm)
-			Globals.Settings.HeightSetting = IsMetric ? HeightCm : (int)Math.Round((30 * HeightFt + 2.5 * (HeightIn)));
+            // 2.54x(Imp) = in(cm) , 30.48x(Imp) = ft(cm)
+			Globals.Settings.HeightSetting = IsMetric ? HeightCm : (int)Math.Round((30.48 * HeightFt + 2.54 * (HeightIn)));
 
 			Globals.Settings.SexSetting = Sex;
 			Globals.Settings.AgeSetting = Age;

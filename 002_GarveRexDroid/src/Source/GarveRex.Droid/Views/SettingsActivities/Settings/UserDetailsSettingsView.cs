@@ -71,7 +71,8 @@ namespace GarveRex.Droid.Views
 		private void SetupSimplePreferencesScreen()
 		{
             var unitService = MvvmCross.Platform.Mvx.Resolve<IUtilityService>();
-            Portable.Utilities.Globals.Settings.UnitSetting = unitService.IsImperialCountryCode() ? 1 : 0;
+            if (Portable.Utilities.Globals.Settings.GetValueOrDefault(Portable.Model.AppSettings.UnitSettingKeyName, -1) < 0)
+                Portable.Utilities.Globals.Settings.UnitSetting = unitService.IsImperialCountryCode() ? 1 : 0;
 
 			AddPreferencesFromResource(Resource.Xml.userdetails_settings);
 			InitSummary(PreferenceScreen);
