@@ -98,6 +98,8 @@ namespace GarveRex.Tests
                 await azure.InsertSyncedTableAsync(new IntervalTrainingSessionInterval { TrainingSessionId = training.Id, Order = 0, Distance = 1000, Pace = new IntervalIntesity(level).IntensityAsPace });
                 var speech = Fake.Of<ITextToSpeech>();
                 var run = new IntervalRunViewModel(azure, Fake.Of<IBackgroundRunRecorder>(), Mvx.Resolve<IHRMService>(), speech, Fake.Of<IPopupService>(), Fake.Of<IAnalyticsLogger>());
+                // no intensity change before the training is loaded
+                Assert.False(run.IncreaseIntensity.CanExecute() || run.DecreaseIntensity.CanExecute());
                 await run.Init(training.Id);
                 Assert.Equal(level, run.Intervals[0].Intensity.Level);
                 runs.Add((run, (Fake)(object)speech));
@@ -119,6 +121,37 @@ namespace GarveRex.Tests
             Assert.StartsWith("slow down", Coaching(runs[1].Speech));
             foreach (var run in runs)
                 run.Run.Dispose();
+        }
+
+        // A runner at 3 m/s in 1000 m at level 20 is told to speed up at the first pace check, 16 s in, which then watches
+        // the fixes for 30 s; still too slow at the checks after that, the count goes on (speed up at the 2nd and 3rd, not
+        // at the 4th) instead of starting over.
+        [Fact]
+        public async Task TooSlowAtEachPaceCheckTheCountGoesOn()
+        {
+            Phone.Start();
+            Mvx.RegisterSingleton(Fake.Of<IScreenService>());
+            Globals.Settings.StartStopPauseResumeVoiceNotificationSetting = false;
+            var azure = Mvx.Resolve<IAzureMobileClientService>();
+            var training = new IntervalTraining { Name = "Fast" };
+            await azure.InsertSyncedTableAsync(training);
+            await azure.InsertSyncedTableAsync(new IntervalTrainingSessionInterval { TrainingSessionId = training.Id, Order = 0, Distance = 1000, Pace = new IntervalIntesity(20).IntensityAsPace });
+            var speech = Fake.Of<ITextToSpeech>();
+            var run = new IntervalRunViewModel(azure, Fake.Of<IBackgroundRunRecorder>(), Mvx.Resolve<IHRMService>(), speech, Fake.Of<IPopupService>(), Fake.Of<IAnalyticsLogger>());
+            await run.Init(training.Id);
+
+            var start = DateTime.Now;
+            for (int i = 0; (DateTime.Now - start).TotalSeconds < 47; i++)
+            {
+                Phone.Geolocator.Raise("PositionChanged", new PositionEventArgs(new Position(48 + (DateTime.Now - start).TotalSeconds * 3 / 111120, 11) { Speed = i % 2 == 0 ? 2.9 : 3.1 }));
+                await Task.Delay(500);
+            }
+            run.ObservePace();
+            run.ObservePace();
+
+            lock (((Fake)(object)speech).Calls)
+                Assert.Equal(3, ((Fake)(object)speech).Calls.Count(c => c.Method == "Speak" && ((string)c.Args[0]).StartsWith("speed up")));
+            run.Dispose();
         }
 
         [Fact]

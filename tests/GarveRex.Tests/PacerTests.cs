@@ -194,6 +194,19 @@ namespace GarveRex.Tests
             late.Dispose();
         }
 
+        // The two minutes of warm-up end with one warning ten seconds before the run starts by itself.
+        [Fact]
+        public async Task TheWarmUpWarnsOnceTenSecondsBeforeTheRunStarts()
+        {
+            Phone.Start();
+            var pacer = PacerRun(1000, 240, out var speech);
+
+            await Task.Delay(TimeSpan.FromSeconds(116));
+
+            Assert.Equal(new[] { "Get ready, run starts in ten seconds." }, Said(speech).Where(s => s.StartsWith("Get ready")));
+            pacer.Dispose();
+        }
+
         // The same run at 6 m/s for 1000 m in 125 s (8 m/s), 300 s (3.3 m/s) and 167 s: at the first pace check,
         // ten seconds in, the first is told to speed up, the second to slow down, the third nothing.
         [Fact]

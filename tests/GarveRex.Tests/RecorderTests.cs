@@ -107,6 +107,31 @@ namespace GarveRex.Tests
             run.Dispose();
         }
 
+        // A run paused, its settings back with auto resume on, then let go while its recorder goes on: the recorder
+        // resuming by itself on the next fast fixes no longer speaks for the run.
+        [Fact]
+        public async Task ARunLetGoNoLongerSpeaksWhenItsRecorderResumes()
+        {
+            Phone.Start();
+            Globals.Settings.AutoResumeEnabledSetting = true;
+            Globals.Settings.StartStopPauseResumeVoiceNotificationSetting = true;
+            var speech = Fake.Of<ITextToSpeech>();
+            var run = new TrackNewRunViewModel(Mvx.Resolve<IAzureMobileClientService>(), Fake.Of<IBackgroundRunRecorder>(), Mvx.Resolve<IHRMService>(),
+                speech, Fake.Of<IPopupService>(), Fake.Of<IAnalyticsLogger>());
+            run.Recorder.MaxAllowedSpeed = double.MaxValue;
+            run.StartRunCommand.Execute();
+            await Until(() => run.IsTracking);
+            run.PauseRunCommand.Execute();
+            run.SetupAfterSettingsChange();
+            run.Dispose();
+
+            for (int i = 0; i <= 4; i++)
+                Fix(48 + i * 0.00001);
+            await Until(() => !run.Recorder.isPaused);
+            Assert.DoesNotContain("Resuming", ((Fake)(object)speech).Calls.Where(c => c.Method == "Speak").Select(c => (string)c.Args[0]));
+            run.Recorder.removeTimersAndListeners();
+        }
+
         static async Task Until(Func<bool> condition)
         {
             for (int wait = 0; wait < 70 && !condition(); wait++)

@@ -124,6 +124,21 @@ namespace GarveRex.Tests
             Assert.Equal(0, stats.HighestCaloriesSingleRun);
         }
 
+        // before the runs are loaded the totals are those of no run, and the custom range can be chosen
+        [Fact]
+        public void BeforeTheRunsAreLoadedTheFiltersShowNoRun()
+        {
+            Phone.Start();
+            var stats = new StatsViewModel(null, null);
+
+            stats.FilterStatistics("week");
+            Assert.Equal(0, stats.TotalRuns);
+            Assert.Equal(0, stats.TotalDistance);
+            stats.FilterStatisticsCustom("custom");
+            Assert.True(stats.IsFilteredByCustom);
+            Assert.Equal(0, stats.TotalRuns);
+        }
+
         [Fact]
         public async Task FullStatsSumsTheRunsOfEachWeekFillsEmptyWeeksAndKeepsTheBestRecordWithItsImprovement()
         {
@@ -147,6 +162,33 @@ namespace GarveRex.Tests
             Assert.Equal(6250, fullStats.MaxWeeklyDistanceForView);
             var record = Assert.Single(fullStats.Records);
             Assert.Equal((290.0, 10.0, second.Id), (record.Time, record.Improvement, record.RunId));
+        }
+
+        // Heart rates of runs in two weeks back to back, two months ago, and their weeks on to this one at 0; a track run
+        // once clockwise and twice the other way round: its best lap each way, the second with its improvement.
+        [Fact]
+        public async Task FullStatsFillsTheHeartRateWeeksAndKeepsTheLapRecordOfEachDirection()
+        {
+            Phone.Start();
+            var azure = Mvx.Resolve<IAzureMobileClientService>();
+            var week = DateTime.Today.StartOfWeek(CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek);
+            var runs = new[] { new Run(week.AddDays(-63).AddHours(8).ToUniversalTime()) { Length = 2000, Duration = 600, AverageHeartrate = 140 },
+                new Run(week.AddDays(-56).AddHours(8).ToUniversalTime()) { Length = 2000, Duration = 590, AverageHeartrate = 150 },
+                new Run(week.AddDays(-55).AddHours(8).ToUniversalTime()) { Length = 2000, Duration = 580 } };
+            await azure.InsertAllSyncedTableAsync(runs);
+            var track = new Track { Name = "Park" };
+            await azure.InsertSyncedTableAsync(track);
+            await azure.InsertSyncedTableAsync(new TrackRecord { RunId = runs[0].Id, TrackId = track.Id, Orientation = -1, Time = 100 });
+            await azure.InsertSyncedTableAsync(new TrackRecord { RunId = runs[1].Id, TrackId = track.Id, Orientation = 1, Time = 98 });
+            await azure.InsertSyncedTableAsync(new TrackRecord { RunId = runs[2].Id, TrackId = track.Id, Orientation = 1, Time = 95 });
+            var fullStats = new FullStatsViewModel(azure);
+
+            await fullStats.SetupRunsAndRecords();
+
+            Assert.Equal(Enumerable.Range(0, 10).Select(i => week.AddDays(7 * i - 63)), fullStats.AverageHrData.Select(h => h.Date));
+            Assert.Equal(new[] { 140.0, 150 }.Concat(Enumerable.Repeat(0.0, 8)), fullStats.AverageHrData.Select(h => h.AverageHr));
+            Assert.Equal(new[] { (-1, 100.0, 0.0, runs[0].Id), (1, 95, 3, runs[2].Id) },
+                fullStats.TrackRecords.Select(r => (r.Orientation, r.Time, r.Improvement, r.RunId)));
         }
     }
 }

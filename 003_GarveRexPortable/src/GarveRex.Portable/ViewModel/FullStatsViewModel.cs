@@ -126,22 +126,25 @@ namespace GarveRex.Portable.ViewModel
 
             foreach (string id in trackIds)
             {
-                double time = 0;
-                if (trackList.Any(r => r.Key == id && r.Times.Count() > 1))
+                foreach (var track in trackList.Where(r => r.Key == id))
                 {
-                    List<TrackRecord> times = trackList.First(r => r.Key == id).Times.OrderBy(r => r.Time).ToList();
-                    time = times[1].Time - times[0].Time;
-                }
-
-                _lapRecordList.Add(new LapRecordListItem()
+                    double time = 0;
+                    if (track.Times.Count() > 1)
                     {
-                        Name = (clockList.Any(r => r.Key == id)) ? clockList.First(r => r.Key == id).Name : counterclockList.First(r => r.Key == id).Name,
-                        Time = trackList.First(r => r.Key == id).Time,
-                        Orientation = trackList.First(r => r.Key == id).Orientation,
-                        Date = trackList.First(r => r.Key == id).Date,
-                        Improvement = time,
-                        RunId = trackList.First(r => r.Key == id).RunId
-                    });
+                        List<TrackRecord> times = track.Times.OrderBy(r => r.Time).ToList();
+                        time = times[1].Time - times[0].Time;
+                    }
+
+                    _lapRecordList.Add(new LapRecordListItem()
+                        {
+                            Name = (clockList.Any(r => r.Key == id)) ? clockList.First(r => r.Key == id).Name : counterclockList.First(r => r.Key == id).Name,
+                            Time = track.Time,
+                            Orientation = track.Orientation,
+                            Date = track.Date,
+                            Improvement = time,
+                            RunId = track.RunId
+                        });
+                }
             }
         }
 
@@ -228,18 +231,18 @@ namespace GarveRex.Portable.ViewModel
             if (stats.Count > 0)
             {
                 stats.OrderBy(s => s.Date);
-                DateTime time = stats[0].Date.AddMonths(-1);
+                DateTime time = stats[0].Date.AddDays(-7);
 
                 for (int i = 0, j = 0, count = stats.Count; i < count; i++)
                 {
                     StatsAverageHr r = stats[i + j];
-                    while (r.Date > (time = time.AddMonths(1)))
+                    while (r.Date > (time = time.AddDays(7)))
                     {
                         stats.Insert(i + j++, new StatsAverageHr { AverageHr = 0, Date = time });
                     }
                 }
 
-                while ((time = time.AddMonths(1)) < DateTime.Now)
+                while ((time = time.AddDays(7)) < DateTime.Now)
                 {
                     stats.Add(new StatsAverageHr { AverageHr = 0, Date = time });
                 }

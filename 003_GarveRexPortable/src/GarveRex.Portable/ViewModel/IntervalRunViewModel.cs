@@ -93,7 +93,7 @@ namespace GarveRex.Portable.ViewModel
                     DecreaseIntensity.RaiseCanExecuteChanged ();
                 });
             }, 
-                                            () => { return _session.Active
+                                            () => { return _session != null && _session.Active
                 && !_session.CurrentScaledIntesity().IsMax;
             }
             );
@@ -109,7 +109,7 @@ namespace GarveRex.Portable.ViewModel
                 });
             }, 
             ()  => {
-                return _session.Active 
+                return _session != null && _session.Active 
                 && !_session.CurrentScaledIntesity().IsMin;
             }
             );
@@ -291,6 +291,7 @@ namespace GarveRex.Portable.ViewModel
                             }
                         }
                     }
+                    _observePaceInformation [actualInterval] = numOfObservations;
                 }
 
                 if (numOfObservations * Math.Sign (numOfObservations) == 1) {

@@ -121,111 +121,113 @@ namespace GarveRex.Portable.ViewModel
 				return;
 			}
 			_refreshInProgress = true;
+			try {
+				PaceCalculation pc = await PaceCalculation.McMillanBaseOrDefault (_azureService);
+				List<Interval> intervals;
+				List<IntervalSessionViewModel> allSessions = new List<IntervalSessionViewModel> ();
 
-			PaceCalculation pc = await PaceCalculation.McMillanBaseOrDefault (_azureService);
-			List<Interval> intervals;
-			List<IntervalSessionViewModel> allSessions = new List<IntervalSessionViewModel> ();
+				IntervalItems.Clear ();
 
-			IntervalItems.Clear ();
-
-			intervals = IntervalTrainingsession.IntervalsMarathonSpeedworkBoost (pc);
-			allSessions.Add (
-				new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-				Identifier = "MarathonSpeedBoost",
-				Title = IntervalTrainingsession.Name ("MarathonSpeedBoost"),
-				Time = roundTimeToMinute (
-					intervals.Sum (
-						i => 
-						i.Size))
-				, 
-				IntervalBar = IntervalRunViewModel.setupIntervalVMs (intervals, 0) }
-			);
-
-
-			intervals = IntervalTrainingsession.IntervalsWalkRunBeginners (pc);
-			allSessions.Add (
-				new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-				Identifier = "WalkRunBeginner",
-				Title = IntervalTrainingsession.Name ("WalkRunBeginner"),
-				Time = roundTimeToMinute (
-					intervals.Sum (
-						i => 
-						i.Size))
-
-				, IntervalBar = IntervalRunViewModel.setupIntervalVMs (intervals, 0) }
-			);
-
-
-			intervals = IntervalTrainingsession.IntervalsPyramidDistance (pc);
-			allSessions.Add (
-				new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-				Identifier = "PyramidDistance",
-				Title = IntervalTrainingsession.Name ("PyramidDistance"),
-				Time = roundTimeToMinute (
-					intervals.Sum (
-						i => 
-						i.Size))
-																			, 
-				IntervalBar = IntervalRunViewModel.setupIntervalVMs (intervals, 0) }
-			);
-
-
-			intervals = IntervalTrainingsession.IntervalsWeightBuster (pc);
-			allSessions.Add (
-				new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-				Identifier = "WeightBuster",
-				Title = IntervalTrainingsession.Name ("WeightBuster"),
-				Time = roundTimeToMinute (
-					intervals.Sum (
-						i => 
-						i.Size))
-				, 
-				IntervalBar = IntervalRunViewModel.setupIntervalVMs (intervals, 0) }
-			);
-
-			intervals = IntervalTrainingsession.CustomIntervalTraining (pc);
-			allSessions.Add (
-				new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-				Identifier = "TestCustom",
-				Title = IntervalTrainingsession.Name ("TestCustom"),
-				Time = roundTimeToMinute (
-					intervals.Sum (
-						i => 
-						i.Size))
-				, 
-				IntervalBar = IntervalRunViewModel.setupIntervalVMs (intervals, 0) }
-			);
-
-			List<IntervalTraining> usercreatedintervalsessions = (await _azureService.GetSyncedTableListAsync<IntervalTraining>())
-				.Cast<IntervalTraining>()
-				.OrderBy(i => i.Name)
-				.ToList();
-			List<IntervalTrainingSessionInterval> sessionIntervals = await _azureService.GetSyncedTableListAsync<IntervalTrainingSessionInterval>();
-			foreach (IntervalTraining i in usercreatedintervalsessions) {
-				i.Intervals = sessionIntervals.Where(t => t.TrainingSessionId == i.Id).ToList();
-				List <Interval> itvls = IntervalTrainingSessionToIntervalList(i.OrderedIntervals);
-				if (itvls.Count>0)
+				intervals = IntervalTrainingsession.IntervalsMarathonSpeedworkBoost (pc);
 				allSessions.Add (
 					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-					IsCustom = true, 
-					Identifier = i.Id, 
-					Title = i.Name, 
+					Identifier = "MarathonSpeedBoost",
+					Title = IntervalTrainingsession.Name ("MarathonSpeedBoost"),
 					Time = roundTimeToMinute (
-						itvls.Sum (
-							j => 
-							j.Size))
+						intervals.Sum (
+							i => 
+							i.Size))
 					, 
-					IntervalBar = IntervalRunViewModel.setupIntervalVMs (itvls, 0) }
+					IntervalBar = IntervalRunViewModel.setupIntervalVMs (intervals, 0) }
 				);
-			}
+
+
+				intervals = IntervalTrainingsession.IntervalsWalkRunBeginners (pc);
+				allSessions.Add (
+					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
+					Identifier = "WalkRunBeginner",
+					Title = IntervalTrainingsession.Name ("WalkRunBeginner"),
+					Time = roundTimeToMinute (
+						intervals.Sum (
+							i => 
+							i.Size))
+
+					, IntervalBar = IntervalRunViewModel.setupIntervalVMs (intervals, 0) }
+				);
+
+
+				intervals = IntervalTrainingsession.IntervalsPyramidDistance (pc);
+				allSessions.Add (
+					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
+					Identifier = "PyramidDistance",
+					Title = IntervalTrainingsession.Name ("PyramidDistance"),
+					Time = roundTimeToMinute (
+						intervals.Sum (
+							i => 
+							i.Size))
+																				, 
+					IntervalBar = IntervalRunViewModel.setupIntervalVMs (intervals, 0) }
+				);
+
+
+				intervals = IntervalTrainingsession.IntervalsWeightBuster (pc);
+				allSessions.Add (
+					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
+					Identifier = "WeightBuster",
+					Title = IntervalTrainingsession.Name ("WeightBuster"),
+					Time = roundTimeToMinute (
+						intervals.Sum (
+							i => 
+							i.Size))
+					, 
+					IntervalBar = IntervalRunViewModel.setupIntervalVMs (intervals, 0) }
+				);
+
+				intervals = IntervalTrainingsession.CustomIntervalTraining (pc);
+				allSessions.Add (
+					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
+					Identifier = "TestCustom",
+					Title = IntervalTrainingsession.Name ("TestCustom"),
+					Time = roundTimeToMinute (
+						intervals.Sum (
+							i => 
+							i.Size))
+					, 
+					IntervalBar = IntervalRunViewModel.setupIntervalVMs (intervals, 0) }
+				);
+
+				List<IntervalTraining> usercreatedintervalsessions = (await _azureService.GetSyncedTableListAsync<IntervalTraining>())
+					.Cast<IntervalTraining>()
+					.OrderBy(i => i.Name)
+					.ToList();
+				List<IntervalTrainingSessionInterval> sessionIntervals = await _azureService.GetSyncedTableListAsync<IntervalTrainingSessionInterval>();
+				foreach (IntervalTraining i in usercreatedintervalsessions) {
+					i.Intervals = sessionIntervals.Where(t => t.TrainingSessionId == i.Id).ToList();
+					List <Interval> itvls = IntervalTrainingSessionToIntervalList(i.OrderedIntervals);
+					if (itvls.Count>0)
+					allSessions.Add (
+						new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
+						IsCustom = true, 
+						Identifier = i.Id, 
+						Title = i.Name, 
+						Time = roundTimeToMinute (
+							itvls.Sum (
+								j => 
+								j.Size))
+						, 
+						IntervalBar = IntervalRunViewModel.setupIntervalVMs (itvls, 0) }
+					);
+				}
 						
 
-			foreach (var group in IntervalTrainingGroup.CreateIntervalGroups (allSessions))
-				IntervalItems.Add (
-					group);
+				foreach (var group in IntervalTrainingGroup.CreateIntervalGroups (allSessions))
+					IntervalItems.Add (
+						group);
 			
-			RaisePropertyChanged (() => IntervalItems);
-			_refreshInProgress = false;
+				RaisePropertyChanged (() => IntervalItems);
+			} finally {
+				_refreshInProgress = false;
+			}
 
 		}
 

@@ -19,7 +19,7 @@ namespace GarveRex.Portable.ViewModel
         public event EventHandler LoadDataEvent;
         public event EventHandler SetupCompleted;
 
-		private List<Run> _runs;
+		private List<Run> _runs = new List<Run>();
 
         public bool reloadingRuns;
         public bool reloadRuns = true;

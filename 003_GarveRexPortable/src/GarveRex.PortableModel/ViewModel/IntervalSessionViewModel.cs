@@ -48,7 +48,7 @@ namespace GarveRex.Portable.ViewModel
             }
             else
             {
-                this.Create(); //adding new interval
+                await this.Create(); //adding new interval
 
                 _isAddingNew = true;
             }
@@ -57,8 +57,9 @@ namespace GarveRex.Portable.ViewModel
         private IntervalTraining _session;
         private PaceCalculation _pc;
 
-        public void Create()
+        public async Task Create()
         {
+            await GetPaceCalculation(); // so that the first interval is added before the change flag is reset
             Intervals.CollectionChanged += Intervals_CollectionChanged;
             AddIntervalCommand.Execute();
 

@@ -145,7 +145,7 @@ namespace GarveRex.Portable.ViewModel
             get
             {
                 return Tuple.Create(HeartRateMonitorConnectionStatus, HeartRateMonitorName, HeartRateMonitorBatteryLevel,
-                    true);
+                    HeartRateDataReceivedRecently);
             }
         }
 
@@ -930,7 +930,10 @@ namespace GarveRex.Portable.ViewModel
                 HeartRate = Recorder.HeartRateMeasurement.HeartRateValue;
             }
 
-            refreshHeartRateDataReceivedRecently();
+            if (refreshHeartRateDataReceivedRecently())
+            {
+                RaisePropertyChanged(() => HeartRateMonitorStatus);
+            }
 
             RaisePropertyChanged(() => HeartRate);
             RaisePropertyChanged(() => RunPace);
@@ -1109,6 +1112,9 @@ namespace GarveRex.Portable.ViewModel
                 Recorder.BatteryWarningEvent -= Recorder_BatteryWarningEvent;
                 Recorder.GPSWarningEvent -= Recorder_GPSWarningEvent;
                 Recorder.MaximalSpeedWarningEvent -= Recorder_MaximalSpeedWarningEvent;
+                Recorder.HeartRateDataReceivedEvent -= Recorder_HeartRateDataReceivedEvent;
+                Recorder.HRMConnectionChangedEvent -= Recorder_HRMConnectionChangedEvent;
+                Recorder.VeryLongRunEvent -= Recorder_VeryLongRunEvent;
 
                 _hrmService.HeartRateMonitorConnected -= FireHRMConnectedEvent;
                 _hrmService.HeartRateMonitorDisconnected -= FireHRMDisconnectedEvent;

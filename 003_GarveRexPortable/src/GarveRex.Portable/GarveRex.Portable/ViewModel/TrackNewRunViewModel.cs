@@ -377,7 +377,7 @@ namespace GarveRex.Portable.ViewModel
 			string distance = Converter.distanceToSpeechSynthesiserInsistOnUnits(Recorder.RunDistance, Globals.Settings.UnitSetting == 0, optimiseForSplits ? 50 : 20, optimiseForSplits ? 150 : 100);
             string res;
 
-			if (Globals.Settings.AnnounceAveragePaceVoiceNotificationSetting)
+			if (Globals.Settings.AnnounceAveragePaceVoiceNotificationSetting && Recorder.RunDistance > 0)
             {
 				double target = Globals.Settings.UnitSetting == 0 ? 1000 : 1609.344;
 				string unitstring = Globals.Settings.UnitSetting == 0 ? AppResources.UnitKilometerText : AppResources.UnitMileText;
@@ -475,6 +475,8 @@ namespace GarveRex.Portable.ViewModel
 				if (disposing)
 				{
 					Recorder.RunAutoStartedEvent -= Recorder_RunAutoStartedEvent;
+					Recorder.RunAutoPausedEvent -= Recorder_RunAutoPausedEvent;
+					Recorder.RunAutoResumedEvent -= Recorder_RunAutoResumedEvent;
 
                     
 					if (_progressTimer != null)

@@ -57,6 +57,7 @@ namespace GarveRex.Portable.ViewModel
         }
 
         private TimerPCL.Timer _warmupTimer;
+        private bool _warmupAboutToEndAnnounced;
 
         private double _recentPace;
 
@@ -189,7 +190,7 @@ namespace GarveRex.Portable.ViewModel
                 {
                     warmupFactor = warmupFactor - 20;
                 }
-                _paceObservationTimer.Change(TimeSpan.FromSeconds(warmupFactor), TimeSpan.FromSeconds(20));
+                _paceObservationTimer?.Change(TimeSpan.FromSeconds(warmupFactor), TimeSpan.FromSeconds(20));
             }
             catch (ObjectDisposedException)
             {
@@ -354,8 +355,9 @@ namespace GarveRex.Portable.ViewModel
 
         public void ObserveWarmup()
         {
-            if (ShowCountdown && 5 < Countdown && Countdown < 10 && !IsTracking)
+            if (ShowCountdown && 5 < Countdown && Countdown < 10 && !IsTracking && !_warmupAboutToEndAnnounced)
             {
+                _warmupAboutToEndAnnounced = true;
                 voiceNotificationWarmupAboutToEnd();
             }
 
