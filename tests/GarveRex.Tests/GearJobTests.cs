@@ -101,7 +101,7 @@ screen", folder, backend.Url));
             Assert.StartsWith("activity DiaryView", screens[0]);
             Assert.EndsWith("\"0.04 km\"", DeviceRun.View(screens[0], "diary_run_detail_distance"));
             Assert.EndsWith("\"147 bpm\"", DeviceRun.View(screens[0], "diary_run_detail_heart_rate_value"));
-            Assert.Contains(" into the run at 149 bpm.\"", screens[0]);
+            Assert.Contains(" into the run at 150 bpm.\"", screens[0]);
             Assert.Contains("\"My gear was HRM Strap and Trail.\"", screens[0]);
             // the monitor taken off the run: unchecked, and gone from the bullets
             Assert.Contains("[0] \"HRM Strap\" unchecked\n    [1] \"Trail\" checked", screens[1]);

@@ -216,7 +216,7 @@ namespace GarveRex.Portable.ViewModel
 
                 // do we take recorded pace or average pace
 
-                double goalPaceAverage2cp = _goalPaceAverage*GoalPaceFactor(new Split(RunDistance - 25, 50), Length + 25);
+                double goalPaceAverage2cp = _goalPaceAverage*GoalPaceFactor(new Split(RunDistance - 25, RunDistance + 25), Length + 25);
 
                 PaceObservationResult paceObservationResult = checkPace(requiredPaceAverage2ep, 1/60.0*1, 3/60.0*1, 0.6/60.0*1);
 
@@ -442,7 +442,7 @@ namespace GarveRex.Portable.ViewModel
         private double PaceForSplit(Split s)
         {
             return
-                GoalPaceFactor(new Split(s.Start - Recorder.RunDistance, s.Length), _length - RunDistance)
+                GoalPaceFactor(new Split(s.Start - Recorder.RunDistance, s.Start + s.Length - Recorder.RunDistance), _length - RunDistance)
                 *
                 RequiredAveragePace;
         }
