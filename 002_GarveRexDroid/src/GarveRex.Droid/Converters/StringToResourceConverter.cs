@@ -9,8 +9,7 @@ namespace GarveRex.Droid.Converters
 	{
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var v = value.ToString();
-            switch (v.ToString())
+            switch (value.ToString())
 		    {
 			    case "res:ic_FAB_pause.png":
 					return Resource.Drawable.ic_FAB_pause;

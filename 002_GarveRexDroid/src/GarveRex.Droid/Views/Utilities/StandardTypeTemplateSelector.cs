@@ -19,8 +19,7 @@ namespace GarveRex.Droid.Views.Utilities
 
         public int GetItemViewType(object forItemObject)
         {
-            Type t = forItemObject.GetType();
-            return _typeMapping[t];
+            return _typeMapping[forItemObject.GetType()];
         }
 
         public int GetItemLayoutId(int fromViewType)
