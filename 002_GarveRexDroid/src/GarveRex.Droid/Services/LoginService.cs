@@ -131,9 +131,9 @@ namespace GarveRex.Droid.Services
             _viewModel = viewModel;
         }
 
-        protected async override void OnCurrentAccessTokenChanged(Xamarin.Facebook.AccessToken p0, Xamarin.Facebook.AccessToken p1)
+        protected async override void OnCurrentAccessTokenChanged(Xamarin.Facebook.AccessToken oldAccessToken, Xamarin.Facebook.AccessToken currentAccessToken)
         {
-            if (p1 == null)
+            if (currentAccessToken == null)
                 await _viewModel.Logout();
         }
     }

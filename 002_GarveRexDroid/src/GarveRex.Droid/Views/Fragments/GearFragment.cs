@@ -120,11 +120,11 @@ namespace GarveRex.Droid.Views.Fragments
         {
             //set the dialogs textbox texts to the gear data
             GearViewModel.SetGearDialogDataAccordingToGear(eventArgs.Gear);
-            AddEditGearDialogFragment SettingsDialogFrag = new AddEditGearDialogFragment()
+            AddEditGearDialogFragment editGearDialog = new AddEditGearDialogFragment()
             {
                 ViewModel = ViewModel
             };
-            SettingsDialogFrag.Show(_context.SupportFragmentManager, editGearTag);
+            editGearDialog.Show(_context.SupportFragmentManager, editGearTag);
         }
 
         private void ShowAddGearDialog(object sender, EventArgs eventArgs)
