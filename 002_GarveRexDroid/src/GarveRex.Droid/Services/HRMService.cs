@@ -226,7 +226,7 @@ namespace GarveRex.Droid.Services
             }
             string hrmDeviceId = null;
 
-            var gear = await _azureService.GetSyncedTableListAsync<Gear>(g => (int)g.Type == 1);
+            var gear = await _azureService.GetSyncedTableListAsync<Gear>(g => (int)g.Type == (int)GearType.HEARTRATEMONITOR);
             if(gear.Any(g => g.IsDefault))
             {
                 var defaultGear = gear.FirstOrDefault (g => g.IsDefault);

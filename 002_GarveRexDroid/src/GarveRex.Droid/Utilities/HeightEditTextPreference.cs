@@ -5,6 +5,7 @@ using Android.Content;
 using Android.Preferences;
 using Android.Util;
 using Android.Views;
+using GarveRex.Portable.Model;
 using GarveRex.Portable.Utilities;
 
 namespace GarveRex.Droid.Utilities
@@ -18,7 +19,7 @@ namespace GarveRex.Droid.Utilities
 
         protected override string GetPersistedString(string defaultReturnValue)
         {
-            if (Globals.Settings.UnitSetting == 0)
+            if (Globals.Settings.UnitSetting == (int)UnitSetting.Metric)
             {
                 return string.Format("{0}", Globals.Settings.HeightSetting);
             }
@@ -38,7 +39,7 @@ namespace GarveRex.Droid.Utilities
             {
                 return false;
             }
-            Globals.Settings.HeightSetting = Globals.Settings.UnitSetting == 0
+            Globals.Settings.HeightSetting = Globals.Settings.UnitSetting == (int)UnitSetting.Metric
                 ? numbers[0]
                 : (int)Math.Round(30.48 * numbers[0] + 2.54 * numbers.Skip(1).FirstOrDefault());
             return true;
