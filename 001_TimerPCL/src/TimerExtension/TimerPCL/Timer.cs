@@ -7,10 +7,10 @@ namespace TimerPCL
   {
     System.Threading.Timer _timer;
     Action<object> _action;
-        Action _action1;
+        Action _parameterlessAction;
     public Timer (Action action, object state, TimeSpan dueTime, TimeSpan period)
     {
-            _action1 = action;
+            _parameterlessAction = action;
       _timer = new System.Threading.Timer(PCLTimerCallback, state, dueTime, period);
     }
 
@@ -28,7 +28,7 @@ namespace TimerPCL
             }
             else
             {
-                _action1();
+                _parameterlessAction();
             }
     }
 
