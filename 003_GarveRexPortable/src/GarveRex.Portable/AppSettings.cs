@@ -4,6 +4,7 @@ using Refractored.Xam.Settings;
 using Refractored.Xam.Settings.Abstractions;
 using GarveRex.Portable.Resources;
 using GarveRex.Portable.Services;
+using GarveRex.Portable.Utilities;
 using System.ComponentModel;
 using Newtonsoft.Json;
 
@@ -51,7 +52,7 @@ namespace GarveRex.Portable.Model
         }
 
         public const string BackendUrlSettingKeyName = "BackendUrlSetting";
-        public string BackendUrlSettingDefault = "v1.08b".Contains("a") ? AzureMobileClientService.APP_URL_ALPHA : AzureMobileClientService.APP_URL;
+        public string BackendUrlSettingDefault = Globals.VERSION_STRING.Contains("a") ? AzureMobileClientService.APP_URL_ALPHA : AzureMobileClientService.APP_URL;
         public string BackendUrlSetting {
             get {
                 return GetValueOrDefault<string> (BackendUrlSettingKeyName, BackendUrlSettingDefault);
@@ -169,8 +170,7 @@ namespace GarveRex.Portable.Model
         private const double FoodSettingDefault = 40.0;
         public float FoodSetting {
             get {
-                string option_string = FoodSettingString;
-                return FoodOptions[option_string];
+                return FoodOptions[FoodSettingString];
             }
         }
 
@@ -178,7 +178,7 @@ namespace GarveRex.Portable.Model
             get {
                 return GetValueOrDefault<string>(
                     FoodSettingStringKeyName,
-                    (string)"bacon slices");
+                    "bacon slices");
             }
             set {
                 AddOrUpdateValue(FoodSettingStringKeyName, value);
