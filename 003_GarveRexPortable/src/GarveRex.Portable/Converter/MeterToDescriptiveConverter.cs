@@ -26,7 +26,7 @@ namespace GarveRex.Portable.Converter
 		/// <param name="culture">Culture.</param>
 		public object Convert (ISplit value, Type targetType, object parameter, CultureInfo culture)
 		{
-			var split = (ISplit)value;
+			var split = value;
 			if (split.IsLap) {
 				return "Lap";
 			}
