@@ -61,10 +61,7 @@ namespace GarveRex.Portable.Services
 
 					if (switchDone)
 					{
-						HttpContent newContent =
-						new StringContent(json, Encoding.UTF8, request.Content.Headers.ContentType.MediaType);
-
-						request.Content = newContent;
+						request.Content = new StringContent(json, Encoding.UTF8, request.Content.Headers.ContentType.MediaType);
 					}
 				}
 				catch (Exception exception)
@@ -73,9 +70,7 @@ namespace GarveRex.Portable.Services
 				}
 			}
 
-			var response = await base.SendAsync(request, cancellationToken);
-
-			return response;
+			return await base.SendAsync(request, cancellationToken);
 		}
 	}
 }

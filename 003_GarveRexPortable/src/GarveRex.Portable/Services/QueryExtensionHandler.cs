@@ -10,9 +10,7 @@ namespace GarveRex.Portable.Services
 	{
 		protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
 		{
-			var response = await base.SendAsync(request, cancellationToken);
-
-			return response;
+			return await base.SendAsync(request, cancellationToken);
 		}
 	}
 }
