@@ -261,8 +261,7 @@ namespace GarveRex.Portable.Services
 			int attempts = 0;
 			while (++attempts <= 2) {
 				try {
-                    var ret = await _client.InvokeApiAsync<WeatherDataRequest, WeatherDataResponse>("WeatherData", request);
-                    return ret;
+                    return await _client.InvokeApiAsync<WeatherDataRequest, WeatherDataResponse>("WeatherData", request);
                 }
                 catch (WebException) {
 				}
@@ -281,8 +280,7 @@ namespace GarveRex.Portable.Services
 			ElevationDataRequest request = new ElevationDataRequest { locations = locations };
 
 			try {
-                var ret = await _client.InvokeApiAsync<ElevationDataRequest, ElevationDataResponse>("ElevationData", request);
-                return ret;
+                return await _client.InvokeApiAsync<ElevationDataRequest, ElevationDataResponse>("ElevationData", request);
             }
             catch (WebException) {
 			}
@@ -305,7 +303,7 @@ namespace GarveRex.Portable.Services
 
 			try {
 
-				var response = await _client.InvokeApiAsync<GpxExportRequest, HttpResponseMessage>("GpxExport", request, CancellationToken.None);
+				await _client.InvokeApiAsync<GpxExportRequest, HttpResponseMessage>("GpxExport", request, CancellationToken.None);
 
                 return true;
 			}
@@ -329,7 +327,7 @@ namespace GarveRex.Portable.Services
 			request.Identifiers = runIds;
 
 			try {
-                var ret = await _client.InvokeApiAsync<GpxExportRequest, HttpResponseMessage>("GpxExport", request, CancellationToken.None);
+                await _client.InvokeApiAsync<GpxExportRequest, HttpResponseMessage>("GpxExport", request, CancellationToken.None);
 
                 return true;
 			}
