@@ -170,13 +170,13 @@ namespace GarveRex.Portable.Services
                 var g2rList = (await GetSyncedTableListAsync<Gear2Run>());
 				var intervals = (await GetSyncedTableListAsync<RunInterval>());
 
-				var recordsToDelete = recs.Cast<Record>().Where(s => run.Id == s.RunId);
+				var recordsToDelete = recs.Where(s => run.Id == s.RunId);
 				await DeleteAllFromSyncedTable(recordsToDelete);
-				var trackrecordsToDelete = trackrecs.Cast<TrackRecord>().Where(tr => run.Id == tr.RunId);
+				var trackrecordsToDelete = trackrecs.Where(tr => run.Id == tr.RunId);
 				await DeleteAllFromSyncedTable(trackrecordsToDelete);
-				var gear2runToDelete = g2rList.Cast<Gear2Run>().Where(g2r => g2r.RunId != null && run.Id == g2r.RunId);
+				var gear2runToDelete = g2rList.Where(g2r => g2r.RunId != null && run.Id == g2r.RunId);
 				await DeleteAllFromSyncedTable(gear2runToDelete);
-				var runintervalsToDelete = intervals.Cast<RunInterval>().Where(interval => interval.RunId != null && run.Id == interval.RunId);
+				var runintervalsToDelete = intervals.Where(interval => interval.RunId != null && run.Id == interval.RunId);
 				await DeleteAllFromSyncedTable(runintervalsToDelete);
 				await DeleteFromSyncedTable(run);
 			}
