@@ -65,8 +65,8 @@ namespace GarveRex.Portable.Services
 						break;
 					case MobileServiceTableOperationKind.Update:
 						runObject = operation.Item.ToObject<Run>();
-						var reuploadids2 = Globals.Settings.RunIdsForReupload;
-						if (reuploadids2 != null && reuploadids2.Contains(runObject.Id))
+						var runIdsForReupload = Globals.Settings.RunIdsForReupload;
+						if (runIdsForReupload != null && runIdsForReupload.Contains(runObject.Id))
 						{
 							try
 							{
@@ -76,8 +76,8 @@ namespace GarveRex.Portable.Services
 									operation.AbortPush();
 									break;
 								}
-								reuploadids2.Remove(runObject.Id);
-								Globals.Settings.RunIdsForReupload = reuploadids2;
+								runIdsForReupload.Remove(runObject.Id);
+								Globals.Settings.RunIdsForReupload = runIdsForReupload;
 							}
 							catch (Exception ex)
 							{
