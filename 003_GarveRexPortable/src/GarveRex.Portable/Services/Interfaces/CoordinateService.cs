@@ -103,17 +103,17 @@ namespace GarveRex.Portable.Services.Interfaces
                 return isSuccessful;
             }
 
-            var i2 = 0;
+            var elevationIndex = 0;
             int indexLastProcessedCoordinate = -1;
-            for (; i2 < coordinatesForElevation.Count; i2++)
+            for (; elevationIndex < coordinatesForElevation.Count; elevationIndex++)
             {
-                coordinatesForElevation[i2].Altitude = elevationDataResponse.elevations[i2];
-                var idx = coordinates.IndexOf(coordinatesForElevation[i2]);
+                coordinatesForElevation[elevationIndex].Altitude = elevationDataResponse.elevations[elevationIndex];
+                var idx = coordinates.IndexOf(coordinatesForElevation[elevationIndex]);
                 indexLastProcessedCoordinate++;
 
                 for (; indexLastProcessedCoordinate < idx; indexLastProcessedCoordinate++)
                 {
-                    InterpolateElevation(coordinatesForElevation[i2 - 1], coordinatesForElevation[i2], coordinates[indexLastProcessedCoordinate]);
+                    InterpolateElevation(coordinatesForElevation[elevationIndex - 1], coordinatesForElevation[elevationIndex], coordinates[indexLastProcessedCoordinate]);
                 }
             }
 
