@@ -12,10 +12,7 @@ namespace GarveRex.Portable.Utilities
     {
         public static async Task PullLatestAsync<TTable>(this IMobileServiceClient client) where TTable : BaseEntity
         {
-            TTable mostRecent;
-
-            var t = await GetLatestAsync<TTable>(client);
-            mostRecent = t;
+            TTable mostRecent = await GetLatestAsync<TTable>(client);
 
             if (mostRecent != null)
             {
