@@ -31,10 +31,10 @@ namespace GarveRex.Portable.Utilities
 	    public static readonly string[] SPLIT_DISTANCES_TITLES = new string[] { @"m", @"km", @"mile", @"km", @"km", @"mile" };
 	    public static readonly double[] SPLIT_DISTANCES_INDEX_FACTOR = new double[] { 1, 0.001, 0.0006213711922373339, 0.001, 0.001, 0.0006213711922373339 };
 
-        public static readonly List<int> FASTEST_DISTANCES = new List<int>() { MIN_FOR_DETAILED_DISPLAY, 1500, 1609, 3000, 5000, 8047, 10000, 21097, 25000, 42195 };
-        public static readonly Dictionary<int,string> FASTEST_DISTANCES_TEXT = new Dictionary<int, string>() { { MIN_FOR_DETAILED_DISPLAY, @"1k" }, { 1500, @"1.5k" }, { 1609, @"1mi" }, { 3000, @"3k" }, { 5000, @"5k" }, { 8047, @"5mi" }, { 10000, @"10k" }, { 21097, @"21.1k" }, { 25000, @"25k" }, { 42195, @"42.2k" } };
-        public static readonly Dictionary<int, string> GOAL_TRAINER_DISTANCES = new Dictionary<int, string>() { { MIN_FOR_DETAILED_DISPLAY, @"1000m" }, { 1609, @"1 mile" }, { 3000, @"3000m" }, { 5000, @"5K" }, { 10000, @"10K" }, { 21097, @"Half Marathon" }, { 42195, @"Marathon" } };
-        public static readonly Dictionary<int, double> GOAL_TRAINER_TIMES = new Dictionary<int, double>() { { MIN_FOR_DETAILED_DISPLAY, TimeSpan.FromMinutes(5).TotalSeconds }, { 1609, TimeSpan.FromMinutes(8).TotalSeconds }, { 3000, TimeSpan.FromMinutes(17.5).TotalSeconds }, { 5000, TimeSpan.FromMinutes(30).TotalSeconds }, { 10000, TimeSpan.FromMinutes(60).TotalSeconds }, { 21097, TimeSpan.FromMinutes(120).TotalSeconds }, { 42195, TimeSpan.FromMinutes(240).TotalSeconds } };
+        public static readonly List<int> FASTEST_DISTANCES = new List<int>() { 1000, 1500, 1609, 3000, 5000, 8047, 10000, 21097, 25000, 42195 };
+        public static readonly Dictionary<int,string> FASTEST_DISTANCES_TEXT = new Dictionary<int, string>() { { 1000, @"1k" }, { 1500, @"1.5k" }, { 1609, @"1mi" }, { 3000, @"3k" }, { 5000, @"5k" }, { 8047, @"5mi" }, { 10000, @"10k" }, { 21097, @"21.1k" }, { 25000, @"25k" }, { 42195, @"42.2k" } };
+        public static readonly Dictionary<int, string> GOAL_TRAINER_DISTANCES = new Dictionary<int, string>() { { 1000, @"1000m" }, { 1609, @"1 mile" }, { 3000, @"3000m" }, { 5000, @"5K" }, { 10000, @"10K" }, { 21097, @"Half Marathon" }, { 42195, @"Marathon" } };
+        public static readonly Dictionary<int, double> GOAL_TRAINER_TIMES = new Dictionary<int, double>() { { 1000, TimeSpan.FromMinutes(5).TotalSeconds }, { 1609, TimeSpan.FromMinutes(8).TotalSeconds }, { 3000, TimeSpan.FromMinutes(17.5).TotalSeconds }, { 5000, TimeSpan.FromMinutes(30).TotalSeconds }, { 10000, TimeSpan.FromMinutes(60).TotalSeconds }, { 21097, TimeSpan.FromMinutes(120).TotalSeconds }, { 42195, TimeSpan.FromMinutes(240).TotalSeconds } };
 
         static Globals()
 	    {
