@@ -170,13 +170,13 @@ namespace GarveRex.Portable.Services
                 var g2rList = (await GetSyncedTableListAsync<Gear2Run>());
 				var intervals = (await GetSyncedTableListAsync<RunInterval>());
 
-				var recordsToDelete = recs.Cast<Record>().Where(s => run.Id == s.RunId);
+				var recordsToDelete = recs.Where(s => run.Id == s.RunId);
 				await DeleteAllFromSyncedTable(recordsToDelete);
-				var trackrecordsToDelete = trackrecs.Cast<TrackRecord>().Where(tr => run.Id == tr.RunId);
+				var trackrecordsToDelete = trackrecs.Where(tr => run.Id == tr.RunId);
 				await DeleteAllFromSyncedTable(trackrecordsToDelete);
-				var gear2runToDelete = g2rList.Cast<Gear2Run>().Where(g2r => g2r.RunId != null && run.Id == g2r.RunId);
+				var gear2runToDelete = g2rList.Where(g2r => g2r.RunId != null && run.Id == g2r.RunId);
 				await DeleteAllFromSyncedTable(gear2runToDelete);
-				var runintervalsToDelete = intervals.Cast<RunInterval>().Where(interval => interval.RunId != null && run.Id == interval.RunId);
+				var runintervalsToDelete = intervals.Where(interval => interval.RunId != null && run.Id == interval.RunId);
 				await DeleteAllFromSyncedTable(runintervalsToDelete);
 				await DeleteFromSyncedTable(run);
 			}
@@ -261,8 +261,7 @@ namespace GarveRex.Portable.Services
 			int attempts = 0;
 			while (++attempts <= 2) {
 				try {
-                    var ret = await _client.InvokeApiAsync<WeatherDataRequest, WeatherDataResponse>("WeatherData", request);
-                    return ret;
+                    return await _client.InvokeApiAsync<WeatherDataRequest, WeatherDataResponse>("WeatherData", request);
                 }
                 catch (WebException) {
 				}
@@ -281,8 +280,7 @@ namespace GarveRex.Portable.Services
 			ElevationDataRequest request = new ElevationDataRequest { locations = locations };
 
 			try {
-                var ret = await _client.InvokeApiAsync<ElevationDataRequest, ElevationDataResponse>("ElevationData", request);
-                return ret;
+                return await _client.InvokeApiAsync<ElevationDataRequest, ElevationDataResponse>("ElevationData", request);
             }
             catch (WebException) {
 			}
@@ -305,7 +303,7 @@ namespace GarveRex.Portable.Services
 
 			try {
 
-				var response = await _client.InvokeApiAsync<GpxExportRequest, HttpResponseMessage>("GpxExport", request, CancellationToken.None);
+				await _client.InvokeApiAsync<GpxExportRequest, HttpResponseMessage>("GpxExport", request, CancellationToken.None);
 
                 return true;
 			}
@@ -329,7 +327,7 @@ namespace GarveRex.Portable.Services
 			request.Identifiers = runIds;
 
 			try {
-                var ret = await _client.InvokeApiAsync<GpxExportRequest, HttpResponseMessage>("GpxExport", request, CancellationToken.None);
+                await _client.InvokeApiAsync<GpxExportRequest, HttpResponseMessage>("GpxExport", request, CancellationToken.None);
 
                 return true;
 			}
