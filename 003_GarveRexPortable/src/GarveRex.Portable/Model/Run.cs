@@ -404,7 +404,7 @@ namespace GarveRex.Portable.Model
 
 		[JsonIgnore]
 		public double Speed {
-			get { return (double)_length / Duration; }
+			get { return _length / Duration; }
 		}
 
 		#endregion
@@ -460,9 +460,9 @@ namespace GarveRex.Portable.Model
 			{
 				if (_computedCoordinates == null)
 				{
-					float l = 0;
-					double pl = 0;
-					float t = 0;
+					float totalDistance = 0;
+					double pathDistance = 0;
+					float totalTime = 0;
 
 					_computedCoordinates = new List<Coordinate>();
 
@@ -474,9 +474,9 @@ namespace GarveRex.Portable.Model
 						float coveredDelta = coord.Delta == 0 ? 0 : (float)distanceDelta;
 						// The distanceDelta and the path Distance need to both
 						// be set so we can separately track total distance covered and pathDistance
-						pl = coord.PathDistanceTotal = pl + distanceDelta;
-						l = coord.TotalDistance = l + coveredDelta;
-						t = coord.TotalTime = t + (float)coord.Delta;
+						pathDistance = coord.PathDistanceTotal = pathDistance + distanceDelta;
+						totalDistance = coord.TotalDistance = totalDistance + coveredDelta;
+						totalTime = coord.TotalTime = totalTime + coord.Delta;
 						coord.DistanceDelta = coveredDelta;
 
 						previous = coord;
@@ -485,9 +485,9 @@ namespace GarveRex.Portable.Model
 
 					if (_computedCoordinates.Count > 0)
 					{
-						Length = l;
-						Duration = (int)Math.Round(t);
-						HighPrecisionDuration = t;
+						Length = totalDistance;
+						Duration = (int)Math.Round(totalTime);
+						HighPrecisionDuration = totalTime;
 					}
 				}
 				return _computedCoordinates;
@@ -563,14 +563,14 @@ namespace GarveRex.Portable.Model
 			// Longer segments between unconnected points could mean a fake jump forward.
 			// Make sure those are dealt with first, to bring everything on track. 
 
-			List<List<Coordinate>> CoordinateSegments = RunSegments(_coordinates.OrderBy(c => c.Order).ToList ());
-			foreach (List<Coordinate> segments in CoordinateSegments) {
+			List<List<Coordinate>> coordinateSegments = RunSegments(_coordinates.OrderBy(c => c.Order).ToList ());
+			foreach (List<Coordinate> segment in coordinateSegments) {
 				for (int i=0; i<n; i++)
-					FilterCoordinatesForSegment(expectedMaxSpeed, criticalSpeed, segments);
+					FilterCoordinatesForSegment(expectedMaxSpeed, criticalSpeed, segment);
 			}
 
 			var newCoordinates = new List<Coordinate> ();
-			newCoordinates.AddRange (CoordinateSegments.SelectMany (c => c));
+			newCoordinates.AddRange (coordinateSegments.SelectMany (c => c));
 			Coordinates = newCoordinates;
 		}
 
@@ -581,7 +581,7 @@ namespace GarveRex.Portable.Model
 				coord.Delta -= coordinates [0].Delta;
 
 				if (last != null)
-					coord.DistanceDelta = (float)Coordinate.ApproximateD (coord, last);
+					coord.DistanceDelta = Coordinate.ApproximateD (coord, last);
 				else
 					coord.DistanceDelta = 0;
 				last = coord;
@@ -759,7 +759,7 @@ namespace GarveRex.Portable.Model
 
 			double currentDistance = 0;
 			double currentTime = 0, heartbeats = 0;
-			double durationForAllCoordinatesWithHRM = 0;
+			double distanceForAllCoordinatesWithHRM = 0;
 
 			// Cap off the end to make easy comparisons
 			for (int i=0, j=runCoordinates.Count; i<j; i++)
@@ -772,19 +772,19 @@ namespace GarveRex.Portable.Model
 				currentDistance += coord.DistanceDelta;
 				currentTime += coord.Delta;
 
-				durationForAllCoordinatesWithHRM += coord.HasHRMReading ? coord.DistanceDelta : 0;
+				distanceForAllCoordinatesWithHRM += coord.HasHRMReading ? coord.DistanceDelta : 0;
 				heartbeats += coord.Heartrate * coord.DistanceDelta;
 
 				while (currentDistance > distance)
 				{
 					double excessDistance = currentDistance - distance;
 					double excessTime = excessDistance * coord.Pace;
-					double excessDurationForAllCoordinatesWithHRM = coord.HasHRMReading ? excessDistance : 0;
+					double excessDistanceForAllCoordinatesWithHRM = coord.HasHRMReading ? excessDistance : 0;
 					double excessHeartbeats = excessDistance * coord.Heartrate;
 
 					double averageHeartRate = 0;
-					if (durationForAllCoordinatesWithHRM - excessDurationForAllCoordinatesWithHRM > 0)
-						averageHeartRate = (heartbeats - excessHeartbeats) / (durationForAllCoordinatesWithHRM - excessDurationForAllCoordinatesWithHRM);
+					if (distanceForAllCoordinatesWithHRM - excessDistanceForAllCoordinatesWithHRM > 0)
+						averageHeartRate = (heartbeats - excessHeartbeats) / (distanceForAllCoordinatesWithHRM - excessDistanceForAllCoordinatesWithHRM);
 
 					splits.Add (new IndexBasedSplit() {
 						Index = splits.Count + 1,
@@ -796,7 +796,7 @@ namespace GarveRex.Portable.Model
 					currentDistance = excessDistance;
 					currentTime = excessTime;
 					heartbeats = excessHeartbeats;
-					durationForAllCoordinatesWithHRM = excessDurationForAllCoordinatesWithHRM;
+					distanceForAllCoordinatesWithHRM = excessDistanceForAllCoordinatesWithHRM;
 				}
 			}
 
@@ -820,10 +820,10 @@ namespace GarveRex.Portable.Model
 					var computedCoordinatesSegment = computedCoordinates.GetRange(i, 5);
 					if (computedCoordinatesSegment.TrueForAll(c => c.HasHRMReading))
 					{
-						int ht = computedCoordinatesSegment.Min(c => c.Heartrate);
-						if (ht > maxHR)
+						int lowestHeartRate = computedCoordinatesSegment.Min(c => c.Heartrate);
+						if (lowestHeartRate > maxHR)
 						{
-							maxHR = ht;
+							maxHR = lowestHeartRate;
 							distance = computedCoordinatesSegment[2].TotalDistance;
 						}
 					}
@@ -1055,10 +1055,10 @@ namespace GarveRex.Portable.Model
 
 				_laps = _lapTrack.IdentifyLaps (out _lapCandidate, 1);
 
-				bool discontinuous;
+				bool continuous;
 
 				foreach (Split s in _laps)
-					s.Time = TimeForSegment (s.Start, s.Length, out discontinuous);
+					s.Time = TimeForSegment (s.Start, s.Length, out continuous);
 				
 				ComputeOrientation ();
 			}
@@ -1084,13 +1084,13 @@ namespace GarveRex.Portable.Model
 
 			if (_laps.Count > 0)
 			{
-				var fastestTracker = _lapTrack.SplitsForLaps(_lapCandidate);
+				var lapSplits = _lapTrack.SplitsForLaps(_lapCandidate);
 				double fastestTime = double.MaxValue;
-				foreach (var lap in fastestTracker)
+				foreach (var lap in lapSplits)
 				{
-					bool cSegment;
-					lap.Time = TimeForSegment(lap.Start, lap.Length, out cSegment);
-					if (lap.Time < fastestTime & cSegment)
+					bool continuous;
+					lap.Time = TimeForSegment(lap.Start, lap.Length, out continuous);
+					if (lap.Time < fastestTime & continuous)
 					{
 						fastestLapCandidate = new HeartRateSplit(lap);
 						fastestTime = fastestLapCandidate.Time;
@@ -1111,41 +1111,41 @@ namespace GarveRex.Portable.Model
 			double currentDistance = 0, tempoFromStartToFinish = 0, gaugedTempo = 0;
 			double fastestTempo = double.MaxValue;
 			double candidateDistanceMark = 0;
-			int f = 0;
-			int sidx = 0;
+			int finishIndex = 0;
+			int startIndex = 0;
 			int limit = coordinates.Count - 1;
 
 			if (distance > _length)
 				throw new ArgumentException("Distance required greater than run distance");
 
 			// Slide along
-			while (f < limit || (f == limit && currentDistance > distance && sidx + 1 < limit))
+			while (finishIndex < limit || (finishIndex == limit && currentDistance > distance && startIndex + 1 < limit))
 			{
 				if (currentDistance <= distance) {
-					f++;
-					currentDistance += coordinates[f].DistanceDelta;
-					tempoFromStartToFinish += coordinates[f].Delta;
+					finishIndex++;
+					currentDistance += coordinates[finishIndex].DistanceDelta;
+					tempoFromStartToFinish += coordinates[finishIndex].Delta;
 					if (currentDistance < distance)
 						continue;
 				}
 				else
 				{
-					sidx++;
-					currentDistance -= coordinates[sidx].DistanceDelta;
-					tempoFromStartToFinish -= coordinates[sidx].Delta;
+					startIndex++;
+					currentDistance -= coordinates[startIndex].DistanceDelta;
+					tempoFromStartToFinish -= coordinates[startIndex].Delta;
 
 					if (currentDistance > distance)
 						continue;
 				}
 
-				if (coordinates[sidx + 1].DistanceDelta != 0 && tempoFromStartToFinish - coordinates[sidx + 1].Delta - coordinates[f].Delta < fastestTempo)
+				if (coordinates[startIndex + 1].DistanceDelta != 0 && tempoFromStartToFinish - coordinates[startIndex + 1].Delta - coordinates[finishIndex].Delta < fastestTempo)
 				{
-					gaugedTempo = Coordinate.TrimUsingLinearInterpolation(distance, coordinates[sidx + 1], coordinates[f]);
+					gaugedTempo = Coordinate.TrimUsingLinearInterpolation(distance, coordinates[startIndex + 1], coordinates[finishIndex]);
 					if (gaugedTempo < fastestTempo)
 					{
 						fastestTempo = gaugedTempo;
-						double overshoot = coordinates[f].Speed > coordinates[sidx + 1].Speed ? coordinates[sidx + 1].Pace * (currentDistance - distance) : 0;
-						candidateDistanceMark = coordinates[sidx].TotalDistance - overshoot;
+						double overshoot = coordinates[finishIndex].Speed > coordinates[startIndex + 1].Speed ? coordinates[startIndex + 1].Pace * (currentDistance - distance) : 0;
+						candidateDistanceMark = coordinates[startIndex].TotalDistance - overshoot;
 					}
 				}
 			}
@@ -1184,13 +1184,13 @@ namespace GarveRex.Portable.Model
 				ComputedCoordinates [startIndex].TotalDistance;
 
 			// Path distance. If there is a console break in between, etc, there'll be a significant difference
-			double pDistance = ComputedCoordinates [endIndex].PathDistanceTotal - 
+			double pathDistance = ComputedCoordinates [endIndex].PathDistanceTotal - 
 				ComputedCoordinates [startIndex].PathDistanceTotal;
 
 			// If the distance doesn't substantially change, it can be considered to be run consecutively.
 			// A big difference in path travelled vs. displacement would suggest a non-consecutive stretch
 			// of coordinates.
-			continuous = pDistance - distance < 10; // Why 10? Better than 0, and doesn't adversely effect behaviour.
+			continuous = pathDistance - distance < 10; // Why 10? Better than 0, and doesn't adversely effect behaviour.
 
 			double averagePace = time / distance;
 			double pace;
