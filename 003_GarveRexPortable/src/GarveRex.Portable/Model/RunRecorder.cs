@@ -532,7 +532,7 @@ namespace GarveRex.Portable.Model
 			double width = 0.25;
 
 			double avg = values.Average();
-			var groupedData = values.Cast<double>().GroupBy(d => d).Select(g => g);
+			var groupedData = values.GroupBy(d => d).Select(g => g);
 			double gValueSum = 0;
 			foreach (var g in groupedData)
 			{
@@ -560,8 +560,7 @@ namespace GarveRex.Portable.Model
 			double G = maxZ / refZ;
 			double lhrStat = Math.Max(0, 2 * Math.Log(G));
 			var chiSquare = new MathNet.Numerics.Distributions.ChiSquared(1);
-			double p = 1 - chiSquare.CumulativeDistribution(lhrStat);
-			return p;
+			return 1 - chiSquare.CumulativeDistribution(lhrStat);
 		}
 
 
@@ -585,9 +584,7 @@ namespace GarveRex.Portable.Model
             // combine these two by fisher's method (https://en.wikipedia.org/wiki/Fisher%27s_method)
             double fisherStat = -2.0 * (Math.Log(p1) + Math.Log(p2));
             double combinedP = new MathNet.Numerics.Distributions.ChiSquared(4).CumulativeDistribution(fisherStat);
-            double lpInv = 1.0 - combinedP;
-            
-            return lpInv;
+            return 1.0 - combinedP;
         }
 
         public double PValueForReliablePace(double u_0)
@@ -596,8 +593,7 @@ namespace GarveRex.Portable.Model
             double p2 = PValue(_speedMeasurementsFromPositionData, 1.0 / u_0);
             double fisherStat = -2.0 * (Math.Log(p1) + Math.Log(p2));
             double combinedP = new MathNet.Numerics.Distributions.ChiSquared(4).CumulativeDistribution(fisherStat);
-            double lpInv = 1.0 - combinedP;
-            return lpInv;
+            return 1.0 - combinedP;
         }
 
         private void hrmService_HeartRateUpdated(object sender, HeartRateDataUpdatedArgs e)
@@ -734,8 +730,8 @@ namespace GarveRex.Portable.Model
 
 				if (HeartRateMeasurement != null)
 				{
-					DateTimeOffset last = DateTime.Now;
-					var diff = last - HeartRateMeasurement.Timestamp;
+					DateTimeOffset now = DateTime.Now;
+					var diff = now - HeartRateMeasurement.Timestamp;
 					if (diff.TotalSeconds < 5)
 					{
 						coord.Heartrate = HeartRateMeasurement.HeartRateValue;
@@ -752,9 +748,9 @@ namespace GarveRex.Portable.Model
                         _lastFewCoordinates.RemoveAt(0);
                     }
 
-                    int DTime = Math.Max(_lastFewCoordinates.Count - PACE_AVERAGE_SAMPLE_SIZE, 0);
-                    int DCount = Math.Min(_lastFewCoordinates.Count, PACE_AVERAGE_SAMPLE_SIZE);
-                    var recentCoords = _lastFewCoordinates.GetRange(DTime, DCount).Where(c => c.Delta > 0 && c.DistanceDelta > 0);
+                    int firstIndex = Math.Max(_lastFewCoordinates.Count - PACE_AVERAGE_SAMPLE_SIZE, 0);
+                    int count = Math.Min(_lastFewCoordinates.Count, PACE_AVERAGE_SAMPLE_SIZE);
+                    var recentCoords = _lastFewCoordinates.GetRange(firstIndex, count).Where(c => c.Delta > 0 && c.DistanceDelta > 0);
 					if (recentCoords.Count() > 2)
 					{
 						lastFewCoordinatesAveragePaceFromStepCountDeltas = recentCoords.Sum(c => c.Delta) / recentCoords.Sum(c => c.DistanceDelta);
@@ -762,7 +758,7 @@ namespace GarveRex.Portable.Model
                         // these coordinates are used to compute the pace from step count deltas, the last one is chosen as the one with the highest delta time (it has the position info to go with the most accurate step counts given)
                         double dist = Coordinate.ApproximateD(recentCoords.Last(), recentCoords.ElementAt(recentCoords.Count() - 3));
                         double dt = recentCoords.Last().Delta + recentCoords.ElementAt(recentCoords.Count() - 2).Delta;
-                        double currentPaceDeltaStepCounts = dist / dt;
+                        double currentSpeedFromPositionData = dist / dt;
 
                         lock (_recentSpeedMeasurementsFromPositionData)
                         {
@@ -770,7 +766,7 @@ namespace GarveRex.Portable.Model
                             {
                                 _recentSpeedMeasurementsFromPositionData.Dequeue();
                             }
-                            _recentSpeedMeasurementsFromPositionData.Enqueue(currentPaceDeltaStepCounts);
+                            _recentSpeedMeasurementsFromPositionData.Enqueue(currentSpeedFromPositionData);
                         }
                         lock (_speedMeasurementsFromPositionData)
                         {
@@ -778,7 +774,7 @@ namespace GarveRex.Portable.Model
                             {
                                 _speedMeasurementsFromPositionData.Dequeue();
                             }
-                            _speedMeasurementsFromPositionData.Enqueue(currentPaceDeltaStepCounts);
+                            _speedMeasurementsFromPositionData.Enqueue(currentSpeedFromPositionData);
                         }                        
                     }
 
@@ -876,7 +872,7 @@ namespace GarveRex.Portable.Model
                 var split = _splitNotificationDelegates[i].Item3;
                 var splitLength = _splitNotificationDelegates[i].Item1;
                 var splitCallback = _splitNotificationDelegates[i].Item2;
-                var shouldRepreat = _splitNotificationDelegates[i].Item4;
+                var shouldRepeat = _splitNotificationDelegates[i].Item4;
 
                 split.Length += distanceDelta;
                 split.Time += timeDelta;
@@ -895,7 +891,7 @@ namespace GarveRex.Portable.Model
 
                     split.TryComputeAverageHR();
 
-                    if (shouldRepreat)
+                    if (shouldRepeat)
                     {
                         var newSplit = new HeartRateSplit { Length = extraLength, Time = extraTime };
                         _splitNotificationDelegates[i] = new Tuple<double, SplitDelegate, HeartRateSplit, bool>(splitLength, splitCallback, newSplit, true);
@@ -924,14 +920,14 @@ namespace GarveRex.Portable.Model
                 return split;
             }
             var shallIStart = false;
-            EventHandler temp = null;
+            EventHandler eventToRaise = null;
 			List<Coordinate> coords;
             lock (_lastFewCoordinates)
             {
 
-                int DTime = Math.Max(_lastFewCoordinates.Count - AUTOSTART_COORDINATES_IN_RANGE_SAMPLE_SIZE, 0);
-                int DCount = Math.Min(_lastFewCoordinates.Count, AUTOSTART_COORDINATES_IN_RANGE_SAMPLE_SIZE);
-                coords = _lastFewCoordinates.GetRange(DTime, DCount).OrderBy(c => c.UTCTimeRecorded).ToList();
+                int firstIndex = Math.Max(_lastFewCoordinates.Count - AUTOSTART_COORDINATES_IN_RANGE_SAMPLE_SIZE, 0);
+                int count = Math.Min(_lastFewCoordinates.Count, AUTOSTART_COORDINATES_IN_RANGE_SAMPLE_SIZE);
+                coords = _lastFewCoordinates.GetRange(firstIndex, count).OrderBy(c => c.UTCTimeRecorded).ToList();
                 List<double> speeds = new List<double>(); // instantaneous speed of the three last coordinate pairs
                 List<double> angles = new List<double>();  // instantaneous turning angle of the three last coordinate pairs
                 for (int i = 0; i < coords.Count; i++)
@@ -967,7 +963,7 @@ namespace GarveRex.Portable.Model
                 if (await CreateRun())
                 {
                     _isTracking = true;
-                    temp = RunAutoStartedEvent;
+                    eventToRaise = RunAutoStartedEvent;
                     resumedOrStarted = true;
                     AutoStartEnabled = false;
                 }
@@ -976,7 +972,7 @@ namespace GarveRex.Portable.Model
             {
                 _autoresuming = true;
                 _paused = false;
-                temp = RunAutoResumedEvent;
+                eventToRaise = RunAutoResumedEvent;
                 resumedOrStarted = true;
             }
 
@@ -994,8 +990,8 @@ namespace GarveRex.Portable.Model
 
                 _coordinatesToBeSaved.InsertRange(0, coords);
                 _startTick = coords[0].UTCTimeRecorded.ToLocalTime();
-                if (temp != null)
-                    temp.Invoke(this, new EventArgs());
+                if (eventToRaise != null)
+                    eventToRaise.Invoke(this, new EventArgs());
                 _autoresuming = false;
                 }
 
