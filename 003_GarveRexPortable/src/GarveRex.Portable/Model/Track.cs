@@ -269,8 +269,8 @@ namespace GarveRex.Portable.Model
         /// <returns>A new track with start as the first coordinate</returns>
         public Track Subtrack(double start, double length)
         {
-            var temp = 0;
-            return this.Subtrack(start, length, ref temp);
+            var offset = 0;
+            return this.Subtrack(start, length, ref offset);
         }
 
         public void GenerateTrackCoordinates()
@@ -341,16 +341,16 @@ namespace GarveRex.Portable.Model
 
             var outside = new List<double>();
             var inside = new List<double>();
-            var ngb = otherTrack.TrackCoordinates.GroupBy(tc => tc.Theta);
+            var columnsWithSameTheta = otherTrack.TrackCoordinates.GroupBy(tc => tc.Theta);
             var polars = this._points.Select(p => new PolarCoordinate(p + vector)).ToList();
 
-            foreach (var ColumnWithSameTheta in ngb)
+            foreach (var columnWithSameTheta in columnsWithSameTheta)
             {
-                foreach (var dict in Track.RadialIntersections(ColumnWithSameTheta.Key, polars))
+                foreach (var dict in Track.RadialIntersections(columnWithSameTheta.Key, polars))
                 {
                     var averageDistance = dict.Any() ? dict.Values.Average() : 0;
-                    var o = ColumnWithSameTheta.Min(tc => Math.Abs(tc.R - averageDistance));
-                    var i = ColumnWithSameTheta.Min(tc => Math.Abs(tc.R + averageDistance)); // synthetically mirrored track to see if that fit better instead
+                    var o = columnWithSameTheta.Min(tc => Math.Abs(tc.R - averageDistance));
+                    var i = columnWithSameTheta.Min(tc => Math.Abs(tc.R + averageDistance)); // synthetically mirrored track to see if that fit better instead
 
                     outside.Add(o);
                     inside.Add(i);
@@ -358,9 +358,9 @@ namespace GarveRex.Portable.Model
             }
 
             var variance = outside.Sum() > inside.Sum() ? inside : outside;
-            var min = variance.Count;
+            var intersectionCount = variance.Count;
 
-            if (min == 0)
+            if (intersectionCount == 0)
                 return false;
 
             while ((variance.Count > 0) && (variance.Variance(0) > TRACK_IDENTIFY_VARIANCE))
@@ -368,7 +368,7 @@ namespace GarveRex.Portable.Model
                 variance.Remove(variance.FurthestAwayFromMean(0));
             }
 
-            return ((double)variance.Count / min) >= TRACK_IDENTIFY_PERCENTAGE;
+            return ((double)variance.Count / intersectionCount) >= TRACK_IDENTIFY_PERCENTAGE;
         }
 
         public override string ToString()
@@ -459,8 +459,8 @@ namespace GarveRex.Portable.Model
             int smallestIndex = candidate.Keys.Min();
             int outKeyMax = candidate.Keys.Where(i => i > smallestIndex).Min();
 
-            double _distance = candidate.Values.Min();
-            double _overallDistance = this._distances.Last();
+            double distance = candidate.Values.Min();
+            double overallDistance = this._distances.Last();
 
             // Make sure the smallest distance between two points is larger than some constant
             // Protects against the most extremely streneous cases
@@ -472,10 +472,10 @@ namespace GarveRex.Portable.Model
             double stepLength = Math.Min(100, minDistance / Track.DISTANCE_BETWEEN_NORMAL_LINE_START_CANDIDATE);
 
             // The condition is a limit on distance travelled i.e. while there is at least another laps-distance travelled
-            while (_distance < _overallDistance)
+            while (distance < overallDistance)
             {
-                _distance = Math.Min(_distance + stepLength, _overallDistance);
-                int index = Track.IndexOfCoordinate(_distance, this._distances);
+                distance = Math.Min(distance + stepLength, overallDistance);
+                int index = Track.IndexOfCoordinate(distance, this._distances);
 
                 if (index >= outKeyMax)
                 {
@@ -483,23 +483,23 @@ namespace GarveRex.Portable.Model
                 }
 
                 Vector direction = (this._points[index + 1] - this._points[index]).Direction();
-                double partDistance = _distance - this._distances[index];
+                double partDistance = distance - this._distances[index];
                 CartesianCoordiate localStart = this._points[index] + partDistance * direction;
 
                 Vector normal = direction.Normal();
-                Dictionary<int, Point> temp = this.IntersectionWithLine(new Line(normal, localStart));
-                var fts = new Dictionary<int, Point>(temp);
-                foreach (var kvp in fts)
+                Dictionary<int, Point> intersections = this.IntersectionWithLine(new Line(normal, localStart));
+                var originalIntersections = new Dictionary<int, Point>(intersections);
+                foreach (var kvp in originalIntersections)
                 {
                     if (kvp.Key >= smallestIndex)
                     {
                         int smallerIndexInCandidate = candidate.Keys.Where(h => h <= kvp.Key).Max();
-                        temp[kvp.Key] = new Point(kvp.Value.X, (kvp.Value.Y + (this._distances[kvp.Key] - candidate[smallerIndexInCandidate])));
+                        intersections[kvp.Key] = new Point(kvp.Value.X, (kvp.Value.Y + (this._distances[kvp.Key] - candidate[smallerIndexInCandidate])));
                     }
                 }
 
-                Dictionary<int, Point> tempFirst = MathStatic.GroupFunctionPoints(temp, Track.VARIANCE_LIMIT_CONSTANT_ANGLE).Where(dictionary => dictionary.ContainsKey(index)).FirstOrDefault();
-                if (tempFirst == null || (tempFirst.Count + 1) < candidate.Count)
+                Dictionary<int, Point> groupWithIndex = MathStatic.GroupFunctionPoints(intersections, Track.VARIANCE_LIMIT_CONSTANT_ANGLE).Where(dictionary => dictionary.ContainsKey(index)).FirstOrDefault();
+                if (groupWithIndex == null || (groupWithIndex.Count + 1) < candidate.Count)
                     break;
             }
 
@@ -542,22 +542,22 @@ namespace GarveRex.Portable.Model
                 CartesianCoordiate localStart = this._points[index] + partDistance * direction;
 
                 Vector normal = direction.Normal();
-                Dictionary<int, Point> temp = this.IntersectionWithLine(new Line(normal, localStart));
-                var fts = new Dictionary<int, Point>(temp);
-                foreach (var kvp in fts)
+                Dictionary<int, Point> intersections = this.IntersectionWithLine(new Line(normal, localStart));
+                var originalIntersections = new Dictionary<int, Point>(intersections);
+                foreach (var kvp in originalIntersections)
                 {
                     if (kvp.Key >= smallestIndex)
                     {
                         int smallerIndexInCandidate = candidate.Keys.Where(h => h <= kvp.Key).Max();
-                        temp[kvp.Key] = new Point(kvp.Value.X, (kvp.Value.Y + (this._distances[kvp.Key] - candidate[smallerIndexInCandidate])));
+                        intersections[kvp.Key] = new Point(kvp.Value.X, (kvp.Value.Y + (this._distances[kvp.Key] - candidate[smallerIndexInCandidate])));
                     }
                 }
 
-                Dictionary<int, Point> tempFirst = MathStatic.GroupFunctionPoints(temp, Track.VARIANCE_LIMIT_CONSTANT_ANGLE).Where(dictionary => dictionary.ContainsKey(index)).FirstOrDefault();
-                if (tempFirst == null || ((tempFirst.Count + 1) - firstRoundDone) < candidate.Count)
+                Dictionary<int, Point> groupWithIndex = MathStatic.GroupFunctionPoints(intersections, Track.VARIANCE_LIMIT_CONSTANT_ANGLE).Where(dictionary => dictionary.ContainsKey(index)).FirstOrDefault();
+                if (groupWithIndex == null || ((groupWithIndex.Count + 1) - firstRoundDone) < candidate.Count)
                     break;
 
-                results.AddRange(this.CandidateToSplits(tempFirst.Where(kvp => kvp.Key >= smallestIndex).ToDictionary(kvp => kvp.Key, kvp => kvp.Value.Y + candidate[candidate.Keys.Where(h => h <= kvp.Key).Max()])));
+                results.AddRange(this.CandidateToSplits(groupWithIndex.Where(kvp => kvp.Key >= smallestIndex).ToDictionary(kvp => kvp.Key, kvp => kvp.Value.Y + candidate[candidate.Keys.Where(h => h <= kvp.Key).Max()])));
             }
 
             results = results.Where(s => s.Length >= (avgDistance / 2)).ToList();
@@ -584,7 +584,7 @@ namespace GarveRex.Portable.Model
 
         public List<Split> IdentifyLaps(out Dictionary<int, double> resultingCandidate, int min = 2)
         {
-            var intial = new List<Dictionary<int, double>>();
+            var initial = new List<Dictionary<int, double>>();
             int loopCounter = this.IntersectionNumberGuess();
             int lcLong = Math.Abs(loopCounter) + 1;
             int sign = Math.Sign(loopCounter);
@@ -617,21 +617,21 @@ namespace GarveRex.Portable.Model
 
                     if (result.Count > min)
                     {
-                        var sorter = result.Keys.OrderBy(l => l).ToList();
+                        var sortedKeys = result.Keys.OrderBy(l => l).ToList();
                         for (int k = result.Count - badEnding; k > min; k--)
                         {
                             for (int j = 0; j <= (result.Count - k); j++)
                             {
-                                var subRange = sorter.GetRange(j, k);
+                                var subRange = sortedKeys.GetRange(j, k);
                                 var subSolution = subRange.ToDictionary(l => l, l => result[l]);
-                                intial.Add(subSolution);
+                                initial.Add(subSolution);
                             }
                         }
                     }
                 }
             }
 
-            foreach (var iteration in intial.OrderByDescending(g => g.Count))
+            foreach (var iteration in initial.OrderByDescending(g => g.Count))
             {
                 if (this.CheckCandidateForLaps(iteration))
                 {
@@ -645,8 +645,8 @@ namespace GarveRex.Portable.Model
 
         public List<Split> IdentifyLaps(int min = 2)
         {
-            var temp = new Dictionary<int, double>();
-            return this.IdentifyLaps(out temp, min);
+            var resultingCandidate = new Dictionary<int, double>();
+            return this.IdentifyLaps(out resultingCandidate, min);
         }
 
         public List<Split> CandidateToSplits(Dictionary<int, double> candidate)
@@ -758,7 +758,7 @@ namespace GarveRex.Portable.Model
         /// </summary>
         public static List<Dictionary<int, double>> RadialIntersections(double alpha, List<PolarCoordinate> polars)
         {
-            var startIndex = new Dictionary<int, double>();
+            var intersections = new Dictionary<int, double>();
 
             for (int i = 1; i < polars.Count; i++)
             {
@@ -773,21 +773,17 @@ namespace GarveRex.Portable.Model
                 #region Checking to see if raydirection is right
                 if (angleDiffrence < Math.PI && angleDiffrenceActs < angleDiffrence)
                 {
-                    double x = MathStatic.R(alpha, pPrev, pNext);
-
-                    startIndex[i - 1] = x;
+                    intersections[i - 1] = MathStatic.R(alpha, pPrev, pNext);
                 }
 
                 if (angleDiffrence > Math.PI && angleDiffrenceActs > angleDiffrence)
                 {
-                    double x = -MathStatic.R(alpha, pPrev, pNext);
-
-                    startIndex[i - 1] = x;
+                    intersections[i - 1] = -MathStatic.R(alpha, pPrev, pNext);
                 }
                 #endregion
             }
 
-            return MathStatic.GroupFunctionPoints(startIndex, Track.VARIANCE_LIMIT_CONSTANT_ANGLE);
+            return MathStatic.GroupFunctionPoints(intersections, Track.VARIANCE_LIMIT_CONSTANT_ANGLE);
         }
 
         /// <summary>
