@@ -32,8 +32,8 @@ namespace GarveRex.Portable.Model
             SplitGroup splitGroup = new SplitGroup();
 
             double averageSpeed = splits.Sum(s => s.Length) / splits.Sum(s => s.Time);
-            double max = Double.MaxValue;
-            double min = Double.MinValue;
+            double minTime = Double.MaxValue;
+            double maxTime = Double.MinValue;
             int minIndex = 0;
             int maxIndex = 0;
 
@@ -48,15 +48,15 @@ namespace GarveRex.Portable.Model
                 if (listLength > 1)
                     currClone.IsLap = true;
 
-                if (currClone.Time < max)
+                if (currClone.Time < minTime)
                 {
                     minIndex = i;
-                    max = currClone.Time;
+                    minTime = currClone.Time;
                 }
-                if (currClone.Time > min) 
+                if (currClone.Time > maxTime) 
                 {
                     maxIndex = i;
-                    min = currClone.Time;
+                    maxTime = currClone.Time;
                 }
 
                 currClone.IsFasterThanAverage = currClone.Speed > averageSpeed;
