@@ -17,7 +17,7 @@ namespace GarveRex.Portable.Model
             List<Record> recordList = await azureService.GetSyncedTableListAsync<Record>();
 
             List<DistanceTime<int, double>> classifiedRecords;
-            classifiedRecords = recordList.Cast<Record>()
+            classifiedRecords = recordList
                                   .OrderBy(r => r.Distance)
                                   .GroupBy(r => r.Distance)
                                   .Select(g => new DistanceTime<int, double>(g.Key, g.Min(r => r.Time)))
@@ -25,8 +25,8 @@ namespace GarveRex.Portable.Model
 
             if (classifiedRecords.Count > 0)
             {
-                DistanceTime<int, double> bestRecord = classifiedRecords.OrderBy(r => r.Time / (double)r.Distance / McMillan.Factor(r.Distance)).First();
-                return new PaceCalculation() { Distance = (double)bestRecord.Distance, Pace = bestRecord.Time / (double)bestRecord.Distance };
+                DistanceTime<int, double> bestRecord = classifiedRecords.OrderBy(r => r.Time / r.Distance / McMillan.Factor(r.Distance)).First();
+                return new PaceCalculation() { Distance = bestRecord.Distance, Pace = bestRecord.Time / bestRecord.Distance };
             }
 
             return defaultValue != null ? defaultValue : new PaceCalculation() { Distance = 5000, Pace = 0.36 };
