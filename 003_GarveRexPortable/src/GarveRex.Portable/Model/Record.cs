@@ -24,16 +24,16 @@ namespace GarveRex.Portable.Model
             {
                 if (run.Length > fastestDistance)
                 {
-                    Split tempSplit = run.FastestDistance(fastestDistance);
-                    Record temprecord = new Record
+                    Split fastestSplit = run.FastestDistance(fastestDistance);
+                    Record record = new Record
                                         {
                                             Distance = fastestDistance,
-                                            Time = tempSplit.Time,
+                                            Time = fastestSplit.Time,
                                             Run = run,
                                             RunId = run.Id,
                                             IsExcluded = run.ExcludeRecords
                                         };
-                    records.Add(temprecord);
+                    records.Add(record);
                 }
             }
             return records;
