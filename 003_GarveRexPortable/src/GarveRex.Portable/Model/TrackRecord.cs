@@ -23,12 +23,11 @@ namespace GarveRex.Portable.Model
 			TrackRecord record = null;
 			if (run.FastestLap != null)
 			{
-				int orientation = run.Orientation;
 				record = new TrackRecord
 				         	{
 				         		Run = run,
 				         		Track = track,
-				         		Orientation = orientation,
+				         		Orientation = run.Orientation,
 				         		Time = run.FastestLap.Time,
 				         		Length = track.Length,
 				         		RunId = run.Id,
