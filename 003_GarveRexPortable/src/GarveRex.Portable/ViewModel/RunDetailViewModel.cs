@@ -56,7 +56,7 @@ namespace GarveRex.Portable.ViewModel
         private List<GearForViewModel> _gearItems = new List<GearForViewModel>();
         private bool _noGearAvailable;
         private double _runLength;
-        private double _RunDuration;
+        private double _runDuration;
         private double _runPace;
         private double _runSpeed;
         private DateTime _runStart;
@@ -297,10 +297,10 @@ namespace GarveRex.Portable.ViewModel
 
         public double RunDuration
         {
-            get { return _RunDuration; }
+            get { return _runDuration; }
             set
             {
-                _RunDuration = value;
+                _runDuration = value;
                 RaisePropertyChanged(() => RunDuration);
             }
         }
@@ -1232,8 +1232,8 @@ namespace GarveRex.Portable.ViewModel
 
         private async Task<List<Coordinate>> LoadCoordinatesAsync(String id)
         {
-            _fileStore.EnsureFolderExists("TRRuns");
-            var path = _fileStore.PathCombine("TRRuns", id);
+            _fileStore.EnsureFolderExists(Globals.RUNS_FOLDER_NAME);
+            var path = _fileStore.PathCombine(Globals.RUNS_FOLDER_NAME, id);
 
             if (!_fileStore.Exists(path)) return null;
 
@@ -1248,7 +1248,7 @@ namespace GarveRex.Portable.ViewModel
             if (ShowMap) findMapData();
             if (LoadingCompleted) return;
 
-            ShowDetailedInformation = Run.ComputedCoordinates.Count > 1 && Run.Length > 1000;
+            ShowDetailedInformation = Run.ComputedCoordinates.Count > 1 && Run.Length > Globals.MIN_FOR_DETAILED_DISPLAY;
 
             List<Record> records = null;
             if (ShowDetailedInformation)
@@ -1257,7 +1257,7 @@ namespace GarveRex.Portable.ViewModel
                     await
                         _azureService.GetSyncedTableListAsync<Record>();
 
-                _recordData = records.Cast<Record>()
+                _recordData = records
                     .Where(r => r.RunId != Run.Id && !r.IsExcluded)
                     .GroupBy(r => r.Distance)
                     .Select(g => new { record = g.Min(s => s.Time), distance = g.Key })
@@ -1267,35 +1267,35 @@ namespace GarveRex.Portable.ViewModel
                 trackRecords = await _azureService.GetSyncedTableListAsync<GarveRex.Portable.Model.TrackRecord>();
 
                 TrackRecord =
-                    trackRecords.Cast<GarveRex.Portable.Model.TrackRecord>().Where(tr => tr.RunId == Run.Id).FirstOrDefault();
+                    trackRecords.Where(tr => tr.RunId == Run.Id).FirstOrDefault();
 
                 if (TrackRecord != null)
                     _trackRecordData =
-                        trackRecords.Cast<GarveRex.Portable.Model.TrackRecord>()
+                        trackRecords
                             .Where(tr => tr.TrackId == TrackRecord.TrackId && tr.RunId != Run.Id && !tr.IsExcluded && tr.Orientation == TrackRecord.Orientation)
                             .GroupBy(tr => true)
                             .Select(g => g.Min(r => r.Time))
                             .SingleOrDefault();
             }
 
-            var _gearitems = new List<GearForViewModel>();
+            var gearItems = new List<GearForViewModel>();
 
             var gear2runs = await _azureService.GetSyncedTableListAsync<Gear2Run>(g2r => g2r.RunId != null && g2r.GearId != null);
 
             var gears = await Gear.GetCalculatedGearItems();
             foreach (var gear in gears)
             {
-                _gearitems.Add(new GearForViewModel()
+                gearItems.Add(new GearForViewModel()
                 {
                     Gear = gear,
                     IsSelected = gear2runs.Any(g => g.GearId == gear.Id && g.RunId == Run.Id)
                 });
             }
 
-            GearItems = _gearitems;
+            GearItems = gearItems;
 
             if (ShowDetailedInformation)
-                IsRunDataUnreliable = !records.Cast<Record>().Where(r => r.RunId == Run.Id).Any();
+                IsRunDataUnreliable = !records.Where(r => r.RunId == Run.Id).Any();
 
             if (ShowDetailedInformation) findPlotData();
 
@@ -1568,16 +1568,16 @@ namespace GarveRex.Portable.ViewModel
 
         private void findPlotData()
         {
-            var splitHalfMile = Math.Max(50, _runLength / 50);
-            var allsplits = _run.Splits(splitHalfMile);
+            var splitLength = Math.Max(50, _runLength / 50);
+            var allsplits = _run.Splits(splitLength);
 
             var unitFactor = Globals.Settings.UnitSetting == (int)UnitSetting.Metric ? 1 : 1.609344;
 
-            var v1 = 1.25 * _run.Pace;
+            var paceLimit = 1.25 * _run.Pace;
 
-            var v2 = allsplits.Max(s => s.Pace);
+            var slowestSplitPace = allsplits.Max(s => s.Pace);
 
-            var highpace = (v2 < v1 ? v2 : v1) * 1000 * unitFactor;
+            var highpace = (slowestSplitPace < paceLimit ? slowestSplitPace : paceLimit) * 1000 * unitFactor;
 
             var lowpace = allsplits.Min(s => s.Pace) * 1000 * unitFactor;
 
@@ -1663,8 +1663,8 @@ namespace GarveRex.Portable.ViewModel
             RunCumulativeElevationGain = _run.CumulativeElevationGain;
             RunNetElevationGain = _run.NetElevationGain;
 
-            var splitHalfMile = Math.Max(50, _runLength / 50);
-            var splits = _run.ElevationSplits(splitHalfMile);
+            var splitLength = Math.Max(50, _runLength / 50);
+            var splits = _run.ElevationSplits(splitLength);
 
             var unitFactor = Globals.Settings.UnitSetting == (int)UnitSetting.Metric ? 1 : 3.2808399;
 
@@ -1741,11 +1741,11 @@ namespace GarveRex.Portable.ViewModel
             var heartRate = new HeartRate(Globals.Settings.MaxHeartRateSetting,
                 Globals.Settings.RestingHeartRateSetting);
 
-            var g = GarveRex.Portable.Model.Run.RunSegments(computedCoordinates);
+            var segments = GarveRex.Portable.Model.Run.RunSegments(computedCoordinates);
 
-            for (int i = 0; i < g.Count; i++)
+            for (int i = 0; i < segments.Count; i++)
             {
-                var segment = g[i];
+                var segment = segments[i];
 
                 var startPushPin = new RunPushpin()
                 {
@@ -1757,7 +1757,7 @@ namespace GarveRex.Portable.ViewModel
                 {
                     Coordinate =
                         new Position(segment.Last().Latitude, segment.Last().Longitude),
-                    Label = i + 1 == g.Count ? "End" : "Paused"
+                    Label = i + 1 == segments.Count ? "End" : "Paused"
                 };
 
                 runPushPins.Add(stopPushPin);
@@ -1770,7 +1770,7 @@ namespace GarveRex.Portable.ViewModel
                     runPushPinsStartStopAndMileMarkers.Add(startPushPin);
                 }
 
-                if (i + 1 == g.Count)
+                if (i + 1 == segments.Count)
                 {
                     // make sure we end with a stop pushpin
                     runPushPinsStartStop.Add(stopPushPin);
@@ -1810,14 +1810,14 @@ namespace GarveRex.Portable.ViewModel
                     first = false;
                 }
 
-                if (i + 1 < g.Count)
+                if (i + 1 < segments.Count)
                 {
                     runPausedGeo.Add(new List<Position>()
                     {
                         // From the end of this segment
                         new Position(segment.Last().Latitude, segment.Last().Longitude),
                         // To the beginning of the next segment
-                        new Position(g[i + 1].First().Latitude, g[i + 1].First().Longitude)
+                        new Position(segments[i + 1].First().Latitude, segments[i + 1].First().Longitude)
                     });
                 }
             }
