@@ -240,7 +240,7 @@ namespace GarveRex.Portable.ViewModel
 
             // HRM: ZONE DECISION
             _hrZoneDecisionMaker = new HeartRate(Globals.Settings.MaxHeartRateSetting,
-                (double) Globals.Settings.RestingHeartRateSetting);
+                Globals.Settings.RestingHeartRateSetting);
             _recentHeartRateZones = new Queue<HeartRateZone>(6);
 
             HeartRateZone = HeartRateZone.RECOVERY;
@@ -362,16 +362,16 @@ namespace GarveRex.Portable.ViewModel
             bool slowerThanRequired = propPaceOnPace < alpha && Recorder.Pace > requiredPace;
             bool fasterThanRequired = propPaceOnPace < alpha && Recorder.Pace < requiredPace;
 
-            bool veryFast = false;
-            bool waytooFast = false;
+            bool wayTooFast = false;
+            bool wayTooSlow = false;
 
             if (slowerThanRequired)
             {
-                waytooFast = propHigherPace < alpha && propHigherPace > propPaceOnPace;
+                wayTooSlow = propHigherPace < alpha && propHigherPace > propPaceOnPace;
             }
             if (fasterThanRequired)
             {
-                veryFast = propLowerPace < alpha && propLowerPace > propPaceOnPace;
+                wayTooFast = propLowerPace < alpha && propLowerPace > propPaceOnPace;
             }
 
             // PACE FOR A LONG TIME WRONG
@@ -389,9 +389,9 @@ namespace GarveRex.Portable.ViewModel
             return new PaceObservationResult()
             {
                 TooSlow = slowerThanRequired,
-                WayTooSlow = waytooFast,
+                WayTooSlow = wayTooSlow,
                 TooFast = fasterThanRequired,
-                WayTooFast = veryFast
+                WayTooFast = wayTooFast
             };
         }
 
@@ -858,11 +858,11 @@ namespace GarveRex.Portable.ViewModel
                     new TimeSpan(0, 0, 0, 0, 500));
             }
 
-            Position mspPosition = new Position(e.Position);
+            Position position = new Position(e.Position);
 
-            if (mspPosition != null)
+            if (position != null)
             {
-                LastCoordinate = mspPosition;
+                LastCoordinate = position;
                 _lastCoordinateReceived = DateTime.Now;
                 _lastCoordidateAccuracy = e.Position.Accuracy;
 
