@@ -39,8 +39,8 @@ namespace GarveRex.Portable.ViewModel
                 }
                 else
                 {
-                    double warmupAddAdd = (DateTime.Now - ((DateTime)_countdownStart)).TotalSeconds;
-                    double warmup = _countdownAddTo + warmupAddAdd;
+                    double secondsSinceCountdownStart = (DateTime.Now - ((DateTime)_countdownStart)).TotalSeconds;
+                    double warmup = _countdownAddTo + secondsSinceCountdownStart;
                     return Math.Max(0, (_warmupLength - warmup));
                 }
             }
@@ -185,12 +185,12 @@ namespace GarveRex.Portable.ViewModel
             try
             {
 
-                double warmupFactor = 30 - (pos % 20);
-                if (warmupFactor > 20)
+                double secondsToNextObservation = 30 - (pos % 20);
+                if (secondsToNextObservation > 20)
                 {
-                    warmupFactor = warmupFactor - 20;
+                    secondsToNextObservation = secondsToNextObservation - 20;
                 }
-                _paceObservationTimer?.Change(TimeSpan.FromSeconds(warmupFactor), TimeSpan.FromSeconds(20));
+                _paceObservationTimer?.Change(TimeSpan.FromSeconds(secondsToNextObservation), TimeSpan.FromSeconds(20));
             }
             catch (ObjectDisposedException)
             {
@@ -412,8 +412,7 @@ namespace GarveRex.Portable.ViewModel
                 weightedFactor = 1;
             }
 
-            var retVal = Recorder.RunTime + restDistance * RequiredAveragePace * weightedFactor;
-            return retVal;
+            return Recorder.RunTime + restDistance * RequiredAveragePace * weightedFactor;
         }
 
         private double GoalPaceFactor(Split s, double length)
@@ -430,8 +429,7 @@ namespace GarveRex.Portable.ViewModel
             double topPart = k + 2;
             double bottomPart = Math.Sqrt(1 + ((s.Start / length) * (k * k + 2 * k)))
                                   + Math.Sqrt(1 + (((s.Start + s.Length) / length) * (k * k + 2 * k)));
-            double factorResult = topPart / bottomPart;
-            return factorResult;
+            return topPart / bottomPart;
         }
 
         public static double NegativeSplitFactor(Split s, double length, double factor)
@@ -726,7 +724,7 @@ namespace GarveRex.Portable.ViewModel
 
         protected override void LogAnalyticsForSavedRun(IAnalyticsLogger logger)
         {
-            double distanceRounded = (int)((double)RunDistance / 1000 * 100) / 100.0;
+            double distanceRounded = (int)(RunDistance / 1000 * 100) / 100.0;
             var parameters = new Dictionary<string, string>
             {
                 { "Run_Type", "Pacer" },
