@@ -629,7 +629,6 @@ namespace GarveRex.Portable.ViewModel
 
                 // download tracks of missing remote runs
                 var ids = (await _azureService.GetSyncedTableListAsync<Run>())
-                    .Cast<Run>()
                     .Where(run => run.Length > 0 || run.Length == -2)
                     .Select(run => run.Id)
                     .ToList();
