@@ -85,7 +85,7 @@ namespace GarveRex.Portable.ViewModel
 
             IncreaseIntensity  = new MvxCommand(() => {
                 _session.IncreaseIntensity ();
-                _analyticsLogger.LogEvent("Interval_Intensity_Changed", "Intensity", "Increased");
+                _analyticsLogger.LogEvent(Globals.IntervalIntensityChangedEvent, Globals.IntervalIntensityKeyName, Globals.IntervalIntensityIncreased);
                 Dispatcher.RequestMainThreadAction(() => {
                     
                     RaisePropertyChanged (() => ScaledIntensity); 
@@ -101,7 +101,7 @@ namespace GarveRex.Portable.ViewModel
 
             DecreaseIntensity  = new MvxCommand (() => {
                 _session.DecreaseIntensity ();
-                _analyticsLogger.LogEvent("Interval_Intensity_Changed", "Intensity", "Decreased");
+                _analyticsLogger.LogEvent(Globals.IntervalIntensityChangedEvent, Globals.IntervalIntensityKeyName, Globals.IntervalIntensityDecreased);
                 Dispatcher.RequestMainThreadAction(() => {
                     RaisePropertyChanged (() => ScaledIntensity); 
                     IncreaseIntensity.RaiseCanExecuteChanged ();
@@ -129,7 +129,7 @@ namespace GarveRex.Portable.ViewModel
             List<Interval> intervalList = IntervalTrainingsession.IntervalsByName (id, paceCalc);
             if (intervalList != null) {
                 await InitializeIntervals (intervalList, IntervalTrainingsession.Name (id));
-                _analyticsLogger.LogEvent("Interval_Run_Started", "Interval_Training_Type", "Preset");
+                _analyticsLogger.LogEvent(Globals.IntervalRunEvent, Globals.IntervalTrainingTypeKey, Globals.IntervalTrainingTypePreset);
             } else {
                 
                 var training = await _azureService.GetSyncedSingleItemtAsync<IntervalTraining> (id);
@@ -145,7 +145,7 @@ namespace GarveRex.Portable.ViewModel
 
                 intervalList = IntervalTrainingSelectionViewModel.IntervalTrainingSessionToIntervalList (training.OrderedIntervals);
                 await InitializeIntervals (intervalList, training.Name);
-                _analyticsLogger.LogEvent("Interval_Run_Started", "Interval_Training_Type", "Custom");
+                _analyticsLogger.LogEvent(Globals.IntervalRunEvent, Globals.IntervalTrainingTypeKey, Globals.IntervalTrainingTypeCustom);
             }
         }
 
@@ -174,7 +174,7 @@ namespace GarveRex.Portable.ViewModel
             _session.DelayNextInterval (10); // 10s training start delay
             await _session.Start ();
 
-            StartStopImage = "res:ic_FAB_pause.png";
+            StartStopImage = Globals.PauseImage;
         }
 
         public override void RestoreUI()
@@ -689,14 +689,14 @@ namespace GarveRex.Portable.ViewModel
             double distanceKm = (int)(RunDistance / 1000 * 100) / 100.0;
 
             var eventArgs = new Dictionary<string, string>
-            {{"Run_Type", "Interval"}, {"Run_Distance_km", distanceKm.ToString()}};
+            {{Globals.RunTypeKey, Globals.RunTypeInterval}, {Globals.RunDistanceKey, distanceKm.ToString()}};
 
-            logger.LogEvent("Run_Saved", eventArgs);
+            logger.LogEvent(Globals.RunSavedEvent, eventArgs);
         }
 
         protected override void LogAnalyticsForDiscardedRun(IAnalyticsLogger logger)
         {
-            logger.LogEvent("Run_Discarded", "Run_Type", "Interval");
+            logger.LogEvent(Globals.RunDiscardedEvent, Globals.RunTypeKey, Globals.RunTypeInterval);
         }
 
         private bool disposed;
