@@ -133,7 +133,7 @@ namespace GarveRex.Portable.ViewModel
                 {
                     GearIsShoe = true;
                     GearIsHeartRateMonitor = false;
-                    GearImage = "res:gear_shoes";
+                    GearImage = Globals.GearShoesImage;
                     AddNewGearType = GearType.SHOES;
                     FireNewGearTypeSelectedEvent();
                     AlternateAddGearVisibiliity();
@@ -149,7 +149,7 @@ namespace GarveRex.Portable.ViewModel
             {
                 return _hrmSelectedCommand ?? (_hrmSelectedCommand = new MvxCommand(() =>
                 {
-                    GearImage = "res:gear_hmr";
+                    GearImage = Globals.GearHrmImage;
 
                     FireNewGearTypeSelectedEvent();
 
@@ -191,7 +191,7 @@ namespace GarveRex.Portable.ViewModel
                     GearIsShoe = false;
                     GearIsHeartRateMonitor = false;
                     AddNewGearType = GearType.OTHER;
-                    GearImage = "res:gear_other";
+                    GearImage = Globals.GearOtherImage;
                     FireNewGearTypeSelectedEvent();
                     AlternateAddGearVisibiliity();
                 }));
@@ -541,7 +541,7 @@ namespace GarveRex.Portable.ViewModel
 
         private async Task ResetDefaultHrms(Gear newDefaultHrm)
         {
-            var hrms = await _azureService.GetSyncedTableListAsync<Gear>(g => (int)g.Type == 1);
+            var hrms = await _azureService.GetSyncedTableListAsync<Gear>(g => (int)g.Type == (int)GearType.HEARTRATEMONITOR);
             if(hrms != null && hrms.Count > 0)
             {
                 if (GearForEditing != null)
@@ -563,22 +563,22 @@ namespace GarveRex.Portable.ViewModel
 
         private void LogToAnalytics(string name, GearType type)
         {
-            var insightsParams = new Dictionary<string, string> {{"Gear_Name", name}};
+            var insightsParams = new Dictionary<string, string> {{Globals.GearNameKey, name}};
 
             switch (type)
             {
                 case GearType.HEARTRATEMONITOR:
-                    insightsParams.Add("Gear_Type", "HRM");
+                    insightsParams.Add(Globals.GearTypeKey, Globals.GearTypeHrm);
                     break;
                 case GearType.SHOES:
-                    insightsParams.Add("Gear_Type", "Shoes");
+                    insightsParams.Add(Globals.GearTypeKey, Globals.GearTypeShoes);
                     break;
                 case GearType.OTHER:
-                    insightsParams.Add("Gear_Type", "Other");
+                    insightsParams.Add(Globals.GearTypeKey, Globals.GearTypeOther);
                     break;
             }
 
-            _analyticsLogger.LogEvent("Gear_Added", insightsParams);
+            _analyticsLogger.LogEvent(Globals.GearAddedEvent, insightsParams);
         }
 
         public async Task DeleteGear(Gear gear)

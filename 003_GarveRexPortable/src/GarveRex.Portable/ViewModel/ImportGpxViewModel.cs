@@ -60,7 +60,7 @@ namespace GarveRex.Portable.ViewModel
 				await ProcessAndSaveGpxRun(data);
 				success = true;
 
-				_analyticsLogger.LogEvent("GPX_Import_Run");
+				_analyticsLogger.LogEvent(GarveRex.Portable.Utilities.Globals.GPXImportRunEvent);
 			}
 			catch (ArgumentException)
 			{
@@ -249,8 +249,8 @@ namespace GarveRex.Portable.ViewModel
 		private async Task SaveCoordinatesAsync(string runId, List<Coordinate> coordinates)
 		{
 			var jsonCoordinates = JsonConvert.SerializeObject(coordinates);
-			_fileStore.EnsureFolderExists("TRRuns");
-			var path = _fileStore.PathCombine("TRRuns", runId);
+			_fileStore.EnsureFolderExists(GarveRex.Portable.Utilities.Globals.RUNS_FOLDER_NAME);
+			var path = _fileStore.PathCombine(GarveRex.Portable.Utilities.Globals.RUNS_FOLDER_NAME, runId);
 			await _fileStoreAsync.WriteFileAsync(path, jsonCoordinates);
 		}
 

@@ -200,7 +200,7 @@ namespace GarveRex.Portable.ViewModel
 
 			setProgressIndicatorDuringRun();
 			MvvmCross.Platform.Core.MvxSingleton<MvvmCross.Platform.Core.IMvxMainThreadDispatcher>.Instance.RequestMainThreadAction(() => { StopRunCommand.RaiseCanExecuteChanged(); });
-			StartStopImage = "res:ic_FAB_pause.png";
+			StartStopImage = Globals.PauseImage;
         }
 
         private void Recorder_RunAutoPausedEvent(object sender, EventArgs e)
@@ -208,7 +208,7 @@ namespace GarveRex.Portable.ViewModel
             isPaused = true;
             FirePauseCommandExecutedEvent();
             
-			StartStopImage = "res:ic_FAB_play.png";
+			StartStopImage = Globals.StartImage;
 
 			if (Globals.Settings.StartStopPauseResumeVoiceNotificationSetting)
             voiceNotificationRunAutomaticallyPaused();
@@ -229,7 +229,7 @@ namespace GarveRex.Portable.ViewModel
 			if (Globals.Settings.StartStopPauseResumeVoiceNotificationSetting)
             voiceNotificationRunAutomaticallyResumed();
 
-			StartStopImage = "res:ic_FAB_pause.png";
+			StartStopImage = Globals.PauseImage;
 			setProgressIndicatorDuringRun();
 
             PauseRunCommand.RaiseCanExecuteChanged();
@@ -452,16 +452,16 @@ namespace GarveRex.Portable.ViewModel
 
 			var events = new Dictionary<string, string>
 			{
-				{ "Run_Type", "Standard" },
-				{ "Run_Distance_km", distKm.ToString() }
+				{ Globals.RunTypeKey, Globals.RunTypeStandard },
+				{ Globals.RunDistanceKey, distKm.ToString() }
 			};
-			logger.LogEvent("Run_Saved", events);
+			logger.LogEvent(Globals.RunSavedEvent, events);
         }
 
         protected override void LogAnalyticsForDiscardedRun(IAnalyticsLogger logger)
 		{
 			// Send a custom discard message
-            logger.LogEvent("Run_Discarded", "Run_Type", "Standard");
+            logger.LogEvent(Globals.RunDiscardedEvent, Globals.RunTypeKey, Globals.RunTypeStandard);
         }
 		#endregion
 		#region IDisposable Support

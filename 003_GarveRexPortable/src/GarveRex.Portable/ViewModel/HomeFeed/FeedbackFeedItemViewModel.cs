@@ -2,6 +2,7 @@ using Microsoft.WindowsAzure.MobileServices;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using GarveRex.Portable.Services.Interfaces;
+using GarveRex.Portable.Utilities;
 
 namespace GarveRex.Portable.ViewModel.HomeFeed
 {
@@ -14,7 +15,7 @@ namespace GarveRex.Portable.ViewModel.HomeFeed
         public FeedbackFeedItemViewModel()
         {
             _utilityService = Mvx.Resolve<IUtilityService>();
-            Title = string.Format("What's new in {0}", "v1.08b");
+            Title = string.Format("What's new in {0}", Globals.VERSION_STRING);
             Message = "Bug fixes";
             FullText = "- Fixed a bug with excluded records\n- Fixed a sync bug\n- New duration picker";
 
