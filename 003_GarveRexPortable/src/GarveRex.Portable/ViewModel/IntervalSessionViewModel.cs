@@ -135,7 +135,7 @@ namespace GarveRex.Portable.ViewModel
                 int offset = 0;
                 if (CurrentInterval != null)
                 {
-                    int targetIndex = Intervals.IndexOf((IntervalTrainingSessionInterval)CurrentInterval);
+                    int targetIndex = Intervals.IndexOf(CurrentInterval);
                     for (int i = 0; i < targetIndex; i++)
                     {
                         offset += (int)Math.Ceiling(IntervalBar[i].Width);
@@ -331,11 +331,10 @@ namespace GarveRex.Portable.ViewModel
                 return;
             }
 
-            var lList = await this._azureService.GetSyncedTableListAsync<IntervalTraining>();
-            var _lOne = lList;
+            var trainings = await this._azureService.GetSyncedTableListAsync<IntervalTraining>();
             if (this._session == null)
             {
-                if (!_lOne.Any(i => i.Id == this.Identifier))
+                if (!trainings.Any(i => i.Id == this.Identifier))
                 {
                     this._session = new IntervalTraining();
                     await this._azureService.InsertSyncedTableAsync<IntervalTraining>(this._session);
@@ -347,24 +346,21 @@ namespace GarveRex.Portable.ViewModel
             }
             this._session.Name = this.Title;
             await this._azureService.UpdateSyncedTableAsync<GarveRex.Portable.Model.IntervalTraining>(this._session);
-            foreach (IntervalTrainingSessionInterval i in this.Intervals.ToList<IntervalTrainingSessionInterval>())
+            foreach (IntervalTrainingSessionInterval interval in this.Intervals.ToList<IntervalTrainingSessionInterval>())
             {
-                if (string.IsNullOrEmpty(i.Id))
+                if (string.IsNullOrEmpty(interval.Id))
                 {
-                    i.TrainingSessionId = this._session.Id;
-                    await this._azureService.InsertSyncedTableAsync<GarveRex.Portable.Model.IntervalTrainingSessionInterval>(i);
+                    interval.TrainingSessionId = this._session.Id;
+                    await this._azureService.InsertSyncedTableAsync<GarveRex.Portable.Model.IntervalTrainingSessionInterval>(interval);
                 }
                 else
                 {
-                    await this._azureService.UpdateSyncedTableAsync<GarveRex.Portable.Model.IntervalTrainingSessionInterval>(i);
+                    await this._azureService.UpdateSyncedTableAsync<GarveRex.Portable.Model.IntervalTrainingSessionInterval>(interval);
                 }
             }
-            var iList = await this._azureService.GetSyncedTableListAsync<IntervalTrainingSessionInterval>();
-            var _iZero = iList;
-            var _iOne = _iZero;
-            IEnumerable<IntervalTrainingSessionInterval> _iTwo = _iOne.Where(i => (i.TrainingSessionId == this._session.Id) && !this.Intervals.Select(j => j.Id).Contains(i.Id));
-            var _iThree = (IEnumerable<IntervalTrainingSessionInterval>)_iTwo.ToList<IntervalTrainingSessionInterval>();
-            await this._azureService.DeleteAllFromSyncedTable<GarveRex.Portable.Model.IntervalTrainingSessionInterval>(_iThree);
+            var storedIntervals = await this._azureService.GetSyncedTableListAsync<IntervalTrainingSessionInterval>();
+            var removedIntervals = storedIntervals.Where(i => (i.TrainingSessionId == this._session.Id) && !this.Intervals.Select(j => j.Id).Contains(i.Id)).ToList<IntervalTrainingSessionInterval>();
+            await this._azureService.DeleteAllFromSyncedTable<GarveRex.Portable.Model.IntervalTrainingSessionInterval>(removedIntervals);
             if (!startRun)
             {
                 Close(this);
