@@ -104,14 +104,14 @@ namespace GarveRex.Portable.ViewModel
 		public List<IntervalSessionViewModel> CustomIntervalItems
 		{
 			get {
-				List<IntervalSessionViewModel> customT = null;
+				List<IntervalSessionViewModel> customTrainings = null;
 				foreach (IntervalTrainingGroup group in IntervalItems) {
 					if (group.Key == "MY CUSTOM TRAININGS") {
-						customT = group;
+						customTrainings = group;
 						break;
 					}
 				}
-				return customT;
+				return customTrainings;
 			}
 		}
 
@@ -197,25 +197,24 @@ namespace GarveRex.Portable.ViewModel
 				);
 
 				List<IntervalTraining> usercreatedintervalsessions = (await _azureService.GetSyncedTableListAsync<IntervalTraining>())
-					.Cast<IntervalTraining>()
 					.OrderBy(i => i.Name)
 					.ToList();
 				List<IntervalTrainingSessionInterval> sessionIntervals = await _azureService.GetSyncedTableListAsync<IntervalTrainingSessionInterval>();
-				foreach (IntervalTraining i in usercreatedintervalsessions) {
-					i.Intervals = sessionIntervals.Where(t => t.TrainingSessionId == i.Id).ToList();
-					List <Interval> itvls = IntervalTrainingSessionToIntervalList(i.OrderedIntervals);
-					if (itvls.Count>0)
+				foreach (IntervalTraining training in usercreatedintervalsessions) {
+					training.Intervals = sessionIntervals.Where(t => t.TrainingSessionId == training.Id).ToList();
+					List <Interval> trainingIntervals = IntervalTrainingSessionToIntervalList(training.OrderedIntervals);
+					if (trainingIntervals.Count>0)
 					allSessions.Add (
 						new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
 						IsCustom = true, 
-						Identifier = i.Id, 
-						Title = i.Name, 
+						Identifier = training.Id, 
+						Title = training.Name, 
 						Time = roundTimeToMinute (
-							itvls.Sum (
+							trainingIntervals.Sum (
 								j => 
 								j.Size))
 						, 
-						IntervalBar = IntervalRunViewModel.setupIntervalVMs (itvls, 0) }
+						IntervalBar = IntervalRunViewModel.setupIntervalVMs (trainingIntervals, 0) }
 					);
 				}
 						
@@ -307,16 +306,16 @@ namespace GarveRex.Portable.ViewModel
 
 		void UpdateItemSelections()
 		{
-			List<IntervalSessionViewModel> customT = CustomIntervalItems;
+			List<IntervalSessionViewModel> customTrainings = CustomIntervalItems;
 
-			if (customT != null && customT.Count>0) {
-				for (int i = 0; i < customT.Count; i++) {
-					if (customT[i].Identifier.Equals(SelectedForEditing.Identifier)) {
-						customT [i].IsSelectedInList = !customT [i].IsSelectedInList;
+			if (customTrainings != null && customTrainings.Count>0) {
+				for (int i = 0; i < customTrainings.Count; i++) {
+					if (customTrainings[i].Identifier.Equals(SelectedForEditing.Identifier)) {
+						customTrainings [i].IsSelectedInList = !customTrainings [i].IsSelectedInList;
 						FireLongItemSelectionChangedEvent (
-							customT [i].IsSelectedInList);
-					} else if (customT [i].IsSelectedInList) {
-						customT [i].IsSelectedInList = false;
+							customTrainings [i].IsSelectedInList);
+					} else if (customTrainings [i].IsSelectedInList) {
+						customTrainings [i].IsSelectedInList = false;
 					}
 				}
 			}
@@ -349,8 +348,7 @@ namespace GarveRex.Portable.ViewModel
 			};
 
 
-			var popupMessageService = _popupService;
-			popupMessageService.ShowPopup("Delete training?",
+			_popupService.ShowPopup("Delete training?",
 				$"Are you sure you want to permanently delete your {session.Title} interval training?",
 				"DELETE", "CANCEL",
 				deleteSession, null
