@@ -451,8 +451,7 @@ namespace GarveRex.Portable.ViewModel
 
         protected override void voiceNotificationRunStarted ()
         {
-            string speechMessage = "Interval training started.";
-            voiceNotificationSpeakMessage (speechMessage, true);
+            voiceNotificationSpeakMessage ("Interval training started.", true);
         }
 
         void voiceNotifcationEndTraining (bool completed)
@@ -480,8 +479,7 @@ namespace GarveRex.Portable.ViewModel
 
         void voiceNotificationCorrectPace ()
         {
-            string correctPace = "now running in target range, keep it up.";
-            voiceNotificationSpeakMessage(correctPace, true);
+            voiceNotificationSpeakMessage("now running in target range, keep it up.", true);
         }
 
         void voiceNotificationSpeedup (bool aLittle = false)

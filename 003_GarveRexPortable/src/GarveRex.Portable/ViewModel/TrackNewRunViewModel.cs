@@ -23,10 +23,10 @@ namespace GarveRex.Portable.ViewModel
         protected TimerPCL.Timer _progressTimer;
 
         //tracking the last split for display on UI
-        double _last_split;
+        double _lastSplitPace;
 
         private bool _progressIndeterminate;
-        private bool _progressInvisible;
+        private bool _progressVisible;
         private string _progressText;
         private bool _progressChanged;
 
@@ -48,13 +48,13 @@ namespace GarveRex.Portable.ViewModel
 
 		public bool ProgressIsVisible
 		{
-			get { return _progressInvisible; }
+			get { return _progressVisible; }
 			set
 			{
-				if (_progressInvisible != value)
+				if (_progressVisible != value)
 				{
 					_progressChanged = true;
-					_progressInvisible = value;
+					_progressVisible = value;
 					RaisePropertyChanged("ProgressIsVisible");
 				}
 			}
@@ -76,10 +76,10 @@ namespace GarveRex.Portable.ViewModel
 
         public double LastSplitPace
         {
-            get { return _last_split; }
+            get { return _lastSplitPace; }
             set
             {
-                _last_split = value;
+                _lastSplitPace = value;
                 RaisePropertyChanged("LastSplitPace");
             }
         }
@@ -312,32 +312,27 @@ namespace GarveRex.Portable.ViewModel
 
         protected virtual void voiceNotificationRunAutomaticallyStarted()
         {
-			string msg = AppResources.RunAutoStartVoice;
-            voiceNotificationSpeakMessage(msg, false);
+            voiceNotificationSpeakMessage(AppResources.RunAutoStartVoice, false);
         }
 
         protected virtual void voiceNotificationRunAutomaticallyPaused()
         {
-			string msg = AppResources.RunAutoPauseVoice;
-            voiceNotificationSpeakMessage(msg, false);
+            voiceNotificationSpeakMessage(AppResources.RunAutoPauseVoice, false);
         }
 
         protected virtual void voiceNotificationRunAutomaticallyResumed()
         {
-			string msg = AppResources.RunAutoResumeVoice;
-            voiceNotificationSpeakMessage(msg, false);
+            voiceNotificationSpeakMessage(AppResources.RunAutoResumeVoice, false);
         }
 
         protected virtual void voiceNotificationLiveTrackingStarted()
         {
-			string msg = AppResources.LiveTrackingStartVoice;
-            voiceNotificationSpeakMessage(msg, true);
+            voiceNotificationSpeakMessage(AppResources.LiveTrackingStartVoice, true);
         }
 
         protected virtual void voiceNotificationLiveTrackingStopped()
         {
-			string msg = AppResources.LiveTrackingStopVoice;
-            voiceNotificationSpeakMessage(msg, true);
+            voiceNotificationSpeakMessage(AppResources.LiveTrackingStopVoice, true);
         }
 
         protected virtual void voiceNotificationSplit(HeartRateSplit s)
