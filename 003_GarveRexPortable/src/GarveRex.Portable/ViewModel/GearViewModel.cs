@@ -493,10 +493,10 @@ namespace GarveRex.Portable.ViewModel
                 ShowEditInsteadOfSelection = true;
         }
 
-        public async Task InsertOrUpdateGear(Gear GearForEditing)
+        public async Task InsertOrUpdateGear(Gear gearForEditing)
         {
             var unitConversion = Settings.UnitSetting == 0 ? 1000.0 : 1609.344;
-            var gear = GearForEditing ?? new Gear();
+            var gear = gearForEditing ?? new Gear();
 
             var difference = GearMileage == Math.Round(gear.Mileage / unitConversion, 1) ? 0 : (GearMileage ?? 0) * unitConversion - gear.Mileage; // in meters, depends on current meters-mile setting
 
@@ -527,7 +527,7 @@ namespace GarveRex.Portable.ViewModel
             gear.BaseMileage += difference;
             gear.Mileage += difference;
 
-            if(GearForEditing == null)
+            if(gearForEditing == null)
             {
                 await _azureService.InsertSyncedTableAsync(gear);
                 GearItems.Add(gear);
@@ -588,8 +588,8 @@ namespace GarveRex.Portable.ViewModel
             if (gear == null)
                 return;
             await _azureService.DeleteFromSyncedTable(gear);
-            var g2r = await _azureService.GetSyncedTableListAsync<Gear2Run>(g2r1 => g2r1.GearId == gear.Id);
-            await _azureService.DeleteAllFromSyncedTable(g2r);
+            var gearRuns = await _azureService.GetSyncedTableListAsync<Gear2Run>(gearRun => gearRun.GearId == gear.Id);
+            await _azureService.DeleteAllFromSyncedTable(gearRuns);
         }
 
         public void FireRefreshGearEvent()
