@@ -117,8 +117,8 @@ namespace GarveRex.Portable.ViewModel
                 trackRecord.Track = tracks.FirstOrDefault(t => t.Id == trackRecord.TrackId);
             }
 
-            var clockList = trackRecords.Cast<TrackRecord>().Where(tr => tr.Orientation == -1 && tr.Run != null).OrderBy(tr => tr.Track.Name).GroupBy(tr => tr.Track.Id).Select(g => new { Key = g.Key, Times = g, Name = g.First().Track.Name, Orientation = -1, Time = g.Min(r => r.Time), Date = g.OrderBy(r => r.Time).First().Run.Start, RunId = g.OrderBy(r => r.Time).First().RunId }).ToList();
-            var counterclockList = trackRecords.Cast<TrackRecord>().Where(tr => tr.Orientation == 1 && tr.Run != null).OrderBy(tr => tr.Track.Name).GroupBy(tr => tr.Track.Id).Select(g => new { Key = g.Key, Times = g, Name = g.First().Track.Name, Orientation = 1, Time = g.Min(r => r.Time), Date = g.OrderBy(r => r.Time).First().Run.Start, RunId = g.OrderBy(r => r.Time).First().RunId }).ToList();
+            var clockList = trackRecords.Where(tr => tr.Orientation == -1 && tr.Run != null).OrderBy(tr => tr.Track.Name).GroupBy(tr => tr.Track.Id).Select(g => new { Key = g.Key, Times = g, Name = g.First().Track.Name, Orientation = -1, Time = g.Min(r => r.Time), Date = g.OrderBy(r => r.Time).First().Run.Start, RunId = g.OrderBy(r => r.Time).First().RunId }).ToList();
+            var counterclockList = trackRecords.Where(tr => tr.Orientation == 1 && tr.Run != null).OrderBy(tr => tr.Track.Name).GroupBy(tr => tr.Track.Id).Select(g => new { Key = g.Key, Times = g, Name = g.First().Track.Name, Orientation = 1, Time = g.Min(r => r.Time), Date = g.OrderBy(r => r.Time).First().Run.Start, RunId = g.OrderBy(r => r.Time).First().RunId }).ToList();
 
             IEnumerable<string> trackIds = clockList.Select(i => i.Key).Union(counterclockList.Select(i => i.Key));
 
@@ -128,11 +128,11 @@ namespace GarveRex.Portable.ViewModel
             {
                 foreach (var track in trackList.Where(r => r.Key == id))
                 {
-                    double time = 0;
+                    double improvement = 0;
                     if (track.Times.Count() > 1)
                     {
                         List<TrackRecord> times = track.Times.OrderBy(r => r.Time).ToList();
-                        time = times[1].Time - times[0].Time;
+                        improvement = times[1].Time - times[0].Time;
                     }
 
                     _lapRecordList.Add(new LapRecordListItem()
@@ -141,7 +141,7 @@ namespace GarveRex.Portable.ViewModel
                             Time = track.Time,
                             Orientation = track.Orientation,
                             Date = track.Date,
-                            Improvement = time,
+                            Improvement = improvement,
                             RunId = track.RunId
                         });
                 }
@@ -150,33 +150,32 @@ namespace GarveRex.Portable.ViewModel
 
         public void FindDistancePerWeekData()
         {
-            IEnumerable<WeeklyEffort> stats = _runs.Cast<Run>().GroupBy(r => r.Start.StartOfWeek(CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek)).OrderBy(g => g.ElementAt(0).Start).Select(g => new WeeklyEffort { WeeklyDistance = g.Sum(r => r.Length), WeeklyTime = g.Sum(r => r.Duration), Date = g.Key });
-            List<WeeklyEffort> stats2 = stats.ToList();
+            List<WeeklyEffort> stats = _runs.GroupBy(r => r.Start.StartOfWeek(CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek)).OrderBy(g => g.ElementAt(0).Start).Select(g => new WeeklyEffort { WeeklyDistance = g.Sum(r => r.Length), WeeklyTime = g.Sum(r => r.Duration), Date = g.Key }).ToList();
 
-            if (stats2.Count > 0)
+            if (stats.Count > 0)
             {
-                stats2.OrderBy(s => s.Date);
-                DateTime time = stats2[0].Date.AddDays(-7);
+                stats.OrderBy(s => s.Date);
+                DateTime time = stats[0].Date.AddDays(-7);
 
-                for (int i = 0, j = 0, count = stats2.Count; i < count; i++)
+                for (int i = 0, j = 0, count = stats.Count; i < count; i++)
                 {
-                    WeeklyEffort r = stats2[i + j];
+                    WeeklyEffort r = stats[i + j];
                     while (r.Date > (time = time.AddDays(7)))
                     {
-                        stats2.Insert(i + j++, new WeeklyEffort { WeeklyDistance = 0, WeeklyTime = 0, Date = time });
+                        stats.Insert(i + j++, new WeeklyEffort { WeeklyDistance = 0, WeeklyTime = 0, Date = time });
                     }
                 }
 
                 while ((time = time.AddDays(7)) < DateTime.Now)
                 {
-                    stats2.Add(new WeeklyEffort { WeeklyDistance = 0, WeeklyTime = 0, Date = time });
+                    stats.Add(new WeeklyEffort { WeeklyDistance = 0, WeeklyTime = 0, Date = time });
                 }
             }
 
             Dispatcher.RequestMainThreadAction(() =>
                 {
                     _distancesPerWeekData.Clear();
-                    foreach (WeeklyEffort stat in stats2)
+                    foreach (WeeklyEffort stat in stats)
                     {
                         _distancesPerWeekData.Add(stat);
                     }
@@ -191,7 +190,7 @@ namespace GarveRex.Portable.ViewModel
         private void FindMinutesTrained()
         {
             _minutesTrainedData.Clear();
-            var stats = _runs.Cast<Run>().GroupBy(r => r.Start.StartOfWeek(CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek)).OrderBy(g => g.ElementAt(0).Start).Select(g => new MinutesTrained { Minutes = g.Sum(r => r.Duration / 60.0), Date = g.Key }).ToList();
+            var stats = _runs.GroupBy(r => r.Start.StartOfWeek(CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek)).OrderBy(g => g.ElementAt(0).Start).Select(g => new MinutesTrained { Minutes = g.Sum(r => r.Duration / 60.0), Date = g.Key }).ToList();
 
             if (stats.Count > 0)
             {
@@ -226,7 +225,7 @@ namespace GarveRex.Portable.ViewModel
         private void FindAverageHr()
         {
             _averageHrData.Clear();
-            var stats = _runs.Cast<Run>().Where(r => r.AverageHeartrate > 0).GroupBy(r => r.Start.StartOfWeek(CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek)).OrderBy(g => g.ElementAt(0).Start).Select(g => new StatsAverageHr { AverageHr = g.Average(r => r.AverageHeartrate), Date = g.Key }).ToList();
+            var stats = _runs.Where(r => r.AverageHeartrate > 0).GroupBy(r => r.Start.StartOfWeek(CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek)).OrderBy(g => g.ElementAt(0).Start).Select(g => new StatsAverageHr { AverageHr = g.Average(r => r.AverageHeartrate), Date = g.Key }).ToList();
 
             if (stats.Count > 0)
             {

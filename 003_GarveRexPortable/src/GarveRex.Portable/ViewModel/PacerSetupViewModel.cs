@@ -67,7 +67,7 @@ namespace GarveRex.Portable.ViewModel
         private async Task<List<PacerRelativeSplitDecorator>> CalculateSplits()
         {
             var splits = new List<PacerRelativeSplitDecorator>();
-            var lastAttemptRun =  _runs.Cast<Run>().Where(r => r.PacerDistance == GoalDistance).OrderByDescending(r => r.Start).FirstOrDefault();
+            var lastAttemptRun =  _runs.Where(r => r.PacerDistance == GoalDistance).OrderByDescending(r => r.Start).FirstOrDefault();
 
             if (GoalDistance > 0 && GoalTime.HasValue && GoalTime.Value.TotalSeconds > 0)
             {
@@ -80,17 +80,17 @@ namespace GarveRex.Portable.ViewModel
                     split.Time =
                         split.Length*GoalTime.Value.TotalSeconds/GoalDistance*
                         PacerRunViewModel.GoalPaceFactor(split, GoalDistance, NegativeSplitsFactor);
-                    PacerRelativeSplitDecorator d = new PacerRelativeSplitDecorator(split);
+                    PacerRelativeSplitDecorator splitDecorator = new PacerRelativeSplitDecorator(split);
                     total += split.Time;
-                    d.Total = total;
-                    d.Number = (split.Start + split.Length)/splitDistance;
+                    splitDecorator.Total = total;
+                    splitDecorator.Number = (split.Start + split.Length)/splitDistance;
                     if (lastAttemptRun != null && lastAttemptRun.Length > (split.Start + split.Length))
                     {
                         lastAttemptRun.Coordinates = await LoadCoordinatesAsync(lastAttemptRun.Id);
                         bool fallback;
-                        d.TimeLastAttempt = lastAttemptRun.TimeForSegment(split.Start, split.Length, out fallback);
+                        splitDecorator.TimeLastAttempt = lastAttemptRun.TimeForSegment(split.Start, split.Length, out fallback);
                     }
-                    splits.Add(d);
+                    splits.Add(splitDecorator);
                 }
             }
             return splits;
@@ -182,7 +182,7 @@ namespace GarveRex.Portable.ViewModel
         public async Task LoadData()
         {
             List<Record> records = await _azureService.GetSyncedTableListAsync<Record>();
-            _currentRecords = records.Cast<Record>().OrderBy(r => r.Distance).GroupBy(r => r.Distance).Select(g => new { Distance = g.Key, Time = g.OrderBy(r => r.Time).First().Time }).ToDictionary(a => a.Distance, a => a.Time);
+            _currentRecords = records.OrderBy(r => r.Distance).GroupBy(r => r.Distance).Select(g => new { Distance = g.Key, Time = g.OrderBy(r => r.Time).First().Time }).ToDictionary(a => a.Distance, a => a.Time);
             _runs = await _azureService.GetSyncedTableListAsync<Run>();
         }
         public PacerSetupViewModel(IAzureMobileClientService azureService, IAnalyticsLogger analyticsLogger, IPopupService popupService)
@@ -197,8 +197,8 @@ namespace GarveRex.Portable.ViewModel
         {
             // prepare data for view
             await LoadData();
-            string s = Globals.Settings.UnitSetting == 0 ? "0m" : "0mi";
-            _availableDistances = new List<SelectDistanceItem>(){ new SelectDistanceItem() {IsVisibleInSelection = false, Distance = 0, Description = s}};
+            string zeroDistanceDescription = Globals.Settings.UnitSetting == 0 ? "0m" : "0mi";
+            _availableDistances = new List<SelectDistanceItem>(){ new SelectDistanceItem() {IsVisibleInSelection = false, Distance = 0, Description = zeroDistanceDescription}};
             foreach (var kvp in Globals.GOAL_TRAINER_DISTANCES.ToList())
             {
                 _availableDistances.Add(new SelectDistanceItem(){ IsVisibleInSelection = true, Distance = kvp.Key, Description = kvp.Value});
