@@ -109,22 +109,22 @@ namespace GarveRex.Portable.ViewModel
 			var doc = XElement.Parse(data);
 
 			// Extract the namespace from GPX file
-			XNamespace xn = doc.GetDefaultNamespace();
-			var ns = (XNamespace)"http://www.garmin.com/xmlschemas/TrackPointExtension/v1";
+			XNamespace gpxNamespace = doc.GetDefaultNamespace();
+			var trackPointExtensionNamespace = (XNamespace)"http://www.garmin.com/xmlschemas/TrackPointExtension/v1";
 			var results = doc.DescendantsAndSelf().Select(e => new
 				{
-					RouteElements = e.Descendants(xn + "rte"),
-					TrackElements = e.Descendants(xn + "trk"),
+					RouteElements = e.Descendants(gpxNamespace + "rte"),
+					TrackElements = e.Descendants(gpxNamespace + "trk"),
 				}).FirstOrDefault();
 
 			List<XElement> mapPoints;
 			if (results.RouteElements.Count() > 0)
 			{
-				mapPoints = results.RouteElements.First().Descendants(xn + "rtept").Select(p => p).ToList();
+				mapPoints = results.RouteElements.First().Descendants(gpxNamespace + "rtept").Select(p => p).ToList();
 			}
 			else if (results.TrackElements.Count() > 0)
 			{
-				mapPoints = results.TrackElements.First().Descendants(xn + "trkpt").Select(p => p).ToList();
+				mapPoints = results.TrackElements.First().Descendants(gpxNamespace + "trkpt").Select(p => p).ToList();
 			}
 			else
 			{
@@ -135,7 +135,7 @@ namespace GarveRex.Portable.ViewModel
 			var startTime = DateTime.Now;
 
 			// Grab info about the track like name (some GPX files don't have a name)
-			var trackname = doc.Elements(xn + "trk").Elements(xn + "name").Select(s => s.Value).FirstOrDefault();
+			var trackname = doc.Elements(gpxNamespace + "trk").Elements(gpxNamespace + "name").Select(s => s.Value).FirstOrDefault();
 			
 			List<Coordinate> coordinates = new List<Coordinate>();
 
@@ -150,12 +150,12 @@ namespace GarveRex.Portable.ViewModel
 				var pointChildren = mapPoint.Nodes().ToList();
 
 				// Get the Time
-				if (mapPoint.Element(xn + "time") == null)
+				if (mapPoint.Element(gpxNamespace + "time") == null)
 				{
 					throw new ArgumentException("The point has no time coordinate.");
 				}
 
-				var time = DateTime.Parse(mapPoint.Element(xn + "time").Value, CultureInfo.InvariantCulture);
+				var time = DateTime.Parse(mapPoint.Element(gpxNamespace + "time").Value, CultureInfo.InvariantCulture);
 
 				var latstring = mapPoint.Attribute("lat").Value;
 				var longstring = mapPoint.Attribute("lon").Value;
@@ -164,17 +164,17 @@ namespace GarveRex.Portable.ViewModel
 				
 				// Get Elevation
 				double? ele = null;
-				if (mapPoint.Element(xn + "ele") != null)
+				if (mapPoint.Element(gpxNamespace + "ele") != null)
 				{
-					ele = Double.Parse(mapPoint.Element(xn + "ele").Value, CultureInfo.InvariantCulture);
+					ele = Double.Parse(mapPoint.Element(gpxNamespace + "ele").Value, CultureInfo.InvariantCulture);
 				}
 
 				// Get HR
 				var hr = 0;
-				if (mapPoint.Element(xn + "extensions") != null)
+				if (mapPoint.Element(gpxNamespace + "extensions") != null)
 				{
 					// Assuming they are always hr
-					var hrElement = mapPoint.Element(xn + "extensions").Descendants(ns + "hr").FirstOrDefault();
+					var hrElement = mapPoint.Element(gpxNamespace + "extensions").Descendants(trackPointExtensionNamespace + "hr").FirstOrDefault();
 					if (hrElement != null)
 					{
 						hr = Int32.Parse(hrElement.Value, CultureInfo.InvariantCulture);
@@ -227,8 +227,7 @@ namespace GarveRex.Portable.ViewModel
 			// Change the track name if it has one and the track still has a default name
 			if (trackname != null)
 			{
-				var dbrun = await _azureService.GetSyncedSingleItemtAsync<Run>(run.Id);
-				run = dbrun;
+				run = await _azureService.GetSyncedSingleItemtAsync<Run>(run.Id);
 				run.Track = await _azureService.GetSyncedSingleItemtAsync<Track>(run.TrackId);
 				
 				if (run.Track.Name.StartsWith("Track "))

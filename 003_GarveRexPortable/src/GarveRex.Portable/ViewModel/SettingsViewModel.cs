@@ -32,8 +32,7 @@ namespace GarveRex.Portable.ViewModel
 			{
 				if (Settings.UnitSetting == (int)UnitSetting.Metric)
 				{
-					double weight = Settings.WeightSetting;
-					return weight.ToString("F1") + " kg";
+					return Settings.WeightSetting.ToString("F1") + " kg";
 				}
 				else
 					return (Settings.WeightSetting / 0.4540).ToString("0") + " lbs";
@@ -130,8 +129,8 @@ namespace GarveRex.Portable.ViewModel
 				int feet, inches;
 				if (Settings.UnitSetting == (int)UnitSetting.Metric)
 				{
-					double heightInCm = this.Settings.HeightSetting / 100d;
-					return  heightInCm.ToString("F2") + "m";
+					double heightInMeters = this.Settings.HeightSetting / 100d;
+					return  heightInMeters.ToString("F2") + "m";
 				}
 				else
 				{

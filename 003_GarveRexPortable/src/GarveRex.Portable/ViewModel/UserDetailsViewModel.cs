@@ -39,10 +39,10 @@ namespace GarveRex.Portable.ViewModel
 			_weight = Globals.Settings.WeightSetting;
             _heightCm = Globals.Settings.HeightSetting;
 
-            int ft, i;
-            MathStatic.HeightToFeetInches(HeightCm, out ft, out i);
-            _heightFt = ft;
-            _heightIn = i;
+            int feet, inches;
+            MathStatic.HeightToFeetInches(HeightCm, out feet, out inches);
+            _heightFt = feet;
+            _heightIn = inches;
 
 			_age = Globals.Settings.AgeSetting;
 			_sex = Globals.Settings.SexSetting;
