@@ -64,7 +64,7 @@ namespace GarveRex.Portable.ViewModel
 				return _addIntervalTrainingCommand ?? 
 					(_addIntervalTrainingCommand = new MvxCommand<IntervalSessionViewModel>(o =>
 						{
-							_analyticsLogger.LogEvent("Interval_Setup_Opened", "Interval_Setup_Action", "Add");
+							_analyticsLogger.LogEvent(Globals.IntervalSetupOpenedEvent, Globals.IntervalSetupActionKey, Globals.IntervalSetupActionAdd);
 							FireLongItemSelectionChangedEvent(false);
 							ShowViewModel<IntervalSessionViewModel>(new
 								{
@@ -104,14 +104,14 @@ namespace GarveRex.Portable.ViewModel
 		public List<IntervalSessionViewModel> CustomIntervalItems
 		{
 			get {
-				List<IntervalSessionViewModel> customT = null;
+				List<IntervalSessionViewModel> customTrainings = null;
 				foreach (IntervalTrainingGroup group in IntervalItems) {
 					if (group.Key == "MY CUSTOM TRAININGS") {
-						customT = group;
+						customTrainings = group;
 						break;
 					}
 				}
-				return customT;
+				return customTrainings;
 			}
 		}
 
@@ -131,8 +131,8 @@ namespace GarveRex.Portable.ViewModel
 				intervals = IntervalTrainingsession.IntervalsMarathonSpeedworkBoost (pc);
 				allSessions.Add (
 					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-					Identifier = "MarathonSpeedBoost",
-					Title = IntervalTrainingsession.Name ("MarathonSpeedBoost"),
+					Identifier = IntervalTrainingsession.MARATHON_SPEED_BOOST,
+					Title = IntervalTrainingsession.Name (IntervalTrainingsession.MARATHON_SPEED_BOOST),
 					Time = roundTimeToMinute (
 						intervals.Sum (
 							i => 
@@ -145,8 +145,8 @@ namespace GarveRex.Portable.ViewModel
 				intervals = IntervalTrainingsession.IntervalsWalkRunBeginners (pc);
 				allSessions.Add (
 					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-					Identifier = "WalkRunBeginner",
-					Title = IntervalTrainingsession.Name ("WalkRunBeginner"),
+					Identifier = IntervalTrainingsession.WALK_RUN_BEGINNER,
+					Title = IntervalTrainingsession.Name (IntervalTrainingsession.WALK_RUN_BEGINNER),
 					Time = roundTimeToMinute (
 						intervals.Sum (
 							i => 
@@ -159,8 +159,8 @@ namespace GarveRex.Portable.ViewModel
 				intervals = IntervalTrainingsession.IntervalsPyramidDistance (pc);
 				allSessions.Add (
 					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-					Identifier = "PyramidDistance",
-					Title = IntervalTrainingsession.Name ("PyramidDistance"),
+					Identifier = IntervalTrainingsession.PYRAMID,
+					Title = IntervalTrainingsession.Name (IntervalTrainingsession.PYRAMID),
 					Time = roundTimeToMinute (
 						intervals.Sum (
 							i => 
@@ -173,8 +173,8 @@ namespace GarveRex.Portable.ViewModel
 				intervals = IntervalTrainingsession.IntervalsWeightBuster (pc);
 				allSessions.Add (
 					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-					Identifier = "WeightBuster",
-					Title = IntervalTrainingsession.Name ("WeightBuster"),
+					Identifier = IntervalTrainingsession.WEIGHT_BUSTER,
+					Title = IntervalTrainingsession.Name (IntervalTrainingsession.WEIGHT_BUSTER),
 					Time = roundTimeToMinute (
 						intervals.Sum (
 							i => 
@@ -186,8 +186,8 @@ namespace GarveRex.Portable.ViewModel
 				intervals = IntervalTrainingsession.CustomIntervalTraining (pc);
 				allSessions.Add (
 					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-					Identifier = "TestCustom",
-					Title = IntervalTrainingsession.Name ("TestCustom"),
+					Identifier = IntervalTrainingsession.TEST_CUSTOM,
+					Title = IntervalTrainingsession.Name (IntervalTrainingsession.TEST_CUSTOM),
 					Time = roundTimeToMinute (
 						intervals.Sum (
 							i => 
@@ -197,25 +197,24 @@ namespace GarveRex.Portable.ViewModel
 				);
 
 				List<IntervalTraining> usercreatedintervalsessions = (await _azureService.GetSyncedTableListAsync<IntervalTraining>())
-					.Cast<IntervalTraining>()
 					.OrderBy(i => i.Name)
 					.ToList();
 				List<IntervalTrainingSessionInterval> sessionIntervals = await _azureService.GetSyncedTableListAsync<IntervalTrainingSessionInterval>();
-				foreach (IntervalTraining i in usercreatedintervalsessions) {
-					i.Intervals = sessionIntervals.Where(t => t.TrainingSessionId == i.Id).ToList();
-					List <Interval> itvls = IntervalTrainingSessionToIntervalList(i.OrderedIntervals);
-					if (itvls.Count>0)
+				foreach (IntervalTraining training in usercreatedintervalsessions) {
+					training.Intervals = sessionIntervals.Where(t => t.TrainingSessionId == training.Id).ToList();
+					List <Interval> trainingIntervals = IntervalTrainingSessionToIntervalList(training.OrderedIntervals);
+					if (trainingIntervals.Count>0)
 					allSessions.Add (
 						new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
 						IsCustom = true, 
-						Identifier = i.Id, 
-						Title = i.Name, 
+						Identifier = training.Id, 
+						Title = training.Name, 
 						Time = roundTimeToMinute (
-							itvls.Sum (
+							trainingIntervals.Sum (
 								j => 
 								j.Size))
 						, 
-						IntervalBar = IntervalRunViewModel.setupIntervalVMs (itvls, 0) }
+						IntervalBar = IntervalRunViewModel.setupIntervalVMs (trainingIntervals, 0) }
 					);
 				}
 						
@@ -307,23 +306,23 @@ namespace GarveRex.Portable.ViewModel
 
 		void UpdateItemSelections()
 		{
-			List<IntervalSessionViewModel> customT = CustomIntervalItems;
+			List<IntervalSessionViewModel> customTrainings = CustomIntervalItems;
 
-			if (customT != null && customT.Count>0) {
-				for (int i = 0; i < customT.Count; i++) {
-					if (customT[i].Identifier.Equals(SelectedForEditing.Identifier)) {
-						customT [i].IsSelectedInList = !customT [i].IsSelectedInList;
+			if (customTrainings != null && customTrainings.Count>0) {
+				for (int i = 0; i < customTrainings.Count; i++) {
+					if (customTrainings[i].Identifier.Equals(SelectedForEditing.Identifier)) {
+						customTrainings [i].IsSelectedInList = !customTrainings [i].IsSelectedInList;
 						FireLongItemSelectionChangedEvent (
-							customT [i].IsSelectedInList);
-					} else if (customT [i].IsSelectedInList) {
-						customT [i].IsSelectedInList = false;
+							customTrainings [i].IsSelectedInList);
+					} else if (customTrainings [i].IsSelectedInList) {
+						customTrainings [i].IsSelectedInList = false;
 					}
 				}
 			}
 		}
 		private void editIntervalTraining(object o)
 		{
-			_analyticsLogger.LogEvent("Interval_Setup_Opened", "Interval_Setup_Action", "Edit");
+			_analyticsLogger.LogEvent(Globals.IntervalSetupOpenedEvent, Globals.IntervalSetupActionKey, Globals.IntervalSetupActionEdit);
 			var session = o as IntervalSessionViewModel;
 			ShowViewModel<IntervalSessionViewModel>(new { id = session.Identifier});
 		}
@@ -345,12 +344,11 @@ namespace GarveRex.Portable.ViewModel
 					List<IntervalTrainingSessionInterval> sessionIntervals = await _azureService.GetSyncedTableListAsync<IntervalTrainingSessionInterval>();
 					await _azureService.DeleteAllFromSyncedTable (sessionIntervals.Where (i => i.TrainingSessionId == session.Identifier));
 				}
-				_analyticsLogger.LogEvent("Interval_Training_Deleted");
+				_analyticsLogger.LogEvent(Globals.IntervalTrainingDeletedEvent);
 			};
 
 
-			var popupMessageService = _popupService;
-			popupMessageService.ShowPopup("Delete training?",
+			_popupService.ShowPopup("Delete training?",
 				$"Are you sure you want to permanently delete your {session.Title} interval training?",
 				"DELETE", "CANCEL",
 				deleteSession, null
