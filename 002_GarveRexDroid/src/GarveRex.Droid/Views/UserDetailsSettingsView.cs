@@ -61,10 +61,10 @@ namespace GarveRex.Droid.Views
         void ResetSettings()
         {
             _analyticsLogger.LogEvent("User_Details_Skipped");
-            Portable.Utilities.Globals.Settings.WeightSetting =  (Portable.Utilities.Globals.Settings.UnitSetting == 0 ? 75d : Math.Round(165.19823788546256));
-            Portable.Utilities.Globals.Settings.HeightSetting = 175;
-            Portable.Utilities.Globals.Settings.AgeSetting = 30;
-            Portable.Utilities.Globals.Settings.SexSetting = 0;
+            Portable.Utilities.Globals.Settings.WeightSetting =  (Portable.Utilities.Globals.Settings.UnitSetting == 0 ? Portable.Model.AppSettings.WeightSettingDefault : Math.Round(Portable.Model.AppSettings.WeightSettingDefault / 0.454));
+            Portable.Utilities.Globals.Settings.HeightSetting = Portable.Model.AppSettings.HeightSettingDefault;
+            Portable.Utilities.Globals.Settings.AgeSetting = Portable.Model.AppSettings.AgeSettingDefault;
+            Portable.Utilities.Globals.Settings.SexSetting = Portable.Model.AppSettings.SexSettingDefault;
 
         }
 
