@@ -494,10 +494,10 @@ namespace GarveRex.Droid.Views
             if (ViewModel.ShowStrideRateInformation)
             {
                 var part3 = "My stride rate was";
-                var speed3 = $"{ViewModel.StrideRate:F0} strides/min";
-                var bulletText3 = $"{part3} {speed3}.";
+                var strideRate = $"{ViewModel.StrideRate:F0} strides/min";
+                var bulletText3 = $"{part3} {strideRate}.";
                 var bulletText3Span = new SpannableStringBuilder(bulletText3);
-                bulletText3Span.SetSpan(new ForegroundColorSpan(specificValueColor), bulletText3.IndexOf(speed3), bulletText3.IndexOf(speed3) + speed3.Length, SpanTypes.ExclusiveExclusive);
+                bulletText3Span.SetSpan(new ForegroundColorSpan(specificValueColor), bulletText3.IndexOf(strideRate), bulletText3.IndexOf(strideRate) + strideRate.Length, SpanTypes.ExclusiveExclusive);
                 var bullet3 = LayoutInflater.Inflate(Resource.Layout.TrainingRunDetailBullet, null);
                 var bulletTextField3 = bullet3.FindViewById<TextView>(Resource.Id.bullet_text);
                 bulletTextField3.SetTextColor(bulletColor);
@@ -905,13 +905,13 @@ namespace GarveRex.Droid.Views
             }
 
             var collection = mapData["CoordinateCollections"] as List<Tuple<List<Position>, HeartRateZone?>>;
-            var firstOrDefault = collection.SelectMany(l => l.Item1).ToList();
+            var allPositions = collection.SelectMany(l => l.Item1).ToList();
 
-            if (firstOrDefault.Any())
+            if (allPositions.Any())
             {
                 var boundsBuilder = new Android.Gms.Maps.Model.LatLngBounds.Builder();
 
-                foreach (Position position in firstOrDefault)
+                foreach (Position position in allPositions)
                 {
                     boundsBuilder.Include(new LatLng(position.Latitude, position.Longitude));
                 }
@@ -1237,8 +1237,6 @@ namespace GarveRex.Droid.Views
 
         public void OnSnapshotReady(Bitmap snapshot)
         {
-            Bitmap bitmap = snapshot;
-
             try
             {
                 var cacheDir = new Java.IO.File(CacheDir, "images");
@@ -1246,7 +1244,7 @@ namespace GarveRex.Droid.Views
                 _shareMapPath = System.IO.Path.Combine(cacheDir.AbsolutePath, "tr_shared_map.png");
                 using (var os = new FileStream(_shareMapPath, FileMode.Create))
                 {
-                    bitmap.Compress(Bitmap.CompressFormat.Png, 100, os);
+                    snapshot.Compress(Bitmap.CompressFormat.Png, 100, os);
                 }
                 SetupSharing();
             }
