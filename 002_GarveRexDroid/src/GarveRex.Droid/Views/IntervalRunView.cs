@@ -258,25 +258,25 @@ namespace GarveRex.Droid.Views
             {
                 var path = ViewModel.PathSegments;
                 //Adding new segments, if any
-                var i = _mapPolylines.Count;
-                for (var j = i; j < path.Count; j++)
+                var polylinesCount = _mapPolylines.Count;
+                for (var j = polylinesCount; j < path.Count; j++)
                 {
                     _mapPolylines.Add(_mapControl.AddPolyline(GeneratePiecewiseLinearCurve(CopyPositionList(path[j]))));
                 }
                 //Extending the last segment drawn before, which a new segment may have followed
-                if (i > 0)
+                if (polylinesCount > 0)
                 {
-                    var lastSegment = _mapPolylines[i - 1];
+                    var lastSegment = _mapPolylines[polylinesCount - 1];
                     var points = new List<LatLng>();
-                    CopyPositionList(path[i - 1]).ForEach(c => points.Add(new LatLng(c.Latitude, c.Longitude)));
+                    CopyPositionList(path[polylinesCount - 1]).ForEach(c => points.Add(new LatLng(c.Latitude, c.Longitude)));
                     lastSegment.Points = points;
                 }
 
-                var p = path.ToList().SelectMany(CopyPositionList);
-                if (p.Any())
+                var positions = path.ToList().SelectMany(CopyPositionList);
+                if (positions.Any())
                 {
                     var builder = new LatLngBounds.Builder();
-                    foreach (var point in p)
+                    foreach (var point in positions)
                     {
                         builder.Include(new LatLng(point.Latitude, point.Longitude));
                     }
