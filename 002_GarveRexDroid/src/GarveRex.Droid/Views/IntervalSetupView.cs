@@ -165,11 +165,11 @@ namespace GarveRex.Droid.Views
             var intensityConverter = new IntensityToColorConverter();
             for (int i = 0; i < ViewModel.IntervalBar.Count; i++)
             {
-                var intervivewmodel = ViewModel.IntervalBar[i];
+                var intervalViewModel = ViewModel.IntervalBar[i];
                 var view = new View(this);
                 view.Tag = i;
-                view.LayoutParameters = new LinearLayout.LayoutParams((int)Math.Ceiling(intervivewmodel.Width), LinearLayout.LayoutParams.MatchParent);
-                view.SetBackgroundColor((Android.Graphics.Color)intensityConverter.Convert(intervivewmodel.Intensity, null, null, null));
+                view.LayoutParameters = new LinearLayout.LayoutParams((int)Math.Ceiling(intervalViewModel.Width), LinearLayout.LayoutParams.MatchParent);
+                view.SetBackgroundColor((Android.Graphics.Color)intensityConverter.Convert(intervalViewModel.Intensity, null, null, null));
                 view.Click += (o, args) =>
                 {
                     ViewModel.SelectIntervalByIndex((int)view.Tag);
