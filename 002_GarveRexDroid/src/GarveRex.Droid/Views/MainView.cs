@@ -170,8 +170,8 @@ namespace GarveRex.Droid.Views
             {
                 try
                 {
-                    var methodIndex = JNIEnv.GetMethodID(JNIEnv.GetObjectClass(menu.Handle), "setOptionalIconsVisible", "(Z)V");
-                    JNIEnv.CallVoidMethod(menu.Handle, methodIndex, new JValue(true));
+                    var methodId = JNIEnv.GetMethodID(JNIEnv.GetObjectClass(menu.Handle), "setOptionalIconsVisible", "(Z)V");
+                    JNIEnv.CallVoidMethod(menu.Handle, methodId, new JValue(true));
                 }
                 catch (Exception e)
                 {
