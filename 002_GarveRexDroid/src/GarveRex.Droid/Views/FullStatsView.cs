@@ -152,39 +152,39 @@ namespace GarveRex.Droid.Views
 
 			_weeklyDistanceChart = new SfChart(this);
 
-			var primaryAxis = new NumericalAxis (); // Force primary axis to not render
-			primaryAxis.LineStyle.StrokeColor = (int)Android.Graphics.Color.Transparent;
-			primaryAxis.LineStyle.StrokeWidth = 0;
-			primaryAxis.LabelStyle.TextColor = (int)Resources.GetColor(Resource.Color.ChartMinLabels);
-			primaryAxis.Minimum = 0;
-			primaryAxis.Maximum = ViewModel.MaxWeeklyDistanceForView;
-			primaryAxis.Visibility = Com.Syncfusion.Charts.Enums.Visibility.Gone;
-
-			// Create a DateTimeAxis for the horizontal axis
-			var secondaryAxis = new DateTimeAxis();
-
-			// Set axis styles
+			var secondaryAxis = new NumericalAxis (); // Force secondary axis to not render
 			secondaryAxis.LineStyle.StrokeColor = (int)Android.Graphics.Color.Transparent;
 			secondaryAxis.LineStyle.StrokeWidth = 0;
-			secondaryAxis.LabelStyle.TextColor = (int)Resources.GetColor(Resource.Color.GraphLabels);
-			secondaryAxis.IntervalType = Com.Syncfusion.Charts.Enums.DateTimeIntervalType.Days;
+			secondaryAxis.LabelStyle.TextColor = (int)Resources.GetColor(Resource.Color.ChartMinLabels);
+			secondaryAxis.Minimum = 0;
+			secondaryAxis.Maximum = ViewModel.MaxWeeklyDistanceForView;
+			secondaryAxis.Visibility = Com.Syncfusion.Charts.Enums.Visibility.Gone;
+
+			// Create a DateTimeAxis for the horizontal axis
+			var primaryAxis = new DateTimeAxis();
+
+			// Set axis styles
+			primaryAxis.LineStyle.StrokeColor = (int)Android.Graphics.Color.Transparent;
+			primaryAxis.LineStyle.StrokeWidth = 0;
+			primaryAxis.LabelStyle.TextColor = (int)Resources.GetColor(Resource.Color.GraphLabels);
+			primaryAxis.IntervalType = Com.Syncfusion.Charts.Enums.DateTimeIntervalType.Days;
 			//If we did weeks, this would make more sense, instead we need to set a delta
-			secondaryAxis.Interval = 7;
-			secondaryAxis.LabelStyle.TextSize = textWidth;
-			secondaryAxis.LabelRotationAngle = 320;
-			secondaryAxis.AutoScrollingDeltaType = Com.Syncfusion.Charts.Enums.DateTimeDeltaType.Days;
+			primaryAxis.Interval = 7;
+			primaryAxis.LabelStyle.TextSize = textWidth;
+			primaryAxis.LabelRotationAngle = 320;
+			primaryAxis.AutoScrollingDeltaType = Com.Syncfusion.Charts.Enums.DateTimeDeltaType.Days;
 			//Create six bars at a time and then allow scrolling for the rest
-			secondaryAxis.AutoScrollingDelta = 42;
-			secondaryAxis.PlotOffset = 20;
-			secondaryAxis.LabelCreated += (sender, args) => {
+			primaryAxis.AutoScrollingDelta = 42;
+			primaryAxis.PlotOffset = 20;
+			primaryAxis.LabelCreated += (sender, args) => {
 				var converter = new DescriptiveWeekLabelConverter();
 				var convertedLabel = converter.Convert(args.P1.LabelContent, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture);
 				args.P1.LabelContent = new Java.Lang.String((string)convertedLabel);
 			};
 
 			// Set primary and secondary axis to SfChart
-			_weeklyDistanceChart.PrimaryAxis = secondaryAxis;
-			_weeklyDistanceChart.SecondaryAxis = primaryAxis;
+			_weeklyDistanceChart.PrimaryAxis = primaryAxis;
+			_weeklyDistanceChart.SecondaryAxis = secondaryAxis;
 
 
 			// Create a chart series
@@ -219,8 +219,8 @@ namespace GarveRex.Droid.Views
 				
 			_weeklyDistanceChart.Behaviors.Add(chartBehavior);
 
-			var canvasView = new FrameLayout.LayoutParams (ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
-			_weeklyDistanceChart.LayoutParameters = canvasView;
+			var layoutParams = new FrameLayout.LayoutParams (ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
+			_weeklyDistanceChart.LayoutParameters = layoutParams;
 			var chartLayout = FindViewById<FrameLayout> (Resource.Id.weeklyDistanceChart);
 			  	chartLayout.AddView (_weeklyDistanceChart);
 		}
@@ -303,8 +303,8 @@ namespace GarveRex.Droid.Views
 
 			_minutesTrainedChart.Behaviors.Add(chartBehavior);
 
-			var canvasView = new FrameLayout.LayoutParams (ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
-			_minutesTrainedChart.LayoutParameters = canvasView;
+			var layoutParams = new FrameLayout.LayoutParams (ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
+			_minutesTrainedChart.LayoutParameters = layoutParams;
 			var chartLayout = FindViewById<FrameLayout> (Resource.Id.minutesTrainedChart);
 			chartLayout.AddView (_minutesTrainedChart);
 		}
@@ -335,41 +335,41 @@ namespace GarveRex.Droid.Views
 			// Initialize the chart view.
 			_averageHrChart = new SfChart(this);
 
-			var primaryAxis = new NumericalAxis ();
+			var secondaryAxis = new NumericalAxis ();
 
-			primaryAxis.LineStyle.StrokeColor = (int)Android.Graphics.Color.Transparent;
-			primaryAxis.LineStyle.StrokeWidth = 0;
-			primaryAxis.LabelStyle.TextColor = (int)Resources.GetColor (Resource.Color.ChartMinLabels);
-			primaryAxis.Minimum = 0;
-			primaryAxis.Maximum = ViewModel.AverageHrVerticalAxisMaximum;
-			primaryAxis.ShowMajorGridLines = true;
-			primaryAxis.EdgeLabelsDrawingMode = Com.Syncfusion.Charts.Enums.EdgeLabelsDrawingMode.Shift;
-			primaryAxis.MajorGridLineStyle.StrokeColor = (int)Android.Graphics.Color.ParseColor ("#a3a3a3");
-			primaryAxis.LabelStyle.TextSize = textWidth;
-
-			// Create a DateTimeAxis for the horizontal axis
-			var secondaryAxis = new DateTimeAxis();
-
-			// Set axis styles
 			secondaryAxis.LineStyle.StrokeColor = (int)Android.Graphics.Color.Transparent;
 			secondaryAxis.LineStyle.StrokeWidth = 0;
-			secondaryAxis.LabelStyle.TextColor = (int)Resources.GetColor (Resource.Color.GraphLabels);
-			secondaryAxis.IntervalType = Com.Syncfusion.Charts.Enums.DateTimeIntervalType.Months;
-			secondaryAxis.Interval = 1;
+			secondaryAxis.LabelStyle.TextColor = (int)Resources.GetColor (Resource.Color.ChartMinLabels);
+			secondaryAxis.Minimum = 0;
+			secondaryAxis.Maximum = ViewModel.AverageHrVerticalAxisMaximum;
+			secondaryAxis.ShowMajorGridLines = true;
+			secondaryAxis.EdgeLabelsDrawingMode = Com.Syncfusion.Charts.Enums.EdgeLabelsDrawingMode.Shift;
+			secondaryAxis.MajorGridLineStyle.StrokeColor = (int)Android.Graphics.Color.ParseColor ("#a3a3a3");
 			secondaryAxis.LabelStyle.TextSize = textWidth;
 
-			secondaryAxis.AutoScrollingDeltaType = Com.Syncfusion.Charts.Enums.DateTimeDeltaType.Months;
-			secondaryAxis.AutoScrollingDelta = 42;
-			secondaryAxis.PlotOffset = 20;
-			secondaryAxis.LabelCreated += (sender, args) => {
+			// Create a DateTimeAxis for the horizontal axis
+			var primaryAxis = new DateTimeAxis();
+
+			// Set axis styles
+			primaryAxis.LineStyle.StrokeColor = (int)Android.Graphics.Color.Transparent;
+			primaryAxis.LineStyle.StrokeWidth = 0;
+			primaryAxis.LabelStyle.TextColor = (int)Resources.GetColor (Resource.Color.GraphLabels);
+			primaryAxis.IntervalType = Com.Syncfusion.Charts.Enums.DateTimeIntervalType.Months;
+			primaryAxis.Interval = 1;
+			primaryAxis.LabelStyle.TextSize = textWidth;
+
+			primaryAxis.AutoScrollingDeltaType = Com.Syncfusion.Charts.Enums.DateTimeDeltaType.Months;
+			primaryAxis.AutoScrollingDelta = 42;
+			primaryAxis.PlotOffset = 20;
+			primaryAxis.LabelCreated += (sender, args) => {
 				var converter = new StatsMonthConverter();
 				var convertedLabel = converter.Convert(args.P1.LabelContent, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture);
 				args.P1.LabelContent = new Java.Lang.String((string)convertedLabel);
 			};
 
 			// Set primary and secondary axis to SfChart
-			_averageHrChart.PrimaryAxis = secondaryAxis;
-			_averageHrChart.SecondaryAxis = primaryAxis;
+			_averageHrChart.PrimaryAxis = primaryAxis;
+			_averageHrChart.SecondaryAxis = secondaryAxis;
 
 			// Create a chart series
 			var chartSeries = new SplineAreaSeries() { DataSource = _averageHrData, Color = (int)Resources.GetColor (Resource.Color.ChartMinLabels), StrokeColor = (int)Resources.GetColor (Resource.Color.ChartMaxLabels), StrokeWidth = lineWidth };
@@ -386,8 +386,8 @@ namespace GarveRex.Droid.Views
 
 			_averageHrChart.Behaviors.Add(chartBehavior);
 
-			var canvasView = new FrameLayout.LayoutParams (ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
-			_averageHrChart.LayoutParameters = canvasView;
+			var layoutParams = new FrameLayout.LayoutParams (ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
+			_averageHrChart.LayoutParameters = layoutParams;
 			var chartLayout = FindViewById<FrameLayout> (Resource.Id.averageHrChart);
 			chartLayout.AddView (_averageHrChart);
 		}
