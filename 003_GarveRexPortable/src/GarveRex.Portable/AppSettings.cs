@@ -4,7 +4,6 @@ using Refractored.Xam.Settings;
 using Refractored.Xam.Settings.Abstractions;
 using GarveRex.Portable.Resources;
 using GarveRex.Portable.Services;
-using GarveRex.Portable.Utilities;
 using System.ComponentModel;
 using Newtonsoft.Json;
 
@@ -52,7 +51,7 @@ namespace GarveRex.Portable.Model
         }
 
         public const string BackendUrlSettingKeyName = "BackendUrlSetting";
-        public string BackendUrlSettingDefault = Globals.VERSION_STRING.Contains("a") ? AzureMobileClientService.APP_URL_ALPHA : AzureMobileClientService.APP_URL;
+        public string BackendUrlSettingDefault = "v1.08b".Contains("a") ? AzureMobileClientService.APP_URL_ALPHA : AzureMobileClientService.APP_URL;
         public string BackendUrlSetting {
             get {
                 return GetValueOrDefault<string> (BackendUrlSettingKeyName, BackendUrlSettingDefault);

@@ -121,8 +121,8 @@ namespace GarveRex.Portable.Utilities
             var serialized = JsonConvert.SerializeObject(coordinates);
             var fileStore = Mvx.Resolve<IMvxFileStore>();
             var asyncFileStore = Mvx.Resolve<IMvxFileStoreAsync>();
-            fileStore.EnsureFolderExists(Globals.TRACK_COORDS_FOLDER_NAME);
-            var filePath = fileStore.PathCombine(Globals.TRACK_COORDS_FOLDER_NAME, trackId);
+            fileStore.EnsureFolderExists("TrackCoords");
+            var filePath = fileStore.PathCombine("TrackCoords", trackId);
             await asyncFileStore.WriteFileAsync(filePath, serialized);
         }
 
@@ -130,8 +130,8 @@ namespace GarveRex.Portable.Utilities
         {
             var fileStore = Mvx.Resolve<IMvxFileStore>();
             var asyncFileStore = Mvx.Resolve<IMvxFileStoreAsync>();
-            fileStore.EnsureFolderExists(Globals.TRACK_COORDS_FOLDER_NAME);
-            var filePath = fileStore.PathCombine(Globals.TRACK_COORDS_FOLDER_NAME, trackId);
+            fileStore.EnsureFolderExists("TrackCoords");
+            var filePath = fileStore.PathCombine("TrackCoords", trackId);
             if (!(fileStore.Exists(filePath))) return null;
             var serialized = await asyncFileStore.TryReadTextFileAsync(filePath);
             return JsonConvert.DeserializeObject<List<TrackCoordinate>>(serialized.Result);

@@ -36,7 +36,7 @@ namespace GarveRex.Portable.ViewModel
             _coordinateService = coordinateService;
             _analyticsLogger = analyticsLogger;
 
-            _analyticsLogger.LogEvent(Globals.DiaryFullScreenMapEvent);
+            _analyticsLogger.LogEvent("Diary_Full_Screen_Map_Opened");
         }
 
         public void Init (string id)
@@ -106,7 +106,7 @@ namespace GarveRex.Portable.ViewModel
                 throw new ArgumentException ("Run with this ID does not exist.");
             }
 
-            run.Coordinates = await _coordinateService.LoadCoordinates<Coordinate>(_runIdToLoad, Globals.RUNS_FOLDER_NAME);
+            run.Coordinates = await _coordinateService.LoadCoordinates<Coordinate>(_runIdToLoad, "TRRuns");
             _run = run;
         }
 

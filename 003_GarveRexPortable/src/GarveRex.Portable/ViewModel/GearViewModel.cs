@@ -133,7 +133,7 @@ namespace GarveRex.Portable.ViewModel
                 {
                     GearIsShoe = true;
                     GearIsHeartRateMonitor = false;
-                    GearImage = Globals.GearShoesImage;
+                    GearImage = "res:gear_shoes";
                     AddNewGearType = GearType.SHOES;
                     FireNewGearTypeSelectedEvent();
                     AlternateAddGearVisibiliity();
@@ -149,7 +149,7 @@ namespace GarveRex.Portable.ViewModel
             {
                 return _hrmSelectedCommand ?? (_hrmSelectedCommand = new MvxCommand(() =>
                 {
-                    GearImage = Globals.GearHrmImage;
+                    GearImage = "res:gear_hmr";
 
                     FireNewGearTypeSelectedEvent();
 
@@ -191,7 +191,7 @@ namespace GarveRex.Portable.ViewModel
                     GearIsShoe = false;
                     GearIsHeartRateMonitor = false;
                     AddNewGearType = GearType.OTHER;
-                    GearImage = Globals.GearOtherImage;
+                    GearImage = "res:gear_other";
                     FireNewGearTypeSelectedEvent();
                     AlternateAddGearVisibiliity();
                 }));
@@ -563,22 +563,22 @@ namespace GarveRex.Portable.ViewModel
 
         private void LogToAnalytics(string name, GearType type)
         {
-            var insightsParams = new Dictionary<string, string> {{Globals.GearNameKey, name}};
+            var insightsParams = new Dictionary<string, string> {{"Gear_Name", name}};
 
             switch (type)
             {
                 case GearType.HEARTRATEMONITOR:
-                    insightsParams.Add(Globals.GearTypeKey, Globals.GearTypeHrm);
+                    insightsParams.Add("Gear_Type", "HRM");
                     break;
                 case GearType.SHOES:
-                    insightsParams.Add(Globals.GearTypeKey, Globals.GearTypeShoes);
+                    insightsParams.Add("Gear_Type", "Shoes");
                     break;
                 case GearType.OTHER:
-                    insightsParams.Add(Globals.GearTypeKey, Globals.GearTypeOther);
+                    insightsParams.Add("Gear_Type", "Other");
                     break;
             }
 
-            _analyticsLogger.LogEvent(Globals.GearAddedEvent, insightsParams);
+            _analyticsLogger.LogEvent("Gear_Added", insightsParams);
         }
 
         public async Task DeleteGear(Gear gear)

@@ -72,7 +72,7 @@ namespace GarveRex.Portable.ViewModel
             {
                 return _beginRunCommand ?? (_beginRunCommand = new MvxCommand(() =>
                 {
-                    ShowViewModel<TrackNewRunViewModel>((IMvxBundle)null, NavigationHelper.CreatePresentationBundle(SingletonViewModelLocator.SelectedView, SingletonViewModelLocator.StandardRunViewValue));
+                    ShowViewModel<TrackNewRunViewModel>((IMvxBundle)null, NavigationHelper.CreatePresentationBundle("SelectedView", "StandardRunView"));
                     Close(this);
                 }));
             }

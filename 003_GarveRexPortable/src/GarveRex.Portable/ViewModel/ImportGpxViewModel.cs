@@ -60,7 +60,7 @@ namespace GarveRex.Portable.ViewModel
 				await ProcessAndSaveGpxRun(data);
 				success = true;
 
-				_analyticsLogger.LogEvent(GarveRex.Portable.Utilities.Globals.GPXImportRunEvent);
+				_analyticsLogger.LogEvent("GPX_Import_Run");
 			}
 			catch (ArgumentException)
 			{
@@ -248,8 +248,8 @@ namespace GarveRex.Portable.ViewModel
 		private async Task SaveCoordinatesAsync(string runId, List<Coordinate> coordinates)
 		{
 			var jsonCoordinates = JsonConvert.SerializeObject(coordinates);
-			_fileStore.EnsureFolderExists(GarveRex.Portable.Utilities.Globals.RUNS_FOLDER_NAME);
-			var path = _fileStore.PathCombine(GarveRex.Portable.Utilities.Globals.RUNS_FOLDER_NAME, runId);
+			_fileStore.EnsureFolderExists("TRRuns");
+			var path = _fileStore.PathCombine("TRRuns", runId);
 			await _fileStoreAsync.WriteFileAsync(path, jsonCoordinates);
 		}
 

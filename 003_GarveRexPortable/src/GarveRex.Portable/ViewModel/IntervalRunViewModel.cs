@@ -85,7 +85,7 @@ namespace GarveRex.Portable.ViewModel
 
             IncreaseIntensity  = new MvxCommand(() => {
                 _session.IncreaseIntensity ();
-                _analyticsLogger.LogEvent(Globals.IntervalIntensityChangedEvent, Globals.IntervalIntensityKeyName, Globals.IntervalIntensityIncreased);
+                _analyticsLogger.LogEvent("Interval_Intensity_Changed", "Intensity", "Increased");
                 Dispatcher.RequestMainThreadAction(() => {
                     
                     RaisePropertyChanged (() => ScaledIntensity); 
@@ -101,7 +101,7 @@ namespace GarveRex.Portable.ViewModel
 
             DecreaseIntensity  = new MvxCommand (() => {
                 _session.DecreaseIntensity ();
-                _analyticsLogger.LogEvent(Globals.IntervalIntensityChangedEvent, Globals.IntervalIntensityKeyName, Globals.IntervalIntensityDecreased);
+                _analyticsLogger.LogEvent("Interval_Intensity_Changed", "Intensity", "Decreased");
                 Dispatcher.RequestMainThreadAction(() => {
                     RaisePropertyChanged (() => ScaledIntensity); 
                     IncreaseIntensity.RaiseCanExecuteChanged ();
@@ -129,7 +129,7 @@ namespace GarveRex.Portable.ViewModel
             List<Interval> intervalList = IntervalTrainingsession.IntervalsByName (id, paceCalc);
             if (intervalList != null) {
                 await InitializeIntervals (intervalList, IntervalTrainingsession.Name (id));
-                _analyticsLogger.LogEvent(Globals.IntervalRunEvent, Globals.IntervalTrainingTypeKey, Globals.IntervalTrainingTypePreset);
+                _analyticsLogger.LogEvent("Interval_Run_Started", "Interval_Training_Type", "Preset");
             } else {
                 
                 var training = await _azureService.GetSyncedSingleItemtAsync<IntervalTraining> (id);
@@ -145,7 +145,7 @@ namespace GarveRex.Portable.ViewModel
 
                 intervalList = IntervalTrainingSelectionViewModel.IntervalTrainingSessionToIntervalList (training.OrderedIntervals);
                 await InitializeIntervals (intervalList, training.Name);
-                _analyticsLogger.LogEvent(Globals.IntervalRunEvent, Globals.IntervalTrainingTypeKey, Globals.IntervalTrainingTypeCustom);
+                _analyticsLogger.LogEvent("Interval_Run_Started", "Interval_Training_Type", "Custom");
             }
         }
 
@@ -174,7 +174,7 @@ namespace GarveRex.Portable.ViewModel
             _session.DelayNextInterval (10); // 10s training start delay
             await _session.Start ();
 
-            StartStopImage = Globals.PauseImage;
+            StartStopImage = "res:ic_FAB_pause.png";
         }
 
         public override void RestoreUI()
@@ -687,14 +687,14 @@ namespace GarveRex.Portable.ViewModel
             double distanceKm = (int)(RunDistance / 1000 * 100) / 100.0;
 
             var eventArgs = new Dictionary<string, string>
-            {{Globals.RunTypeKey, Globals.RunTypeInterval}, {Globals.RunDistanceKey, distanceKm.ToString()}};
+            {{"Run_Type", "Interval"}, {"Run_Distance_km", distanceKm.ToString()}};
 
-            logger.LogEvent(Globals.RunSavedEvent, eventArgs);
+            logger.LogEvent("Run_Saved", eventArgs);
         }
 
         protected override void LogAnalyticsForDiscardedRun(IAnalyticsLogger logger)
         {
-            logger.LogEvent(Globals.RunDiscardedEvent, Globals.RunTypeKey, Globals.RunTypeInterval);
+            logger.LogEvent("Run_Discarded", "Run_Type", "Interval");
         }
 
         private bool disposed;

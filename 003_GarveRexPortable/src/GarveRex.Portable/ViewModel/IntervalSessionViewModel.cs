@@ -366,12 +366,12 @@ namespace GarveRex.Portable.ViewModel
                 Close(this);
                 if (_isAddingNew)
                 {
-                    _analyticsLogger.LogEvent(Globals.IntervalTrainingCreatedEvent);
+                    _analyticsLogger.LogEvent("Interval_Training_Created");
                     _popupService.ShowSimpleNotification("Training successfully saved.");
                 }
                 else
                 {
-                    _analyticsLogger.LogEvent(Globals.IntervalTrainingUpdatedEvent);
+                    _analyticsLogger.LogEvent("Interval_Training_Updated");
                     _popupService.ShowSimpleNotification("Training successfully updated.");
                 }
             }
@@ -382,7 +382,7 @@ namespace GarveRex.Portable.ViewModel
                 {
                     // ATTENTION REMOVALBACKSTACK REQUIRES EDITING IF THIS IS CALLED ALSO FROM INTERVALTRAININGSELECTION VIEWMODEL
                     Globals.RemoveFromBackStack(2);
-                    this.ShowViewModel<IntervalRunViewModel>(new { id = this._session.Id }, NavigationHelper.CreatePresentationBundle(SingletonViewModelLocator.NavigationMode, SingletonViewModelLocator.ClearBackstack));
+                    this.ShowViewModel<IntervalRunViewModel>(new { id = this._session.Id }, NavigationHelper.CreatePresentationBundle("NavigationMode", "ClearBackstack"));
                 }
             }
         }

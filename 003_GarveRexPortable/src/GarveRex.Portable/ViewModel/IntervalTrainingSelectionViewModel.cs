@@ -64,7 +64,7 @@ namespace GarveRex.Portable.ViewModel
 				return _addIntervalTrainingCommand ?? 
 					(_addIntervalTrainingCommand = new MvxCommand<IntervalSessionViewModel>(o =>
 						{
-							_analyticsLogger.LogEvent(Globals.IntervalSetupOpenedEvent, Globals.IntervalSetupActionKey, Globals.IntervalSetupActionAdd);
+							_analyticsLogger.LogEvent("Interval_Setup_Opened", "Interval_Setup_Action", "Add");
 							FireLongItemSelectionChangedEvent(false);
 							ShowViewModel<IntervalSessionViewModel>(new
 								{
@@ -131,8 +131,8 @@ namespace GarveRex.Portable.ViewModel
 				intervals = IntervalTrainingsession.IntervalsMarathonSpeedworkBoost (pc);
 				allSessions.Add (
 					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-					Identifier = IntervalTrainingsession.MARATHON_SPEED_BOOST,
-					Title = IntervalTrainingsession.Name (IntervalTrainingsession.MARATHON_SPEED_BOOST),
+					Identifier = "MarathonSpeedBoost",
+					Title = IntervalTrainingsession.Name ("MarathonSpeedBoost"),
 					Time = roundTimeToMinute (
 						intervals.Sum (
 							i => 
@@ -145,8 +145,8 @@ namespace GarveRex.Portable.ViewModel
 				intervals = IntervalTrainingsession.IntervalsWalkRunBeginners (pc);
 				allSessions.Add (
 					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-					Identifier = IntervalTrainingsession.WALK_RUN_BEGINNER,
-					Title = IntervalTrainingsession.Name (IntervalTrainingsession.WALK_RUN_BEGINNER),
+					Identifier = "WalkRunBeginner",
+					Title = IntervalTrainingsession.Name ("WalkRunBeginner"),
 					Time = roundTimeToMinute (
 						intervals.Sum (
 							i => 
@@ -159,8 +159,8 @@ namespace GarveRex.Portable.ViewModel
 				intervals = IntervalTrainingsession.IntervalsPyramidDistance (pc);
 				allSessions.Add (
 					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-					Identifier = IntervalTrainingsession.PYRAMID,
-					Title = IntervalTrainingsession.Name (IntervalTrainingsession.PYRAMID),
+					Identifier = "PyramidDistance",
+					Title = IntervalTrainingsession.Name ("PyramidDistance"),
 					Time = roundTimeToMinute (
 						intervals.Sum (
 							i => 
@@ -173,8 +173,8 @@ namespace GarveRex.Portable.ViewModel
 				intervals = IntervalTrainingsession.IntervalsWeightBuster (pc);
 				allSessions.Add (
 					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-					Identifier = IntervalTrainingsession.WEIGHT_BUSTER,
-					Title = IntervalTrainingsession.Name (IntervalTrainingsession.WEIGHT_BUSTER),
+					Identifier = "WeightBuster",
+					Title = IntervalTrainingsession.Name ("WeightBuster"),
 					Time = roundTimeToMinute (
 						intervals.Sum (
 							i => 
@@ -186,8 +186,8 @@ namespace GarveRex.Portable.ViewModel
 				intervals = IntervalTrainingsession.CustomIntervalTraining (pc);
 				allSessions.Add (
 					new IntervalSessionViewModel (_azureService, _popupService, _analyticsLogger) {
-					Identifier = IntervalTrainingsession.TEST_CUSTOM,
-					Title = IntervalTrainingsession.Name (IntervalTrainingsession.TEST_CUSTOM),
+					Identifier = "TestCustom",
+					Title = IntervalTrainingsession.Name ("TestCustom"),
 					Time = roundTimeToMinute (
 						intervals.Sum (
 							i => 
@@ -322,7 +322,7 @@ namespace GarveRex.Portable.ViewModel
 		}
 		private void editIntervalTraining(object o)
 		{
-			_analyticsLogger.LogEvent(Globals.IntervalSetupOpenedEvent, Globals.IntervalSetupActionKey, Globals.IntervalSetupActionEdit);
+			_analyticsLogger.LogEvent("Interval_Setup_Opened", "Interval_Setup_Action", "Edit");
 			var session = o as IntervalSessionViewModel;
 			ShowViewModel<IntervalSessionViewModel>(new { id = session.Identifier});
 		}
@@ -344,7 +344,7 @@ namespace GarveRex.Portable.ViewModel
 					List<IntervalTrainingSessionInterval> sessionIntervals = await _azureService.GetSyncedTableListAsync<IntervalTrainingSessionInterval>();
 					await _azureService.DeleteAllFromSyncedTable (sessionIntervals.Where (i => i.TrainingSessionId == session.Identifier));
 				}
-				_analyticsLogger.LogEvent(Globals.IntervalTrainingDeletedEvent);
+				_analyticsLogger.LogEvent("Interval_Training_Deleted");
 			};
 
 

@@ -100,8 +100,8 @@ namespace GarveRex.Portable.ViewModel
         {
             var fileStore = Mvx.Resolve<IMvxFileStore>();
             var fileStoreAsync = Mvx.Resolve<IMvxFileStoreAsync>();
-            fileStore.EnsureFolderExists(Globals.RUNS_FOLDER_NAME);
-            string filePath = fileStore.PathCombine(Globals.RUNS_FOLDER_NAME, id);
+            fileStore.EnsureFolderExists("TRRuns");
+            string filePath = fileStore.PathCombine("TRRuns", id);
             if (!fileStore.Exists(filePath)) return null;
             var result = await fileStoreAsync.TryReadTextFileAsync(filePath);
             return JsonConvert.DeserializeObject<List<Coordinate>>(result.Result);
@@ -251,7 +251,7 @@ namespace GarveRex.Portable.ViewModel
             var permissionGranted = await Permissions.IsLocationPermissionGranted();
             if (permissionGranted)
             {
-                _analyticsLogger.LogEvent(Globals.PacerRunEvent);
+                _analyticsLogger.LogEvent("Pacer_Run_Started");
                 Globals.RemoveFromBackStack(1);
                 SavePacerSettings();
                 Close(this);

@@ -1232,8 +1232,8 @@ namespace GarveRex.Portable.ViewModel
 
         private async Task<List<Coordinate>> LoadCoordinatesAsync(String id)
         {
-            _fileStore.EnsureFolderExists(Globals.RUNS_FOLDER_NAME);
-            var path = _fileStore.PathCombine(Globals.RUNS_FOLDER_NAME, id);
+            _fileStore.EnsureFolderExists("TRRuns");
+            var path = _fileStore.PathCombine("TRRuns", id);
 
             if (!_fileStore.Exists(path)) return null;
 

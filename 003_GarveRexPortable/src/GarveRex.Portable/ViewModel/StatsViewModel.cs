@@ -62,7 +62,7 @@ namespace GarveRex.Portable.ViewModel
             _selectedFilter = FILTER_BY_TOTAL;
             RaisePropertyChanged(() => IsFilteredByTotal);
             _latestAchievements.CollectionChanged += (s, e) => RaisePropertyChanged(() => ShowAchievments);
-            ShowDetailedStatsCommand = new MvxCommand(() => { _analyticsLogger.LogEvent(Globals.DetailedStatsOpenedEvent); ShowViewModel<FullStatsViewModel>(); });
+            ShowDetailedStatsCommand = new MvxCommand(() => { _analyticsLogger.LogEvent("Detailed_Stats_Opened"); ShowViewModel<FullStatsViewModel>(); });
 		}
 
 		private void CallUpdateAchievements(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)

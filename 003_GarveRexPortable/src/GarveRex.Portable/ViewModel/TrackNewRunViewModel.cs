@@ -200,7 +200,7 @@ namespace GarveRex.Portable.ViewModel
 
 			setProgressIndicatorDuringRun();
 			MvvmCross.Platform.Core.MvxSingleton<MvvmCross.Platform.Core.IMvxMainThreadDispatcher>.Instance.RequestMainThreadAction(() => { StopRunCommand.RaiseCanExecuteChanged(); });
-			StartStopImage = Globals.PauseImage;
+			StartStopImage = "res:ic_FAB_pause.png";
         }
 
         private void Recorder_RunAutoPausedEvent(object sender, EventArgs e)
@@ -208,7 +208,7 @@ namespace GarveRex.Portable.ViewModel
             isPaused = true;
             FirePauseCommandExecutedEvent();
             
-			StartStopImage = Globals.StartImage;
+			StartStopImage = "res:ic_FAB_play.png";
 
 			if (Globals.Settings.StartStopPauseResumeVoiceNotificationSetting)
             voiceNotificationRunAutomaticallyPaused();
@@ -229,7 +229,7 @@ namespace GarveRex.Portable.ViewModel
 			if (Globals.Settings.StartStopPauseResumeVoiceNotificationSetting)
             voiceNotificationRunAutomaticallyResumed();
 
-			StartStopImage = Globals.PauseImage;
+			StartStopImage = "res:ic_FAB_pause.png";
 			setProgressIndicatorDuringRun();
 
             PauseRunCommand.RaiseCanExecuteChanged();
@@ -447,16 +447,16 @@ namespace GarveRex.Portable.ViewModel
 
 			var events = new Dictionary<string, string>
 			{
-				{ Globals.RunTypeKey, Globals.RunTypeStandard },
-				{ Globals.RunDistanceKey, distKm.ToString() }
+				{ "Run_Type", "Standard" },
+				{ "Run_Distance_km", distKm.ToString() }
 			};
-			logger.LogEvent(Globals.RunSavedEvent, events);
+			logger.LogEvent("Run_Saved", events);
         }
 
         protected override void LogAnalyticsForDiscardedRun(IAnalyticsLogger logger)
 		{
 			// Send a custom discard message
-            logger.LogEvent(Globals.RunDiscardedEvent, Globals.RunTypeKey, Globals.RunTypeStandard);
+            logger.LogEvent("Run_Discarded", "Run_Type", "Standard");
         }
 		#endregion
 		#region IDisposable Support

@@ -117,7 +117,7 @@ namespace GarveRex.Portable.Services.Interfaces
                 }
             }
 
-            await SaveCoordinates(run.Id, Globals.RUNS_FOLDER_NAME, coordinates);
+            await SaveCoordinates(run.Id, "TRRuns", coordinates);
             var runIdsForReupload = Globals.Settings.RunIdsForReupload ?? new List<string>();
             runIdsForReupload.Add(run.Id);
             Globals.Settings.RunIdsForReupload = runIdsForReupload;

@@ -2,7 +2,6 @@ using Microsoft.WindowsAzure.MobileServices;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using GarveRex.Portable.Services.Interfaces;
-using GarveRex.Portable.Utilities;
 
 namespace GarveRex.Portable.ViewModel.HomeFeed
 {
@@ -15,7 +14,7 @@ namespace GarveRex.Portable.ViewModel.HomeFeed
         public FeedbackFeedItemViewModel()
         {
             _utilityService = Mvx.Resolve<IUtilityService>();
-            Title = string.Format("What's new in {0}", Globals.VERSION_STRING);
+            Title = string.Format("What's new in {0}", "v1.08b");
             Message = "Bug fixes";
             FullText = "- Fixed a bug with excluded records\n- Fixed a sync bug\n- New duration picker";
 

@@ -146,9 +146,9 @@ namespace GarveRex.Portable.ViewModel.HomeFeed
             get
             {
                 if (!_showFullText)
-                    return Globals.ExpanderExpand;
+                    return "res:ic_home_feedback_expand";
                 
-                return Globals.ExpanderCollapse;
+                return "res:ic_home_feedback_collapse";
             }
         }
 
